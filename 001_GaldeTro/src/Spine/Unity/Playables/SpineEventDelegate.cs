@@ -1,0 +1,4 @@
+namespace Spine.Unity.Playables
+{
+    public delegate void SpineEventDelegate(Event e);
+}
