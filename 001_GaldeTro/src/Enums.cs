@@ -40,6 +40,7 @@ public enum CardStatus
     Window,
     WindowSelect,
     WindowSwap,
+    WindowInHand,
 }
 
 public enum CardType
@@ -109,6 +110,7 @@ public enum Period
     UseCard,
     OutCard,
     SelectTarget,
+    mPlaying,
 }
 
 public enum PhaseStage

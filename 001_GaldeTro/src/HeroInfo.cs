@@ -137,13 +137,13 @@ public class HeroManager : MonoBehaviour
                 // "skin0/<n>".
                 string path = string.Format("skin{0}/{1}", hero.Data == 0 ? "" : hero.Data, index);
                 yield return StartCoroutine(Core.LoadAudioBundle(path));
-                // Loads again until Core.cache holds the file list for path, since the list is
-                // read next.
+                // Loads again until Core.cache holds the bundle for path, since its clips are
+                // looked up next.
                 while (!Core.cache.ContainsKey(path))
                 {
                     yield return StartCoroutine(Core.LoadAudioBundle(path));
                 }
-                List<string> _file = Core.cache[path];
+                AssetBundle _file = Core.cache[path];
                 // Tries the full name with the skin suffix, then the name without its first "_"
                 // segment, e.g. "a_b" with skin 2 tries "a_b_2" and then "b_2". If neither exists,
                 // none is played.
@@ -194,7 +194,7 @@ public class HeroManager : MonoBehaviour
                 {
                     yield return StartCoroutine(Core.LoadAudioBundle(path));
                 }
-                List<string> _file = Core.cache[path];
+                AssetBundle _file = Core.cache[path];
                 // The replacement name is put in place of skill inside file before the skin suffix
                 // is added.
                 string match = string.Format("{0}_{1}", file.Replace(skill, replace), index);

@@ -272,7 +272,7 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
                 }
                 if (InWindow)
                 {
-                    using (List<string>.Enumerator enumerator5 = Core.GetHero(Hero).Skill.GetEnumerator())
+                    using (List<string>.Enumerator enumerator5 = Core.GetHero(Hero).Skill.ToList().GetEnumerator())
                     {
                         while (enumerator5.MoveNext())
                         {
@@ -291,7 +291,7 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
                     }
                     else
                     {
-                        using (List<string>.Enumerator enumerator6 = SingleManager.Instance.Skills.GetEnumerator())
+                        using (List<string>.Enumerator enumerator6 = SingleManager.Instance.Skills.ToList().GetEnumerator())
                         {
                             while (enumerator6.MoveNext())
                             {
@@ -1483,7 +1483,7 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
             // index.
             if (Skin > 1000)
             {
-                StartCoroutine(HeroManager.Instance.PlayShareSkill(name, (int)Skin, audio, "skill" + text + "/" + audio, false));
+                StartCoroutine(HeroManager.Instance.PlayShareSkill(name, Skin, audio, "skill" + text + "/" + audio, false));
             }
             else if (Core.IsConvertSkin((int)Skin))
             {

@@ -353,7 +353,7 @@ public class Param
             {
                 if (SkillManager.Instance.UseCardExtraSkill.Contains(r.Key))
                 {
-                    SystemGame.Instance.AddTempCards(r.Value.ToArray(), false, extra: r.Key);
+                    SystemGame.Instance.AddTempCards(r.Value.ToArray(), false, tip: r.Key);
                 }
             }
         }
@@ -363,7 +363,7 @@ public class Param
             {
                 if (SkillManager.Instance.OutCardExtraSkill.Contains(r.Key))
                 {
-                    SystemGame.Instance.AddTempCards(r.Value.ToArray(), false, extra: r.Key);
+                    SystemGame.Instance.AddTempCards(r.Value.ToArray(), false, tip: r.Key);
                 }
             }
         }
@@ -771,7 +771,7 @@ public class Param
         if (param.filter != null) CardManager.Instance.ChoosePlayerFilter = param.filter;
         // The options are built with num2 as passed. The clamp below only affects what WaitChoose
         // receives.
-        SystemGame.Instance.CreateChooseOptions(param.region, param.cancel, param.option, num: param.num2);
+        SystemGame.Instance.CreateChooseOptions(param.region, param.cancel, param.option, maxnum: param.num2);
         // Makes each upper bound at least its lower bound, e.g. num 2, num2 1 gives num2 2.
         if (param.num2 < param.num) param.num2 = param.num;
         if (param.targetNum2 < param.targetNum) param.targetNum2 = param.targetNum;
@@ -984,7 +984,7 @@ public class ButtonSingle : ButtonCore
     }
     public void ConfirmChoose()
     {
-        Core.Send(Core.CreateMessage(9, 4, new int[] { GameManager.op }, shorts: new string[] { SingleManager.Instance.Hero }));
+        Core.Send(Core.CreateMessage(9, 4, new int[] { GameManager.op }, null, new string[] { SingleManager.Instance.Hero }));
     }
     public void NPC1()
     {

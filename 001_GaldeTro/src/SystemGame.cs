@@ -1735,13 +1735,13 @@ public class SystemGame : MonoBehaviour
     private IEnumerator _GameOver()
     {
         yield return Config.wait_1s;
-        LoadScene("Menu");
+        Core.LoadScene("Menu");
     }
 
     private IEnumerator _ZhengZhanEnd()
     {
         yield return Config.wait_1s;
-        LoadScene("Single");
+        Core.LoadScene("Single");
     }
 
     public void SetTime(int time)

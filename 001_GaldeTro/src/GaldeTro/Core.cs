@@ -16,7 +16,7 @@ using UnityEngine.SceneManagement;
 
 namespace GaldeTro
 {
-    public class Core
+    public static class Core
     {
         private static Message message = new Message();
         private static bool isLoad =false;
@@ -131,7 +131,7 @@ namespace GaldeTro
             }
         }
 
-        public static int GetIndex<T>(T [] array,T elem)
+        public static int GetIndex<T>(this T [] array,T elem)
         {
             for(int i = 0; i < array.Length; i++)
             {
@@ -247,7 +247,7 @@ namespace GaldeTro
             return true;
         }
 
-        public static void PlayBGM(string path,int index)
+        public static void PlayBGM(string path,int index = 0)
         {
             AudioPlayer.Instance.PlayBGM(path, index);
         }
@@ -497,7 +497,7 @@ namespace GaldeTro
             }
         }
 
-        public static int GetIndex<T>(List<T> list,Filter<T> filter)
+        public static int GetIndex<T>(this List<T> list,Filter<T> filter)
         {
             for(int i = 0; i < list.Count; i++)
             {
@@ -560,7 +560,7 @@ namespace GaldeTro
             }
         }
 
-        public static GameCard GetGameCard(string name)
+        public static GameCard GetGameCard(this string name)
         {
             return CardManager.Instance.GameCardList[name];
         }
@@ -570,7 +570,7 @@ namespace GaldeTro
         /// characters or fewer, and keys ending in _info, _buff or _simple, skip this fallback. If
         /// nothing matches, v is returned as is.
         /// </summary>
-        public static string GetTrans(string v)
+        public static string GetTrans(this string v)
         {
             if (GameManager.Trans.ContainsKey(v))
             {
@@ -621,7 +621,7 @@ namespace GaldeTro
         /// a fixed label, others as the hero's name. c and s translate value, and l becomes a line.
         /// Other letters delete the token. Any parse error logs and returns "".
         /// </summary>
-        public static string TransTip(string txt)
+        public static string TransTip(this string txt)
         {
             string cur = txt;
             int index = cur.IndexOf("-<");
@@ -761,7 +761,7 @@ namespace GaldeTro
             action();
         }
 
-        public static void LoadScene(string scene, LoadSceneMode mode)
+        public static void LoadScene(string scene, LoadSceneMode mode = LoadSceneMode.Single)
         {
             // Unity finishes LoadScene on the next frame. The cleanup below runs before the new
             // scene is active.
@@ -789,7 +789,7 @@ namespace GaldeTro
             isLoad = false;
         }
 
-        public static Hero GetHero(string name)
+        public static Hero GetHero(this string name)
         {
             return HeroManager.Instance.HeroList[name];
         }

@@ -6,6 +6,7 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.Networking;
 using UnityEngine.UI;
+using UnityEngine.SceneManagement;
 using Debug = UnityEngine.Debug;
 
 namespace GaldeTro
@@ -19,9 +20,15 @@ namespace GaldeTro
             // The last LoadManager to wake wins. Core.LoadFont reads DefaultFont through Instance.
             Instance = this;
         }
+        private void Start()
+        {
+            StartCoroutine(SceneLoginLoad());
+        }
+
         public static IEnumerator SceneLoginLoad()
         {
             yield return null;
+            SceneManager.LoadScene("Login");
         }
         
         public string version = "V1.0.0";

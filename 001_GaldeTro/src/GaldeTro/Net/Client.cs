@@ -90,8 +90,11 @@ namespace GaldeTro.Net
                 {
                     yield return null;
                 }
+                // Connected and the callback's isConnect are only certain once the connect is ended.
+                try { socket.EndConnect(result); } catch (SocketException) { }
                 if (socket.Connected)
                 {
+                    isConnect = true;
                     if (handler == null)
                     {
                         handler = new MsgHandler();

@@ -1,0 +1,11 @@
+-- The server's Type 6 messages (in-game flow): each subtype maps to what the game shows.
+local handlers = {}
+
+function HandleMsg(m)
+    local handle = handlers[m.SubType]
+    if handle == nil then
+        CS.UnityEngine.Debug.Log("msg/run: no handler for subtype " .. m.SubType)
+        return
+    end
+    handle(m)
+end

@@ -1,0 +1,83 @@
+using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
+using GaldeTro.Protobuf;
+using UnityEngine;
+using Xunit;
+
+namespace GaldeTro.Tests
+{
+    public class CoreTests
+    {
+        [Fact]
+        public void GetTransFallsBackToTheKeyWithoutItsLastSuffixExceptForInfoKeys()
+        {
+            GameManager.Trans["huogong"] = "Fire Attack";
+            GameManager.Trans["zhiheng"] = "Balance";
+
+            Assert.Equal("Fire Attack", "huogong".GetTrans());
+            Assert.Equal("Fire Attack", "huogong_2".GetTrans());
+            Assert.Equal("zhiheng_info", "zhiheng_info".GetTrans());
+            Assert.Equal("unknown_1", "unknown_1".GetTrans());
+            Assert.Equal("use Fire Attack on white", "use -<chuogong>- on black".TransTip());
+        }
+
+        [Fact]
+        public void GetIndexFindsTheFirstMatchOrMinusOne()
+        {
+            var list = new List<int> { 4, 7, 7 };
+            Assert.Equal(1, list.GetIndex(n => n == 7));
+            Assert.Equal(-1, list.GetIndex(n => n > 9));
+            Assert.Equal(2, new[] { "sha", "shan", "tao" }.GetIndex("tao"));
+        }
+
+        [Fact]
+        public void TextAndSkinRules()
+        {
+            Assert.True(Core.IsOnlyNumString("012345"));
+            Assert.False(Core.IsOnlyNumString("12a4"));
+            Assert.False(Core.IsOnlyNumString(""));
+            Assert.Equal(102, Core.ConvertSkinIndex(35));
+            Assert.Equal(119, Core.ConvertSkinIndex(250));
+            Assert.Equal(7, Core.ConvertSkinIndex(7));
+            Data.Ban["caocao"] = new List<byte> { 23 };
+            Assert.True(Core.IsBan("caocao", 2, (Tier)3));
+            Assert.False(Core.IsBan("caocao", 3, (Tier)2));
+        }
+
+        [Fact]
+        public void CreateMessageRefillsOneSharedMessage()
+        {
+            Message login = Core.CreateMessage(1, 9, "account1", "secret1");
+            Message next = Core.CreateMessage(4, 2, 1234);
+
+            Assert.Same(login, next);
+            Assert.Equal(4, login.Type);
+            Assert.Equal(2, login.SubType);
+            Assert.Empty(login.StrMsg);
+            Assert.Equal(new[] { 1234 }, login.IntMsg);
+        }
+
+        [Fact]
+        public void BundleKeepsAtMostSixBundlesOpen()
+        {
+            string data = Host.NewData();
+            Bundle.RemoveAllBundle();
+            for (int i = 1; i <= 7; i++)
+            {
+                using (ZipArchive zip = ZipFile.Open(Path.Combine(data, "pack" + i), ZipArchiveMode.Create))
+                using (StreamWriter w = new StreamWriter(zip.CreateEntry("note.txt").Open()))
+                    w.Write("pack " + i);
+            }
+
+            for (int i = 1; i <= 6; i++) Assert.Equal("pack " + i, Asset.GetAsset<TextAsset>("pack" + i + "/note").text);
+            Assert.Equal("pack 7", Asset.GetAsset<TextAsset>("pack7/note").text);
+
+            Assert.Equal(6, Bundle.data.Count);
+            Assert.False(Bundle.HasBundle("pack1"));
+            Assert.True(Bundle.HasBundle("pack2"));
+            Assert.True(Bundle.HasBundle("pack7"));
+            Bundle.RemoveAllBundle();
+        }
+    }
+}

@@ -1,0 +1,95 @@
+using System;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using GaldeTro.Net;
+using GaldeTro.Protobuf;
+using GaldeTro.Scene;
+using Google.Protobuf;
+using UnityEngine;
+using Xunit;
+
+namespace GaldeTro.Tests
+{
+    /// <summary>
+    /// The start in local mode up to the Login scene, with a server on 127.0.0.1 played by the test.
+    /// </summary>
+    public sealed class StartTests : IDisposable
+    {
+        private readonly TcpListener listener = new TcpListener(IPAddress.Loopback, 12437);
+        private Socket server;
+
+        public StartTests()
+        {
+            listener.Start();
+            GameManager.status = 0;
+            Program.Start(Host.NewData(), true);
+            Assert.True(Host.StepUntil(() => SystemLogin.Instance != null && GameManager.status == 1 && Client.Instance.socket.Connected));
+            // Only the connection of this test's client counts.
+            while (server?.RemoteEndPoint.ToString() != Client.Instance.socket.LocalEndPoint.ToString())
+            {
+                server?.Dispose();
+                server = listener.AcceptSocket();
+            }
+            server.ReceiveTimeout = 5000;
+            server.NoDelay = true;
+        }
+
+        public void Dispose()
+        {
+            Engine.Reset();
+            server?.Dispose();
+            listener.Stop();
+        }
+
+        private static byte[] Frame(Message m)
+        {
+            return BitConverter.GetBytes((short)m.CalculateSize()).Concat(m.ToByteArray()).ToArray();
+        }
+
+        [Fact]
+        public void StartOpensLoginWithLuaLoadedAndTheClientSendsHeartbeats()
+        {
+            Assert.Contains("scene/login", Asset.lua.Keys);
+            Assert.NotNull(SystemLogin.Instance.Tip);
+            byte[] heartbeat = new byte[4];
+            Assert.True(Host.StepUntil(() => server.Available >= 4));
+            Assert.Equal(4, server.Receive(heartbeat));
+            Assert.Equal(Frame(new Message { Type = 2 }), heartbeat);
+
+            ConsoleInput.Click(Engine.Find("m_loginButton"));
+            Assert.True(Host.StepUntil(() => GameManager.status == 2));
+            Assert.True(SystemLogin.Instance.m_ButtonLogin.m_loginWindow.gameObject.activeInHierarchy);
+        }
+
+        [Fact]
+        public void ClientReadsWholeSplitAndJoinedFrames()
+        {
+            server.Send(Frame(new Message { Type = 3, SubType = 5, IntMsg = { 42 } }));
+            Assert.True(Host.StepUntil(() => Config.message.SubType == 5));
+            Assert.Equal(42, Config.message.IntMsg[0]);
+
+            byte[] split = Frame(new Message { Type = 3, SubType = 6, StrMsg = { "across two reads" } });
+            server.Send(split, 0, 1, SocketFlags.None);
+            for (int i = 0; i < 5; i++) Engine.Step();
+            server.Send(split, 1, split.Length - 1, SocketFlags.None);
+            Assert.True(Host.StepUntil(() => Config.message.SubType == 6));
+            Assert.Equal("across two reads", Config.message.StrMsg[0]);
+
+            server.Send(Frame(new Message { Type = 3, SubType = 7 }).Concat(Frame(new Message { Type = 3, SubType = 8, FloMsg = { 1.5f } })).ToArray());
+            Assert.True(Host.StepUntil(() => Config.message.SubType == 8));
+            Assert.Equal(1.5f, Config.message.FloMsg[0]);
+        }
+
+        [Fact]
+        public void ClientDropsTheConnectionOnABadLength()
+        {
+            server.Send(new byte[] { 0xFF, 0x7F, 1, 2 });
+            Assert.True(Host.StepUntil(() => !Client.Instance.socket.Connected));
+            byte[] rest = new byte[64];
+            int read;
+            while ((read = server.Receive(rest)) > 0) { }
+            Assert.Equal(0, read);
+        }
+    }
+}
