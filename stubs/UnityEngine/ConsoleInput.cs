@@ -34,6 +34,7 @@ namespace UnityEngine
             DateTime resume = DateTime.UtcNow;
             while (!Engine.QuitRequested)
             {
+                Engine.Step();
                 while (DateTime.UtcNow >= resume && lines.TryTake(out string line))
                 {
                     string[] words = line.Trim().Split(' ');
@@ -42,7 +43,6 @@ namespace UnityEngine
                     else
                         Execute(line);
                 }
-                Engine.Step();
                 Thread.Sleep((int)(Engine.DeltaTime * 1000));
             }
         }
