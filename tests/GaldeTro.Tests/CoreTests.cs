@@ -62,7 +62,7 @@ namespace GaldeTro.Tests
         public void BundleKeepsAtMostSixBundlesOpen()
         {
             string data = Host.NewData();
-            Bundle.RemoveAllBundle();
+            Bundle.data.Clear();
             for (int i = 1; i <= 7; i++)
             {
                 using (ZipArchive zip = ZipFile.Open(Path.Combine(data, "pack" + i), ZipArchiveMode.Create))

@@ -11,42 +11,8 @@ using Xunit;
 
 namespace GaldeTro.Tests
 {
-    /// <summary>
-    /// The start in local mode up to the Login scene, with a server on 127.0.0.1 played by the test.
-    /// </summary>
-    public sealed class StartTests : IDisposable
+    public sealed class StartTests : GameWithServer
     {
-        private readonly TcpListener listener = new TcpListener(IPAddress.Loopback, 12437);
-        private Socket server;
-
-        public StartTests()
-        {
-            listener.Start();
-            GameManager.status = 0;
-            Program.Start(Host.NewData(), true);
-            Assert.True(Host.StepUntil(() => SystemLogin.Instance != null && GameManager.status == 1 && Client.Instance.socket.Connected));
-            // Only the connection of this test's client counts.
-            while (server?.RemoteEndPoint.ToString() != Client.Instance.socket.LocalEndPoint.ToString())
-            {
-                server?.Dispose();
-                server = listener.AcceptSocket();
-            }
-            server.ReceiveTimeout = 5000;
-            server.NoDelay = true;
-        }
-
-        public void Dispose()
-        {
-            Engine.Reset();
-            server?.Dispose();
-            listener.Stop();
-        }
-
-        private static byte[] Frame(Message m)
-        {
-            return BitConverter.GetBytes((short)m.CalculateSize()).Concat(m.ToByteArray()).ToArray();
-        }
-
         [Fact]
         public void StartOpensLoginWithLuaLoadedAndTheClientSendsHeartbeats()
         {

@@ -18,6 +18,11 @@ namespace GaldeTro.Test
             base.Awake();
 
             LoadLuaBundle();
+            LoadFonts();
+        }
+
+        public static void LoadFonts()
+        {
             AssetBundle asset = AssetBundle.LoadFromFile(Application.persistentDataPath + "/sys/font");
             Instance.Fonts.Add("kaiti", asset.LoadAsset<TMP_FontAsset>("kaiti"));
             Instance.Fonts.Add("hupo", asset.LoadAsset<TMP_FontAsset>("hupo"));
@@ -37,7 +42,7 @@ namespace GaldeTro.Test
             
         }
 
-        private void LoadLuaBundle()
+        public static void LoadLuaBundle()
         {
             if (Asset.lua.Count > 0)
             {

@@ -1,0 +1,2 @@
+-- The Game scene's per-scene glue, run again at every scene change (Core.LoadScene). Its
+-- values (SetPlayer for Room.Start) come with the Game scene.

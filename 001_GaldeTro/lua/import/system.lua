@@ -1,0 +1,1 @@
+-- The per-scene glue of the menus, run again at every scene change (Core.LoadScene).

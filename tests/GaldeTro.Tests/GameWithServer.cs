@@ -1,0 +1,97 @@
+using System;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using GaldeTro.Net;
+using GaldeTro.Protobuf;
+using GaldeTro.Scene;
+using Google.Protobuf;
+using UnityEngine;
+using Xunit;
+
+namespace GaldeTro.Tests
+{
+    /// <summary>
+    /// The start in local mode up to the Login scene, with the server on 127.0.0.1 played by the test.
+    /// </summary>
+    public abstract class GameWithServer : IDisposable
+    {
+        protected readonly TcpListener listener = new TcpListener(IPAddress.Loopback, 12437);
+        protected Socket server;
+
+        protected GameWithServer()
+        {
+            listener.Start();
+            // Short frames: the client's 4 s heartbeat window spans many test steps.
+            Engine.DeltaTime = 0.01f;
+            GameManager.status = 0;
+            GameManager.dataComplete = false;
+            Program.Start(Host.NewData(), true);
+            Assert.True(Host.StepUntil(() => SystemLogin.Instance != null && GameManager.status == 1 && Client.Instance.socket.Connected));
+            Accept();
+        }
+
+        public void Dispose()
+        {
+            Engine.Reset();
+            Engine.DeltaTime = 1f / 30f;
+            server?.Dispose();
+            listener.Stop();
+        }
+
+        /// <summary>Takes the connection of this test's client (an earlier test's may be waiting).</summary>
+        protected void Accept()
+        {
+            while (server?.RemoteEndPoint.ToString() != Client.Instance.socket.LocalEndPoint.ToString())
+            {
+                server?.Dispose();
+                Assert.True(Host.StepUntil(() => listener.Pending()));
+                server = listener.AcceptSocket();
+            }
+            server.ReceiveTimeout = 5000;
+            server.NoDelay = true;
+        }
+
+        protected static byte[] Frame(Message m)
+        {
+            return BitConverter.GetBytes((short)m.CalculateSize()).Concat(m.ToByteArray()).ToArray();
+        }
+
+        protected void Reply(int type, int subType, int[] ints = null, params string[] strings)
+        {
+            server.Send(Frame(new Message { Type = type, SubType = subType, IntMsg = { ints ?? new int[0] }, StrMsg = { strings } }));
+        }
+
+        /// <summary>The client's next message other than a heartbeat (heartbeats are answered).</summary>
+        protected Message Receive()
+        {
+            while (true)
+            {
+                Assert.True(Host.StepUntil(() => server.Available >= 2));
+                byte[] length = new byte[2];
+                server.Receive(length);
+                byte[] body = new byte[BitConverter.ToInt16(length, 0)];
+                for (int read = 0; read < body.Length; read += server.Receive(body, read, body.Length - read, SocketFlags.None)) { }
+                Message m = Message.Parser.ParseFrom(body);
+                if (m.Type != 2)
+                {
+                    return m;
+                }
+                Reply(2, 0);
+            }
+        }
+
+        /// <summary>Clicks once the button can be pressed again (buttons rest 0.5 s after a click).</summary>
+        protected static void Click(string name)
+        {
+            Host.StepUntil(() => Engine.Find(name).GetComponent<UnityEngine.UI.Button>().enabled);
+            ConsoleInput.Click(Engine.Find(name));
+            Engine.Step();
+        }
+
+        protected static void Type(string name, string text)
+        {
+            ConsoleInput.Type(Engine.Find(name), text);
+        }
+    }
+}
