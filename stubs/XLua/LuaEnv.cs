@@ -73,7 +73,7 @@ namespace XLua
             return new LuaTable(translator.NewTableRef(), this);
         }
 
-        private void CheckAlive()
+        internal void CheckAlive()
         {
             if (disposed)
             {
@@ -133,10 +133,7 @@ namespace XLua
         {
             get
             {
-                if (luaEnv.disposed)
-                {
-                    throw new InvalidOperationException("LuaEnv has been disposed");
-                }
+                luaEnv.CheckAlive();
                 return luaEnv.translator;
             }
         }

@@ -103,9 +103,7 @@ namespace XLua
             s.CreateTable(0, 4);
             if (creator != null)
             {
-                LuaAPI.lua_pushstring(L, "__call");
-                ObjectTranslatorPool.Instance.Find(L).PushCSFunction(L, creator);
-                s.RawSet(-3);
+                RegisterFunc(L, -1, "__call", creator);
             }
             s.CreateTable(0, static_getter_count);
             s.CreateTable(0, static_setter_count);
@@ -300,10 +298,7 @@ return ERR, wrap, make_obj_meta, make_class, make_method,
         internal void Init()
         {
             KLua s = S(L0);
-            if (s.LoadBuffer(Encoding.UTF8.GetBytes(Bootstrap), "=[xlua]") != LuaStatus.OK)
-            {
-                throw new LuaException(s.ToString(-1, false));
-            }
+            ThrowIfError(s, s.LoadBuffer(Encoding.UTF8.GetBytes(Bootstrap), "=[xlua]"));
             s.NewTable();
             AddCFunction(s, "index", CfIndex);
             AddCFunction(s, "newindex", CfNewIndex);
@@ -321,10 +316,7 @@ return ERR, wrap, make_obj_meta, make_class, make_method,
             keepAlive.Add(gc);
             s.PushCFunction(gc);
             s.SetField(-2, "gc");
-            if (s.PCall(1, 9, 0) != LuaStatus.OK)
-            {
-                throw new LuaException(s.ToString(-1, false));
-            }
+            ThrowIfError(s, s.PCall(1, 9, 0));
             tracebackRef = s.Ref(Registry);
             cacheRef = s.Ref(Registry);
             setRef = s.Ref(Registry);
@@ -334,6 +326,15 @@ return ERR, wrap, make_obj_meta, make_class, make_method,
             objMetaRef = s.Ref(Registry);
             wrapRef = s.Ref(Registry);
             errRef = s.Ref(Registry);
+        }
+
+        /// <summary>A failed load or call: its message, on the top of the stack, as a LuaException.</summary>
+        private static void ThrowIfError(KLua s, LuaStatus status)
+        {
+            if (status != LuaStatus.OK)
+            {
+                throw new LuaException(s.ToString(-1, false));
+            }
         }
 
         private void AddCFunction(KLua s, string name, lua_CSFunction f)
@@ -431,11 +432,9 @@ return ERR, wrap, make_obj_meta, make_class, make_method,
             }
             try
             {
-                KLua s = S(L);
-                IntPtr p = s.ToUserData(1);
-                if (p != IntPtr.Zero && s.RawLen(1) == 8 && Marshal.ReadInt32(p) == Magic)
+                int id;
+                if (TryGetId(S(L), 1, out id))
                 {
-                    int id = Marshal.ReadInt32(p, 4);
                     object o;
                     if (objects.TryGetValue(id, out o))
                     {
@@ -458,33 +457,20 @@ return ERR, wrap, make_obj_meta, make_class, make_method,
         private int CfIndex(IntPtr L)
         {
             KLua s = S(L);
-            object o = FastGetCSObj(L, 1);
-            if (o == null)
-            {
-                throw new LuaScriptError("attempt to index a C# object that is null or not a C# object");
-            }
+            object o = IndexedObject(L);
             Type type = o.GetType();
             if (s.Type(2) == LuaType.String)
             {
                 string name = LuaAPI.lua_tostring(L, 2);
                 MemberSet m = GetMembers(type, name, false);
-                if (m.Field != null)
+                if (TryPushMember(L, m, o))
                 {
-                    Push(L, m.Field.GetValue(o));
-                    return 1;
-                }
-                if (m.Property != null && m.Property.CanRead)
-                {
-                    Push(L, m.Property.GetValue(o));
                     return 1;
                 }
                 if (m.Methods != null)
                 {
                     PushMethod(L, type, name, false);
-                    s.PushCopy(2);
-                    s.PushCopy(-2);
-                    s.RawSet(3);
-                    return 1;
+                    return CacheResult(s);
                 }
             }
             object value;
@@ -501,25 +487,14 @@ return ERR, wrap, make_obj_meta, make_class, make_method,
         private int CfNewIndex(IntPtr L)
         {
             KLua s = S(L);
-            object o = FastGetCSObj(L, 1);
-            if (o == null)
-            {
-                throw new LuaScriptError("attempt to index a C# object that is null or not a C# object");
-            }
+            object o = IndexedObject(L);
             Type type = o.GetType();
             string name = null;
             if (s.Type(2) == LuaType.String)
             {
                 name = LuaAPI.lua_tostring(L, 2);
-                MemberSet m = GetMembers(type, name, false);
-                if (m.Field != null && !m.Field.IsInitOnly && !m.Field.IsLiteral)
+                if (TrySetMember(L, GetMembers(type, name, false), o))
                 {
-                    m.Field.SetValue(o, ToObject(L, 3, m.Field.FieldType));
-                    return 0;
-                }
-                if (m.Property != null && m.Property.CanWrite)
-                {
-                    m.Property.SetValue(o, ToObject(L, 3, m.Property.PropertyType));
                     return 0;
                 }
             }
@@ -528,6 +503,58 @@ return ERR, wrap, make_obj_meta, make_class, make_method,
                 return 0;
             }
             throw new LuaScriptError(type.Name + " has no writable field or property " + (name ?? "for that key"));
+        }
+
+        /// <summary>The C# object indexed (argument 1); an error for anything else.</summary>
+        private object IndexedObject(IntPtr L)
+        {
+            object o = FastGetCSObj(L, 1);
+            if (o == null)
+            {
+                throw new LuaScriptError("attempt to index a C# object that is null or not a C# object");
+            }
+            return o;
+        }
+
+        /// <summary>Pushes the field or readable property of m on target (null: static); false if m has neither.</summary>
+        private bool TryPushMember(IntPtr L, MemberSet m, object target)
+        {
+            if (m.Field != null)
+            {
+                Push(L, m.Field.GetValue(target));
+                return true;
+            }
+            if (m.Property != null && m.Property.CanRead)
+            {
+                Push(L, m.Property.GetValue(target));
+                return true;
+            }
+            return false;
+        }
+
+        /// <summary>Sets the writable field or property of m on target (null: static) to argument 3; false if m has neither.</summary>
+        private bool TrySetMember(IntPtr L, MemberSet m, object target)
+        {
+            if (m.Field != null && !m.Field.IsInitOnly && !m.Field.IsLiteral)
+            {
+                m.Field.SetValue(target, ToObject(L, 3, m.Field.FieldType));
+                return true;
+            }
+            if (m.Property != null && m.Property.CanWrite)
+            {
+                m.Property.SetValue(target, ToObject(L, 3, m.Property.PropertyType));
+                return true;
+            }
+            return false;
+        }
+
+        /// <summary>Stores the value on the top in the cache table (argument 3) under the key (argument 2); it stays the one result.</summary>
+        private static int CacheResult(KLua s)
+        {
+            s.PushCopy(2);
+            s.PushCopy(-2);
+            s.RawSet(3);
+            return 1;
         }
 
         private int CfEq(IntPtr L)
@@ -579,14 +606,8 @@ return ERR, wrap, make_obj_meta, make_class, make_method,
             }
             string name = LuaAPI.lua_tostring(L, 2);
             MemberSet m = GetMembers(type, name, true);
-            if (m.Field != null)
+            if (TryPushMember(L, m, null))
             {
-                Push(L, m.Field.GetValue(null));
-                return 1;
-            }
-            if (m.Property != null && m.Property.CanRead)
-            {
-                Push(L, m.Property.GetValue(null));
                 return 1;
             }
             if (m.Methods != null || m.Nested != null)
@@ -599,10 +620,7 @@ return ERR, wrap, make_obj_meta, make_class, make_method,
                 {
                     PushClass(L, m.Nested);
                 }
-                s.PushCopy(2);
-                s.PushCopy(-2);
-                s.RawSet(3);
-                return 1;
+                return CacheResult(s);
             }
             s.PushNil();
             return 1;
@@ -614,19 +632,9 @@ return ERR, wrap, make_obj_meta, make_class, make_method,
             KLua s = S(L);
             Type type = types[(int)s.ToInteger(1)];
             string name = LuaAPI.lua_tostring(L, 2);
-            if (name != null)
+            if (name != null && TrySetMember(L, GetMembers(type, name, true), null))
             {
-                MemberSet m = GetMembers(type, name, true);
-                if (m.Field != null && !m.Field.IsInitOnly && !m.Field.IsLiteral)
-                {
-                    m.Field.SetValue(null, ToObject(L, 3, m.Field.FieldType));
-                    return 0;
-                }
-                if (m.Property != null && m.Property.CanWrite)
-                {
-                    m.Property.SetValue(null, ToObject(L, 3, m.Property.PropertyType));
-                    return 0;
-                }
+                return 0;
             }
             throw new LuaScriptError(type.Name + " has no writable static field or property " + name);
         }
@@ -799,8 +807,7 @@ return ERR, wrap, make_obj_meta, make_class, make_method,
             IDictionary dict = o as IDictionary;
             if (dict != null)
             {
-                Type d = FindGeneric(o.GetType(), typeof(IDictionary<,>));
-                Type keyType = d != null ? d.GetGenericArguments()[0] : typeof(object);
+                Type keyType = DictionaryArgument(o, 0);
                 if (Match(L, keyIndex, keyType) > 0)
                 {
                     object key = ToObject(L, keyIndex, keyType);
@@ -811,14 +818,11 @@ return ERR, wrap, make_obj_meta, make_class, make_method,
                 }
                 return true;
             }
-            foreach (PropertyInfo p in o.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance))
+            PropertyInfo indexer = FindIndexer(L, o, keyIndex, false);
+            if (indexer != null)
             {
-                ParameterInfo[] ps = p.GetIndexParameters();
-                if (ps.Length == 1 && p.CanRead && Match(L, keyIndex, ps[0].ParameterType) > 0)
-                {
-                    value = p.GetValue(o, new[] { ToObject(L, keyIndex, ps[0].ParameterType) });
-                    return true;
-                }
+                value = indexer.GetValue(o, new[] { ToObject(L, keyIndex, indexer.GetIndexParameters()[0].ParameterType) });
+                return true;
             }
             return false;
         }
@@ -835,22 +839,38 @@ return ERR, wrap, make_obj_meta, make_class, make_method,
             IDictionary dict = o as IDictionary;
             if (dict != null)
             {
-                Type d = FindGeneric(o.GetType(), typeof(IDictionary<,>));
-                Type keyType = d != null ? d.GetGenericArguments()[0] : typeof(object);
-                Type valueType = d != null ? d.GetGenericArguments()[1] : typeof(object);
-                dict[ToObject(L, keyIndex, keyType)] = ToObject(L, valueIndex, valueType);
+                dict[ToObject(L, keyIndex, DictionaryArgument(o, 0))] = ToObject(L, valueIndex, DictionaryArgument(o, 1));
                 return true;
             }
+            PropertyInfo indexer = FindIndexer(L, o, keyIndex, true);
+            if (indexer != null)
+            {
+                indexer.SetValue(o, ToObject(L, valueIndex, indexer.PropertyType),
+                    new[] { ToObject(L, keyIndex, indexer.GetIndexParameters()[0].ParameterType) });
+                return true;
+            }
+            return false;
+        }
+
+        /// <summary>The key (0) or value (1) type of the dictionary o; object when o is not generic.</summary>
+        private static Type DictionaryArgument(object o, int i)
+        {
+            Type d = FindGeneric(o.GetType(), typeof(IDictionary<,>));
+            return d != null ? d.GetGenericArguments()[i] : typeof(object);
+        }
+
+        /// <summary>The first public indexer of o with one parameter that the key at keyIndex fits, readable or writable; or null.</summary>
+        private PropertyInfo FindIndexer(IntPtr L, object o, int keyIndex, bool writable)
+        {
             foreach (PropertyInfo p in o.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance))
             {
                 ParameterInfo[] ps = p.GetIndexParameters();
-                if (ps.Length == 1 && p.CanWrite && Match(L, keyIndex, ps[0].ParameterType) > 0)
+                if (ps.Length == 1 && (writable ? p.CanWrite : p.CanRead) && Match(L, keyIndex, ps[0].ParameterType) > 0)
                 {
-                    p.SetValue(o, ToObject(L, valueIndex, p.PropertyType), new[] { ToObject(L, keyIndex, ps[0].ParameterType) });
-                    return true;
+                    return p;
                 }
             }
-            return false;
+            return null;
         }
 
         private static bool IsParams(ParameterInfo p)
@@ -1170,19 +1190,28 @@ return ERR, wrap, make_obj_meta, make_class, make_method,
 
         private void PushTypeMetatable(IntPtr L, Type type)
         {
+            PushTypeTable(L, type, metaRefs, MakeObjectMeta);
+        }
+
+        /// <summary>
+        /// Pushes refs[type]: made by the wrap of type if it has one not yet run, else by make from
+        /// four empty tables (a table that reflects).
+        /// </summary>
+        private void PushTypeTable(IntPtr L, Type type, Dictionary<Type, int> refs, Action<IntPtr, Type> make)
+        {
             KLua s = S(L);
             int r;
-            if (!metaRefs.TryGetValue(type, out r))
+            if (!refs.TryGetValue(type, out r))
             {
                 RunWrapLoader(L, type);
-                if (!metaRefs.TryGetValue(type, out r))
+                if (!refs.TryGetValue(type, out r))
                 {
                     s.NewTable();
                     s.NewTable();
                     s.NewTable();
                     s.NewTable();
-                    MakeObjectMeta(L, type);
-                    r = metaRefs[type];
+                    make(L, type);
+                    r = refs[type];
                 }
             }
             s.RawGetInteger(Registry, r);
@@ -1204,16 +1233,7 @@ return ERR, wrap, make_obj_meta, make_class, make_method,
             KLua s = S(L);
             s.RawGetInteger(Registry, objMetaRef);
             s.Insert(-5);
-            if (s.PCall(4, 1, 0) != LuaStatus.OK)
-            {
-                throw new LuaException(s.ToString(-1, false));
-            }
-            int old;
-            if (metaRefs.TryGetValue(type, out old))
-            {
-                s.Unref(Registry, old);
-            }
-            metaRefs[type] = s.Ref(Registry);
+            CallAndKeep(s, 4, metaRefs, type);
         }
 
         /// <summary>Turns (cls, meta, getters, setters) on the top of the stack into type's class table; pops them.</summary>
@@ -1226,37 +1246,25 @@ return ERR, wrap, make_obj_meta, make_class, make_method,
             s.RawGetInteger(Registry, classRef);
             s.Insert(-5);
             s.PushInteger(TypeId(type));
-            if (s.PCall(5, 1, 0) != LuaStatus.OK)
-            {
-                throw new LuaException(s.ToString(-1, false));
-            }
+            CallAndKeep(s, 5, classRefs, type);
+        }
+
+        /// <summary>Calls the Lua function below nargs arguments; its result replaces refs[type] (a registry reference).</summary>
+        private static void CallAndKeep(KLua s, int nargs, Dictionary<Type, int> refs, Type type)
+        {
+            ThrowIfError(s, s.PCall(nargs, 1, 0));
             int old;
-            if (classRefs.TryGetValue(type, out old))
+            if (refs.TryGetValue(type, out old))
             {
                 s.Unref(Registry, old);
             }
-            classRefs[type] = s.Ref(Registry);
+            refs[type] = s.Ref(Registry);
         }
 
         /// <summary>Pushes the class table of type (CS.Name): the wrap's, or one that reflects.</summary>
         internal void PushClass(IntPtr L, Type type)
         {
-            KLua s = S(L);
-            int r;
-            if (!classRefs.TryGetValue(type, out r))
-            {
-                RunWrapLoader(L, type);
-                if (!classRefs.TryGetValue(type, out r))
-                {
-                    s.NewTable();
-                    s.NewTable();
-                    s.NewTable();
-                    s.NewTable();
-                    MakeClass(L, type);
-                    r = classRefs[type];
-                }
-            }
-            s.RawGetInteger(Registry, r);
+            PushTypeTable(L, type, classRefs, MakeClass);
         }
 
         #endregion
@@ -1271,14 +1279,27 @@ return ERR, wrap, make_obj_meta, make_class, make_method,
             {
                 return null;
             }
-            IntPtr p = s.ToUserData(index);
-            if (p == IntPtr.Zero || s.RawLen(index) != 8 || Marshal.ReadInt32(p) != Magic)
+            int id;
+            if (!TryGetId(s, index, out id))
             {
                 return null;
             }
             object o;
-            objects.TryGetValue(Marshal.ReadInt32(p, 4), out o);
+            objects.TryGetValue(id, out o);
             return o;
+        }
+
+        /// <summary>The object id in the userdata at index, if it is one of this bridge's (8 bytes: Magic, id).</summary>
+        private static bool TryGetId(KLua s, int index, out int id)
+        {
+            IntPtr p = s.ToUserData(index);
+            if (p == IntPtr.Zero || s.RawLen(index) != 8 || Marshal.ReadInt32(p) != Magic)
+            {
+                id = 0;
+                return false;
+            }
+            id = Marshal.ReadInt32(p, 4);
+            return true;
         }
 
         public object GetObject(IntPtr L, int index, Type type)
@@ -1629,15 +1650,7 @@ return ERR, wrap, make_obj_meta, make_class, make_method,
                 Array array = Array.CreateInstance(element, n);
                 for (int i = 1; i <= n; i++)
                 {
-                    s.RawGetInteger(index, i);
-                    try
-                    {
-                        array.SetValue(ToObject(L, -1, element), i - 1);
-                    }
-                    finally
-                    {
-                        s.Pop(1);
-                    }
+                    array.SetValue(ItemAt(L, index, i, element), i - 1);
                 }
                 return array;
             }
@@ -1649,32 +1662,22 @@ return ERR, wrap, make_obj_meta, make_class, make_method,
                 object result = Activator.CreateInstance(concrete);
                 IDictionary target = result as IDictionary;
                 MethodInfo add = target == null ? concrete.GetMethod("Add", kv) : null;
-                s.PushNil();
-                while (s.Next(index))
+                ForEachPair(s, index, () =>
                 {
-                    try
+                    if (Match(L, -2, kv[0]) > 0)
                     {
-                        if (Match(L, -2, kv[0]) > 0)
+                        object key = ToObject(L, -2, kv[0]);
+                        object value = ToObject(L, -1, kv[1]);
+                        if (target != null)
                         {
-                            object key = ToObject(L, -2, kv[0]);
-                            object value = ToObject(L, -1, kv[1]);
-                            if (target != null)
-                            {
-                                target[key] = value;
-                            }
-                            else
-                            {
-                                add.Invoke(result, new[] { key, value });
-                            }
+                            target[key] = value;
+                        }
+                        else
+                        {
+                            add.Invoke(result, new[] { key, value });
                         }
                     }
-                    catch
-                    {
-                        s.Pop(2);
-                        throw;
-                    }
-                    s.Pop(1);
-                }
+                });
                 return result;
             }
             Type seq = FindGeneric(type, typeof(IEnumerable<>));
@@ -1689,15 +1692,7 @@ return ERR, wrap, make_obj_meta, make_class, make_method,
                     int n = (int)s.RawLen(index);
                     for (int i = 1; i <= n; i++)
                     {
-                        s.RawGetInteger(index, i);
-                        try
-                        {
-                            add.Invoke(result, new[] { ToObject(L, -1, element) });
-                        }
-                        finally
-                        {
-                            s.Pop(1);
-                        }
+                        add.Invoke(result, new[] { ItemAt(L, index, i, element) });
                     }
                     return result;
                 }
@@ -1737,15 +1732,7 @@ return ERR, wrap, make_obj_meta, make_class, make_method,
                     object[] args = new object[n];
                     for (int i = 0; i < n; i++)
                     {
-                        s.RawGetInteger(index, i + 1);
-                        try
-                        {
-                            args[i] = ToObject(L, -1, ps[i].ParameterType);
-                        }
-                        finally
-                        {
-                            s.Pop(1);
-                        }
+                        args[i] = ItemAt(L, index, i + 1, ps[i].ParameterType);
                     }
                     return ctor.Invoke(args);
                 }
@@ -1764,31 +1751,56 @@ return ERR, wrap, make_obj_meta, make_class, make_method,
                 }
                 o = ctor0.Invoke(null);
             }
+            ForEachPair(s, index, () =>
+            {
+                if (s.Type(-2) == LuaType.String)
+                {
+                    string name = LuaAPI.lua_tostring(L, -2);
+                    const BindingFlags flags = BindingFlags.Public | BindingFlags.Instance;
+                    FieldInfo f = type.GetField(name, flags) ?? type.GetField(name, flags | BindingFlags.IgnoreCase);
+                    if (f != null && !f.IsInitOnly && !f.IsLiteral)
+                    {
+                        f.SetValue(o, ToObject(L, -1, f.FieldType));
+                    }
+                    else
+                    {
+                        PropertyInfo p = type.GetProperties(flags).FirstOrDefault(x => x.Name == name && x.CanWrite && x.GetIndexParameters().Length == 0)
+                            ?? type.GetProperties(flags).FirstOrDefault(x => string.Equals(x.Name, name, StringComparison.OrdinalIgnoreCase)
+                                && x.CanWrite && x.GetIndexParameters().Length == 0);
+                        if (p != null)
+                        {
+                            p.SetValue(o, ToObject(L, -1, p.PropertyType));
+                        }
+                    }
+                }
+            });
+            return o;
+        }
+
+        /// <summary>t[i] of the table t at index, as a C# value of type.</summary>
+        private object ItemAt(IntPtr L, int index, int i, Type type)
+        {
+            KLua s = S(L);
+            s.RawGetInteger(index, i);
+            try
+            {
+                return ToObject(L, -1, type);
+            }
+            finally
+            {
+                s.Pop(1);
+            }
+        }
+
+        /// <summary>Runs body for each key/value pair of the table at index, with the key at -2 and the value at -1.</summary>
+        private static void ForEachPair(KLua s, int index, Action body)
+        {
             s.PushNil();
             while (s.Next(index))
             {
                 try
                 {
-                    if (s.Type(-2) == LuaType.String)
-                    {
-                        string name = LuaAPI.lua_tostring(L, -2);
-                        const BindingFlags flags = BindingFlags.Public | BindingFlags.Instance;
-                        FieldInfo f = type.GetField(name, flags) ?? type.GetField(name, flags | BindingFlags.IgnoreCase);
-                        if (f != null && !f.IsInitOnly && !f.IsLiteral)
-                        {
-                            f.SetValue(o, ToObject(L, -1, f.FieldType));
-                        }
-                        else
-                        {
-                            PropertyInfo p = type.GetProperties(flags).FirstOrDefault(x => x.Name == name && x.CanWrite && x.GetIndexParameters().Length == 0)
-                                ?? type.GetProperties(flags).FirstOrDefault(x => string.Equals(x.Name, name, StringComparison.OrdinalIgnoreCase)
-                                    && x.CanWrite && x.GetIndexParameters().Length == 0);
-                            if (p != null)
-                            {
-                                p.SetValue(o, ToObject(L, -1, p.PropertyType));
-                            }
-                        }
-                    }
+                    body();
                 }
                 catch
                 {
@@ -1797,7 +1809,6 @@ return ERR, wrap, make_obj_meta, make_class, make_method,
                 }
                 s.Pop(1);
             }
-            return o;
         }
 
         #endregion
