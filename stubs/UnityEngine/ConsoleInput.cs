@@ -163,6 +163,7 @@ namespace UnityEngine
             }
             GameObject target = Engine.Find(name);
             if (target == null) return "? no object " + name + "\n";
+            if (!target.activeInHierarchy) return name + " is hidden\n";
             Show(target.transform, 0, text);
             return text.ToString();
         }

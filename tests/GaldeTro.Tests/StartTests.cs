@@ -1,11 +1,8 @@
-using System;
 using System.Linq;
-using System.Net;
 using System.Net.Sockets;
 using GaldeTro.Net;
 using GaldeTro.Protobuf;
 using GaldeTro.Scene;
-using Google.Protobuf;
 using UnityEngine;
 using Xunit;
 
