@@ -35,7 +35,7 @@ public static class Program
         Application.SetDataPaths(data, data);
         SceneManager.Register("Load", BuildLoad);
         SceneManager.Register("Login", BuildLogin);
-        SceneManager.Register("Menu", () => new GameObject("Canvas", typeof(SystemMenu), typeof(ButtonMenu), typeof(ReferenceMenu)));
+        SceneManager.Register("Menu", BuildMenu);
         SceneManager.Register("Game", () => new GameObject("Canvas", typeof(SystemGame), typeof(Room), typeof(Window), typeof(CardManager),
             typeof(SkillManager), typeof(ButtonGame), typeof(ReferenceGame), typeof(ReferenceSeGame)));
         SceneManager.Register("Single", () => new GameObject("Canvas", typeof(SingleManager), typeof(SingleReference), typeof(ButtonSingle)));
@@ -143,6 +143,315 @@ public static class Program
             b.m_Verify.transform, b.m_RenameWindow.transform })
         {
             window.gameObject.SetActive(false);
+        }
+    }
+
+    private static void BuildMenu()
+    {
+        GameObject canvas = new GameObject("Canvas", typeof(Canvas), typeof(CanvasScaler), typeof(SystemMenu), typeof(ButtonMenu),
+            typeof(ReferenceMenu), typeof(SkillManager));
+        ReferenceMenu r = canvas.GetComponent<ReferenceMenu>();
+        ButtonMenu b = canvas.GetComponent<ButtonMenu>();
+        SystemMenu menu = canvas.GetComponent<SystemMenu>();
+        Transform t = canvas.transform;
+        r.Canvas = canvas.GetComponent<Canvas>();
+        r.RoomPlayerList = new GameObject("RoomPlayerList").transform;
+        for (int i = 0; i < 8; i++)
+        {
+            new GameObject("Seat" + i, typeof(MenuPlayer)).transform.SetParent(r.RoomPlayerList, false);
+        }
+        SceneManager.FillReferences(canvas);
+        PlayerParts(r.PlayerPrefab, r.BanHero, r.CollectPlayer);
+        // The card last clicked: none yet.
+        b.ClickPlayer.gameObject.SetActive(false);
+        UnityEngine.Object.Destroy(b.ClickPlayer.gameObject);
+        b.ClickPlayer = null;
+
+        // The main screen.
+        Button friend = NewButton("FriendButton", t), pipei = NewButton("PiPeiOpenButton", t), ban = NewButton("BanHeroButton", t),
+            map = NewButton("ZhengZhanButton", t), exit = NewButton("ExitButton", t), test = NewButton("TestButton", t),
+            moneyTip = NewButton("MoneyTipButton", t), baoheTip = NewButton("BaoHeTipButton", t);
+        Under(r.AlertWindow, r.AlertText);
+
+        // The custom room: its settings, then the room itself with its eight seats.
+        Under(r.StandardGameWindow, r.StandardMode, r.StandardTime, r.TierSelect, r.EnableBCPile, r.RoomInput, r.RoomIdTip,
+            r.CreateEnterRoom, r.CloseStandardGame);
+        Button fast = NewButton("FastEnterButton", r.StandardGameWindow);
+        Options(r.StandardMode, "2V2", "斗地主", "挑战", "五人身份", "八人身份");
+        Options(r.StandardTime, "15秒", "20秒", "30秒", "45秒", "60秒");
+        Options(r.TierSelect, "C", "B", "A", "S", "SS", "SSR", "SSS");
+        r.EnableBCPile.isOn = true;
+        Under(r.RoomWindow.transform, r.RoomId, r.RoomMode, r.RoomTime, r.RoomTier, r.RoomPile, r.RoomPlayerList, r.RoomStartButton,
+            r.LeaveRoomButton);
+        Under(r.RoomStartButton.transform, r.RoomStartButtonText);
+
+        // Matchmaking: toggles 0-2 the modes, 3-9 the tiers C to SSS, 10-11 the pile, 12 one more.
+        Under(r.PiPeiWindow, r.PiPeiText, r.PiPeiButton, r.PiPeiTip);
+        Button pipeiClose = NewButton("ClosePiPeiButton", r.PiPeiWindow);
+        r.PiPeiParam = new Toggle[13];
+        for (int i = 0; i < 13; i++)
+        {
+            r.PiPeiParam[i] = new GameObject("PiPei" + i, typeof(Toggle)).GetComponent<Toggle>();
+            r.PiPeiParam[i].transform.SetParent(r.PiPeiWindow, false);
+            r.PiPeiParam[i].isOn = i == 0 || (i >= 3 && i <= 5) || i == 10;
+        }
+
+        // Friends and invites.
+        Under(r.FriendWindow.transform, r.FriendSW, r.AddFriendInput, r.AddFriendButton);
+        Under(r.FriendSW.transform, r.FriendContent);
+        Button friendClose = NewButton("CloseFriendButton", r.FriendWindow.transform);
+        NewTab("1", r.ConfirmPrefab);
+        NewTab("2", r.ConfirmPrefab);
+        Under(r.InviteWindow.transform, r.InviteTitle, r.InviteMode, r.InviteTier, r.InviteTime, r.InvitePile);
+        Button inviteYes = NewButton("InviteYesButton", r.InviteWindow.transform), inviteNo = NewButton("InviteNoButton", r.InviteWindow.transform);
+
+        // Avatars: slot 0 is the Head button, HeadManager clones the other nine into the list.
+        Under(r.ReheadWindow, r.HeadManager.m_List, r.CloseReheadButton);
+        Under(r.HeadManager.m_List, r.HeadManager.Head);
+        r.HeadManager.Head.gameObject.AddComponent<Image>();
+
+        // Tips, prizes, the drawn heroes.
+        Under(r.TipWindow.transform, r.TipWindowSW, r.CloseTipWindowButton);
+        Under(r.TipWindowSW.transform, r.TipWindowContent);
+        Under(r.TipWindowContent, r.TipWindowText);
+        Under(r.PrizeWindow, r.PrizeWindowImage, r.PrizeWindowNumText, r.PrizeWindowTipText, r.PrizeGroup, r.ClosePrizeButton);
+        for (int i = 1; i <= 10; i++)
+        {
+            new GameObject(i.ToString(), i <= 5 ? typeof(Image) : typeof(TextMeshProUGUI)).transform.SetParent(r.PrizeGroup, false);
+        }
+        for (int i = 0; i < 6; i++)
+        {
+            Player get = UnityEngine.Object.Instantiate(r.PlayerPrefab, r.HeroGetWindow);
+            get.name = i.ToString();
+            Transform repeat = new GameObject("repeat").transform;
+            repeat.SetParent(get.transform, false);
+            new GameObject("Text", typeof(TextMeshProUGUI)).transform.SetParent(repeat, false);
+        }
+        Button heroGetClose = NewButton("CloseHeroGetButton", r.HeroGetWindow);
+
+        // The hero catalogue: pack tabs, column tabs, and one group per section of a column.
+        Under(r.HeroWindow, r.PackageList, r.HeroWindowColumnList, r.HeroContentSR, r.HeroColumnSR, r.CacheList);
+        Under(r.PackageList, r.Package);
+        Under(r.HeroWindowColumnList, r.HeroColumn);
+        Under(r.HeroContentSR.transform, r.HeroWindowContentList);
+        Under(r.HeroWindowContentList, r.HeroContent);
+        Labelled(r.Package, r.HeroColumn, r.BanPackage);
+        Group(r.HeroContent, true);
+        Button heroClose = NewButton("CloseHeroButton", r.HeroWindow), searchOpen = NewButton("SearchHeroButton", r.HeroWindow),
+            newHero = NewButton("NewHeroButton", r.HeroWindow);
+        string[] filters = { "FilterAll", "FilterOwned", "FilterNotOwned", "FilterForms", "FilterFree" };
+        int[] modes = { 0, 1, 2, 3, 11 };
+        for (int i = 0; i < filters.Length; i++)
+        {
+            int mode = modes[i];
+            Wire(NewButton(filters[i], r.HeroWindow), () => b.FilterHero(mode));
+        }
+        Under(r.SearchHeroWindow, r.SearchHeroInput, r.SeachHeroSW);
+        Under(r.SeachHeroSW.transform, r.SearchHeroContentList);
+        Under(r.SearchHeroContentList, r.SearchHeroParent);
+        Button search = NewButton("SearchButton", r.SearchHeroWindow), searchClose = NewButton("CloseSearchHeroButton", r.SearchHeroWindow);
+        Under(r.NewHeroWindow, r.NewHeroSR);
+        Under(r.NewHeroSR.transform, r.NewHeroWindowContentList);
+        Under(r.NewHeroWindowContentList, r.NewHeroContentList, r.NewHeroContent);
+        Under(r.NewHeroContentList, r.NewHeroGroup);
+        Group(r.NewHeroGroup, false);
+        Button newHeroClose = NewButton("CloseNewHeroButton", r.NewHeroWindow);
+        Under(r.CollectWindow.transform, r.CollectTip, r.CollectPlayer, r.CollectButton, r.CollectCloseButton);
+
+        // A hero's card, its skins and the purchase.
+        Under(r.BanWindow.transform, r.BanName, r.BanHero, r.BanSW, r.Ban2V2, r.BanDouDiZhu, r.BanShenFen, r.BanZhengZhan, r.BanBuyButton,
+            r.SwapButton, r.SwapTierButton, r.HeroInfoTier, r.TierList.transform);
+        Under(r.Ban2V2.transform, r.Text2V2, r.Ban2V2Img);
+        Under(r.BanDouDiZhu.transform, r.TextDouDiZhu, r.BanDouDiZhuImg);
+        Under(r.BanShenFen.transform, r.TextShenFen, r.BanShenFenImg);
+        Under(r.BanZhengZhan.transform, r.TextZhengZhan, r.BanZhengZhanImg);
+        Under(r.BanSW.transform, r.BanContent);
+        Under(r.BanContent, r.BanSkill);
+        Under(r.TierList.transform, r.Tier2v2, r.TierDoudizhu, r.TierShenfen);
+        Under(r.BanBuyButton.transform, r.BanBuyPrice, r.BanBuyCoin);
+        Button infoClose = NewButton("CloseInfoButton", r.BanWindow.transform), skinOpen = NewButton("SkinButton", r.BanWindow.transform);
+        Under(r.HeroConfirm.transform, r.HeroConfirmText);
+        Button heroYes = NewButton("HeroConfirmYesButton", r.HeroConfirm.transform), heroNo = NewButton("HeroConfirmNoButton", r.HeroConfirm.transform);
+        Under(r.SkinWindow.transform, r.SkinSW, r.SkinSkillList, r.SkinSkill, r.DeadSkin, r.BuySkin);
+        Under(r.SkinSW.transform, r.SkinWindowContent);
+        Under(r.SkinWindowContent, r.SkinList);
+        Under(r.BuySkin.transform, r.BuySkinText);
+        Labelled(r.SkinSkill);
+        Button skinClose = NewButton("CloseSkinButton", r.SkinWindow.transform);
+
+        // The shop: six tabs, the goods with their prices, the draws.
+        Under(r.ShopWindow, r.ShopZhiShouButton, r.ShopDuoBaoButton, r.ShopXianShiButton, r.ShopRareButton, r.ShopSkinDuoBao,
+            r.ShopSkinXianShi, r.CloseShopButton, r.ShopMoneyCount, r.ShopMintCount, r.ShopGemCount, r.ShopBuyContent.transform,
+            r.ShopDuoBaoContent.transform, r.ShopSkinDuoBaoContent.transform, r.ShopConfirm.transform);
+        Under(r.ShopBuyContent.transform, r.ShopContentSR);
+        Under(r.ShopContentSR.transform, r.ShopContentList);
+        Under(r.ShopContentList, r.ShopList, r.PriceList);
+        Under(r.PriceList, r.PriceDisplay);
+        r.PriceDisplay.gameObject.AddComponent<GameButton>();
+        Transform priceImage = new GameObject("Image", typeof(Image)).transform;
+        priceImage.SetParent(r.PriceDisplay, false);
+        new GameObject("Text", typeof(TextMeshProUGUI)).transform.SetParent(priceImage, false);
+        Under(r.ShopDuoBaoContent.transform, r.ShopDuoBaoOneButton, r.ShopDuoBaoFiveButton);
+        Button skinOne = NewButton("SkinOneButton", r.ShopSkinDuoBaoContent.transform), skinFive = NewButton("SkinFiveButton", r.ShopSkinDuoBaoContent.transform);
+        Under(r.ShopConfirm.transform, r.ShopConfirmText, r.ShopConfirmYesButton, r.ShopConfirmNoButton);
+        Button gemTip = NewButton("GemTipButton", r.ShopWindow), mintTip = NewButton("MintTipButton", r.ShopWindow);
+        foreach (Button tab in new[] { r.ShopZhiShouButton, r.ShopDuoBaoButton, r.ShopXianShiButton, r.ShopRareButton, r.ShopSkinDuoBao, r.ShopSkinXianShi })
+        {
+            tab.gameObject.AddComponent<Image>();
+        }
+
+        // Bans: pack tabs, tier tabs named as Core.TierTrans names them, mode tabs named by ban mode.
+        Under(r.BanHeroWindow, r.BanWindowPackList, r.BanWindowColumnList, r.BanWindowModeList, r.BanWindowSR, r.BanTierList.transform);
+        Under(r.BanWindowPackList, r.BanPackage);
+        Under(r.BanWindowSR.transform, r.BanWindowContent);
+        for (Tier tier = Tier.C; tier <= Tier.SSS; tier++)
+        {
+            Labelled(NewTab(Core.TierTrans(tier), r.BanWindowColumnList));
+        }
+        for (int i = 0; i < 4; i++)
+        {
+            NewTab(i.ToString(), r.BanWindowModeList);
+        }
+        Button banClose = NewButton("CloseBanHeroButton", r.BanHeroWindow), banTip = NewButton("BanTipButton", r.BanHeroWindow);
+
+        Wire(r.StandardGameButton, b.OpenStandardGameButton);
+        Wire(r.CloseStandardGame, b.CloseStandardGameButton);
+        Wire(r.CreateEnterRoom, b.CreateEnterRoom);
+        Wire(fast, b.FastEnterRoom);
+        Wire(r.LeaveRoomButton, b.LeaveRoom);
+        Wire(r.RoomStartButton, b.PrepareGame);
+        Wire(pipei, b.OpenPiPenButton);
+        Wire(pipeiClose, b.ClosePiPeiButton);
+        Wire(r.PiPeiButton, b.PiPei);
+        Wire(friend, b.OpenFriendWindow);
+        Wire(friendClose, b.CloseFriendWindow);
+        Wire(r.AddFriendButton, b.AddFriend);
+        Wire(inviteYes, b.InviteYes);
+        Wire(inviteNo, b.InviteNo);
+        Wire(r.ReheadButton, b.OpenReheadButton);
+        Wire(r.CloseReheadButton, b.CloseReheadButton);
+        Wire(r.CloseTipWindowButton, b.CloseTipWindow);
+        Wire(moneyTip, b.OpenMoneyTip);
+        Wire(baoheTip, b.OpenBaoHeTip);
+        Wire(gemTip, b.OpenGemTip);
+        Wire(mintTip, b.OpenMintTip);
+        Wire(banTip, b.OpenBanTip);
+        Wire(r.ClosePrizeButton, b.ClosePrizeWindow);
+        Wire(heroGetClose, b.CloseHeroGetWindow);
+        Wire(map, b.EnterZhengZhan);
+        Wire(exit, b.Exit);
+        Wire(test, b.TestButton);
+        Wire(r.HeroButton, b.OpenHeroWindow);
+        Wire(heroClose, b.CloseHeroWindow);
+        Wire(searchOpen, b.OpenSearchHeroWindow);
+        Wire(search, b.SearchHero);
+        Wire(searchClose, b.CloseSearchHeroWindow);
+        Wire(newHero, b.OpenNewHeroWindow);
+        Wire(newHeroClose, b.CloseNewHeroWindow);
+        Wire(r.CollectButton, b.CollectGet);
+        Wire(r.CollectCloseButton, b.CloseCollectWindow);
+        Wire(infoClose, b.CloseInfoWindow);
+        Wire(skinOpen, b.CreateSkinWindow);
+        Wire(r.SwapButton, menu.SwapStatus);
+        Wire(r.SwapTierButton, menu.SwapTier);
+        Wire(r.BanBuyButton, b.HeroBuy);
+        Wire(heroYes, b.HeroConfirmYes);
+        Wire(heroNo, b.HeroConfirmNo);
+        Wire(skinClose, b.CloseSkinWindow);
+        Wire(r.DeadSkin, b.PlayerDeadAudio);
+        Wire(r.BuySkin, b.SkinBuy);
+        Wire(r.ShopButton, b.OpenShopWindow);
+        Wire(r.CloseShopButton, b.CloseShopWindow);
+        Wire(r.ShopZhiShouButton, b.ShopZhiShouClick);
+        Wire(r.ShopDuoBaoButton, b.ShopDuoBaoClick);
+        Wire(r.ShopXianShiButton, b.ShopXianShiClick);
+        Wire(r.ShopRareButton, b.ShopRareClick);
+        Wire(r.ShopSkinDuoBao, b.ShopSkinDuoBaoClick);
+        Wire(r.ShopSkinXianShi, b.ShopSkinXianShiClick);
+        Wire(r.ShopDuoBaoOneButton, b.DuoBaoOne);
+        Wire(r.ShopDuoBaoFiveButton, b.DuoBaoFive);
+        Wire(skinOne, b.SkinOne);
+        Wire(skinFive, b.SkinFive);
+        Wire(r.ShopConfirmYesButton, b.ShopConfirmYes);
+        Wire(r.ShopConfirmNoButton, b.ShopConfirmNo);
+        Wire(ban, b.OpenBanHeroWindow);
+        Wire(banClose, b.CloseBanHeroWindow);
+
+        foreach (Component window in new Component[] { r.RoomWindow.transform, r.StandardGameWindow, r.PiPeiWindow, r.PiPeiTip,
+            r.FriendWindow.transform, r.InviteWindow.transform, r.ReheadWindow, r.TipWindow.transform, r.PrizeWindow, r.HeroGetWindow,
+            r.AlertWindow, r.HeroWindow, r.SearchHeroWindow, r.NewHeroWindow, r.HeroContent, r.NewHeroGroup, r.CollectWindow.transform,
+            r.BanWindow.transform, r.HeroConfirm.transform, r.SkinWindow.transform, r.SkinSkill, r.ShopWindow, r.ShopConfirm.transform,
+            r.BanHeroWindow })
+        {
+            window.gameObject.SetActive(false);
+        }
+    }
+
+    /// <summary>
+    /// The parts of a player card that Player and the menus find by name: five HP pips, five equip
+    /// and disabled-equip slots (each with Text and Num), four judge icons, four skill words, and
+    /// the HP back, tier badge and its back.
+    /// </summary>
+    private static void PlayerParts(params Player[] players)
+    {
+        foreach (Player p in players)
+        {
+            for (int i = 1; i <= 5; i++)
+            {
+                new GameObject("hp" + i, typeof(Image)).transform.SetParent(p.m_HpList.transform, false);
+                foreach (Transform list in new[] { p.m_EquipList, p.m_DEquipList })
+                {
+                    Transform slot = new GameObject(i.ToString(), typeof(Image)).transform;
+                    slot.SetParent(list, false);
+                    new GameObject("Text", typeof(TextMeshProUGUI)).transform.SetParent(slot, false);
+                    new GameObject("Num", typeof(TextMeshProUGUI)).transform.SetParent(slot, false);
+                }
+            }
+            for (int i = 1; i <= 4; i++)
+            {
+                new GameObject(i.ToString(), typeof(Image)).transform.SetParent(p.m_JudgeList, false);
+                new GameObject("Word" + i, typeof(TextMeshProUGUI)).transform.SetParent(p.m_SkillWord, false);
+            }
+            foreach (string part in new[] { "HpBack", "Tier", "TierBack" })
+            {
+                new GameObject(part, typeof(Image)).transform.SetParent(p.transform, false);
+            }
+        }
+    }
+
+    /// <summary>A tab: a GameButton with the Image whose sprite shows whether it is the one chosen.</summary>
+    private static GameButton NewTab(string name, Transform parent)
+    {
+        GameObject tab = new GameObject(name, typeof(Image), typeof(GameButton));
+        tab.transform.SetParent(parent, false);
+        return tab.GetComponent<GameButton>();
+    }
+
+    /// <summary>Buttons whose caption is their child Text (tabs and skill buttons); a tab also shows its state in an Image.</summary>
+    private static void Labelled(params Button[] buttons)
+    {
+        foreach (Button button in buttons)
+        {
+            if (button.GetComponent<Image>() == null) button.gameObject.AddComponent<Image>();
+            new GameObject("Text", typeof(TextMeshProUGUI)).transform.SetParent(button.transform, false);
+        }
+    }
+
+    /// <summary>A group of hero cards: Label/Name, the List of cards and, in the catalogue, the collection Price button.</summary>
+    private static void Group(Transform group, bool price)
+    {
+        Transform label = new GameObject("Label").transform;
+        label.SetParent(group, false);
+        new GameObject("Name", typeof(TextMeshProUGUI)).transform.SetParent(label, false);
+        new GameObject("List").transform.SetParent(group, false);
+        if (price) Labelled(NewTab("Price", group));
+    }
+
+    private static void Options(TMP_Dropdown dropdown, params string[] options)
+    {
+        foreach (string option in options)
+        {
+            dropdown.options.Add(new TMP_Dropdown.OptionData { text = option });
         }
     }
 

@@ -437,7 +437,7 @@ public class ButtonGame : ButtonCore
                 Reference.TouXiangTip.text = "";
             }
             Reference.TouXiangButton.interactable = flag;
-        }));
+        }, false));
     }
     public void CloseSettingWindow()
     {
@@ -451,7 +451,7 @@ public class ButtonGame : ButtonCore
         StartCoroutine(OpenWindowButton(Reference.GameSettingButton, Reference.TouXiangConfirmWindow, "main/button2", () =>
         {
 
-        }));
+        }, false));
     }
     public void CloseTouXiangConfirmWindow()
     {
@@ -599,7 +599,7 @@ public class ButtonGame : ButtonCore
             StartCoroutine(OpenWindowButton(Reference.GameSettingButton, Reference.LeaveConfirmWindow, "main/button2", () =>
             {
 
-            }));
+            }, false));
         }
     }
     public void LeaveConfirm()

@@ -134,7 +134,9 @@ namespace UnityEngine
             TMP_Dropdown dropdown = target.GetComponent<TMP_Dropdown>();
             Slider slider = target.GetComponent<Slider>();
             Toggle toggle = target.GetComponent<Toggle>();
-            if (dropdown != null) dropdown.value = (int)number;
+            Selectable selectable = (Selectable)dropdown ?? (Selectable)slider ?? toggle;
+            if (selectable != null && !selectable.interactable) Console.WriteLine("? locked: " + target.name);
+            else if (dropdown != null) dropdown.value = (int)number;
             else if (slider != null) slider.value = number;
             else if (toggle != null) toggle.isOn = number != 0;
             else Console.WriteLine("? nothing to pick on " + target.name);
@@ -151,7 +153,7 @@ namespace UnityEngine
             Engine.ComponentsOf(target).OfType<IPointerUpHandler>().ToList().ForEach(h => h.OnPointerUp(end));
         }
 
-        /// <summary>The active objects under name (or every root), with their texts and buttons.</summary>
+        /// <summary>The active objects under name (or every root), with their texts, images and buttons.</summary>
         public static string Show(string name)
         {
             var text = new StringBuilder();
@@ -173,12 +175,14 @@ namespace UnityEngine
             text.Append(' ', depth * 2).Append(t.gameObject.name);
             foreach (Component c in Engine.ComponentsOf(t.gameObject))
             {
-                if (c is TMP_Text label && label.text.Length > 0) text.Append(" \"").Append(label.text.Replace("\n", "\\n")).Append('"');
+                if (c is TMP_Text label && label.text.Length > 0) text.Append(" \"").Append(label.text.Replace("\r", "").Replace("\n", "\\n")).Append('"');
+                if (c is Image image && image.sprite != null) text.Append(" [image ").Append(image.sprite.name).Append(']');
                 if (c is TMP_InputField field) text.Append(" [input \"").Append(field.text).Append("\"]");
                 if (c is Button button) text.Append(button.interactable && button.enabled ? " [button]" : " [button, off]");
-                if (c is TMP_Dropdown dropdown) text.Append(" [dropdown ").Append(dropdown.value).Append(']');
-                if (c is Slider slider) text.Append(" [slider ").Append(slider.value.ToString(CultureInfo.InvariantCulture)).Append(']');
-                if (c is Toggle toggle) text.Append(toggle.isOn ? " [on]" : " [off]");
+                string locked = c is Selectable s && !s.interactable && !(c is Button) ? ", locked" : "";
+                if (c is TMP_Dropdown dropdown) text.Append(" [dropdown ").Append(dropdown.value).Append(locked).Append(']');
+                if (c is Slider slider) text.Append(" [slider ").Append(slider.value.ToString(CultureInfo.InvariantCulture)).Append(locked).Append(']');
+                if (c is Toggle toggle) text.Append(toggle.isOn ? " [on" : " [off").Append(locked).Append(']');
             }
             text.Append('\n');
             for (int i = 0; i < t.childCount; i++)

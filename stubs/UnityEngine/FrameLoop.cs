@@ -50,31 +50,34 @@ namespace UnityEngine
 
         /// <summary>
         /// An object by name, or by a path a/b/c (matched against the end of its full path), over all
-        /// roots; an active object is preferred over an inactive one. Null if there is none.
+        /// roots; an active object is preferred over an inactive one. Null if there is none. NAME#N
+        /// is the N-th active object of that name (rows of a list share their name).
         /// </summary>
         public static GameObject Find(string nameOrPath)
         {
-            string[] parts = nameOrPath.Trim('/').Split('/');
+            int mark = nameOrPath.LastIndexOf('#');
+            int skip = mark > 0 && int.TryParse(nameOrPath.Substring(mark + 1), out int n) ? n - 1 : 0;
+            string[] parts = (skip > 0 ? nameOrPath.Substring(0, mark) : nameOrPath).Trim('/').Split('/');
             GameObject inactive = null;
             foreach (GameObject root in s_Roots.ToArray())
             {
-                GameObject hit = FindIn(root.transform, parts, ref inactive);
+                GameObject hit = FindIn(root.transform, parts, ref inactive, ref skip);
                 if (hit != null) return hit;
             }
             return inactive;
         }
 
-        static GameObject FindIn(Transform t, string[] parts, ref GameObject inactive)
+        static GameObject FindIn(Transform t, string[] parts, ref GameObject inactive, ref int skip)
         {
             if (t.m_Destroyed) return null;
             if (Matches(t, parts))
             {
-                if (t.gameObject.activeInHierarchy) return t.gameObject;
-                if (inactive == null) inactive = t.gameObject;
+                if (t.gameObject.activeInHierarchy && skip-- == 0) return t.gameObject;
+                if (inactive == null && !t.gameObject.activeInHierarchy) inactive = t.gameObject;
             }
             foreach (Transform c in t.m_Children.ToArray())
             {
-                GameObject hit = FindIn(c, parts, ref inactive);
+                GameObject hit = FindIn(c, parts, ref inactive, ref skip);
                 if (hit != null) return hit;
             }
             return null;

@@ -91,7 +91,8 @@ namespace UnityEngine
         {
             this.name = name;
             m_Template = template;
-            m_Transform = new Transform();
+            // Every object here is a UI object, and a UI object's transform is a RectTransform.
+            m_Transform = new RectTransform();
             m_Transform.m_GameObject = this;
             m_Components.Add(m_Transform);
             if (!template) Engine.AddRoot(this);

@@ -21,6 +21,8 @@ namespace UnityEngine.SceneManagement
     public static class SceneManager
     {
         const int MaxDepth = 3;
+        static readonly System.Runtime.CompilerServices.ConditionalWeakTable<MonoBehaviour, object> s_Filled =
+            new System.Runtime.CompilerServices.ConditionalWeakTable<MonoBehaviour, object>();
         static readonly Dictionary<string, Action> s_Builders = new Dictionary<string, Action>();
         static string s_Pending;
         static LoadSceneMode s_PendingMode;
@@ -80,7 +82,7 @@ namespace UnityEngine.SceneManagement
         /// field whose type is a project MonoBehaviour the scene holds once points at it; a field
         /// named ...Prefab gets a template outside the scene; any other gets a new child named after
         /// the field, carrying that component, whose own fields are filled the same way (3 levels).
-        /// Null arrays and lists of such types become empty.
+        /// Null arrays and lists of such types become empty. Each component is filled once.
         /// </summary>
         public static void FillReferences(GameObject root)
         {
@@ -114,6 +116,10 @@ namespace UnityEngine.SceneManagement
 
         static void FillComponent(MonoBehaviour owner, int depth, List<MonoBehaviour> existing)
         {
+            // Once only: a field that a builder empties again after filling stays empty, as a
+            // field left at None in the scene file.
+            if (s_Filled.TryGetValue(owner, out _)) return;
+            s_Filled.Add(owner, null);
             foreach (FieldInfo f in UnityEngine.Cloner.SerializedFields(owner.GetType(), false))
             {
                 Type ft = f.FieldType;

@@ -13,11 +13,11 @@ namespace GaldeTro.Tests
         public void GetTransFallsBackToTheKeyWithoutItsLastSuffixExceptForInfoKeys()
         {
             GameManager.Trans["huogong"] = "Fire Attack";
-            GameManager.Trans["zhiheng"] = "Balance";
+            GameManager.Trans["pingheng"] = "Balance";
 
             Assert.Equal("Fire Attack", "huogong".GetTrans());
             Assert.Equal("Fire Attack", "huogong_2".GetTrans());
-            Assert.Equal("zhiheng_info", "zhiheng_info".GetTrans());
+            Assert.Equal("pingheng_info", "pingheng_info".GetTrans());
             Assert.Equal("unknown_1", "unknown_1".GetTrans());
             Assert.Equal("use Fire Attack on white", "use -<chuogong>- on black".TransTip());
         }

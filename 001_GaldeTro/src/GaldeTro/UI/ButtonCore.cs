@@ -24,7 +24,7 @@ namespace GaldeTro.UI
         /// ウィンドウを開き、閉じられるまでボタンを無効化する
         /// </summary>
         /// <returns></returns>
-       public IEnumerator OpenWindowButton(Button button, Transform window, string se, System.Action action, bool isClose = false)
+       public IEnumerator OpenWindowButton(Button button, Transform window, string se, System.Action action, bool isClose = true)
         {
             button.enabled = false;
             Core.PlaySE(se);
