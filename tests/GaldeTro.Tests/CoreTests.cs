@@ -2,7 +2,10 @@ using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using GaldeTro.Protobuf;
+using GaldeTro.UI;
+using TMPro;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace GaldeTro.Tests
@@ -20,6 +23,19 @@ namespace GaldeTro.Tests
             Assert.Equal("zhiheng_info", "zhiheng_info".GetTrans());
             Assert.Equal("unknown_1", "unknown_1".GetTrans());
             Assert.Equal("use Fire Attack on white", "use -<chuogong>- on black".TransTip());
+        }
+
+        [Fact]
+        public void DialogShowsTheTextGivenToSetText()
+        {
+            Engine.Reset();
+            GameObject dialog = new GameObject("Dialog");
+            new GameObject("border", typeof(Image)).transform.SetParent(dialog.transform, false);
+            GameObject center = new GameObject("center", typeof(Image));
+            center.transform.SetParent(dialog.transform, false);
+            new GameObject("text", typeof(TextMeshProUGUI)).transform.SetParent(center.transform, false);
+            dialog.AddComponent<Dialog>().SetText("确定退出游戏？");
+            Assert.Equal("Dialog\n  border\n  center\n    text \"确定退出游戏？\"\n", ConsoleInput.Show("Dialog"));
         }
 
         [Fact]

@@ -22,6 +22,7 @@ namespace GaldeTro.UI
         {
             Border = transform.Find("border").GetComponent<Image>();
             Content = transform.Find("center").GetComponent<Image>();
+            Text = transform.Find("center/text").GetComponent<TextMeshProUGUI>();
         }
         //} end
 
