@@ -13,6 +13,7 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
+using UnityEngine.Video;
 
 public static class Program
 {
@@ -75,6 +76,20 @@ public static class Program
     private static void BuildLogin()
     {
         GameObject canvas = new GameObject("Canvas", typeof(SystemLogin));
+        // The background video: VideoPrepare loops the clip without a seam by switching its two
+        // players; the first plays, the second waits aside.
+        VideoPrepare background = new GameObject("Background", typeof(VideoPrepare)).GetComponent<VideoPrepare>();
+        background.player = new[] { new GameObject("player0", typeof(VideoPlayer)).GetComponent<VideoPlayer>(),
+            new GameObject("player1", typeof(VideoPlayer)).GetComponent<VideoPlayer>() };
+        Under(canvas.transform, background);
+        Under(background.transform, background.player);
+        VideoClip clip = new VideoClip(150);
+        foreach (VideoPlayer player in background.player)
+        {
+            player.clip = clip;
+        }
+        background.player[0].Play();
+        background.player[1].transform.localPosition = new Vector3(100, 100, 0);
         SceneManager.FillReferences(canvas);
         SystemLogin login = canvas.GetComponent<SystemLogin>();
         ButtonLogin b = login.m_ButtonLogin;

@@ -9,6 +9,7 @@ using System.Threading;
 using TMPro;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
+using UnityEngine.Video;
 
 namespace UnityEngine
 {
@@ -179,6 +180,8 @@ namespace UnityEngine
                 if (c is TMP_Dropdown dropdown) text.Append(" [dropdown ").Append(dropdown.value).Append(']');
                 if (c is Slider slider) text.Append(" [slider ").Append(slider.value.ToString(CultureInfo.InvariantCulture)).Append(']');
                 if (c is Toggle toggle) text.Append(toggle.isOn ? " [on]" : " [off]");
+                if (c is VideoPlayer video) text.Append(" [video ").Append(video.isPlaying ? "playing " : "paused ").Append(video.frame)
+                    .Append('/').Append(video.frameCount).Append(" at ").Append(t.localPosition).Append(']');
             }
             text.Append('\n');
             for (int i = 0; i < t.childCount; i++)

@@ -235,19 +235,44 @@ namespace UnityEngine.UI
 
 namespace UnityEngine.Video
 {
-    /// <summary>Plays nothing: Play/Pause only switch isPlaying; frame is a plain value.</summary>
+    /// <summary>A blank placeholder of a video: no picture, only its length in frames.</summary>
+    public sealed class VideoClip : Object
+    {
+        [SerializeField] internal ulong m_FrameCount;
+
+        public VideoClip(ulong frameCount) { m_FrameCount = frameCount; }
+
+        public ulong frameCount => m_FrameCount;
+    }
+
+    /// <summary>
+    /// Draws nothing: while playing, frame advances once a frame up to the clip's frame count, where
+    /// it stops; Play after the end starts over.
+    /// </summary>
     public sealed class VideoPlayer : Behaviour
     {
         internal bool m_Playing;
         [SerializeField] internal long m_Frame;
-        [SerializeField] internal ulong m_FrameCount;
+        [SerializeField] internal VideoClip m_Clip;
 
         internal VideoPlayer() { }
 
+        public VideoClip clip { get => m_Clip; set => m_Clip = value; }
         public bool isPlaying => m_Playing;
-        public ulong frameCount => m_FrameCount;
+        public ulong frameCount => m_Clip == null ? 0 : m_Clip.frameCount;
         public long frame { get => m_Frame; set => m_Frame = value; }
-        public void Play() => m_Playing = true;
+
+        public void Play()
+        {
+            if (m_Frame >= (long)frameCount) m_Frame = 0;
+            m_Playing = true;
+        }
+
         public void Pause() => m_Playing = false;
+
+        void Update()
+        {
+            if (m_Playing && ++m_Frame >= (long)frameCount) m_Playing = false;
+        }
     }
 }

@@ -4,6 +4,7 @@ using GaldeTro.Net;
 using GaldeTro.Protobuf;
 using GaldeTro.Scene;
 using UnityEngine;
+using UnityEngine.Video;
 using Xunit;
 
 namespace GaldeTro.Tests
@@ -23,6 +24,17 @@ namespace GaldeTro.Tests
             ConsoleInput.Click(Engine.Find("m_loginButton"));
             Assert.True(Host.StepUntil(() => GameManager.status == 2));
             Assert.True(SystemLogin.Instance.m_ButtonLogin.m_loginWindow.gameObject.activeInHierarchy);
+        }
+
+        [Fact]
+        public void LoginBackgroundPlayersTakeTurns()
+        {
+            VideoPlayer[] players = Engine.Find("Background").GetComponent<VideoPrepare>().player;
+            Assert.True(Host.StepUntil(() => players[1].isPlaying));
+            Assert.Equal("Background\n  player0 [video paused 150/150 at (100.00, 100.00, 0.00)]\n" +
+                "  player1 [video playing 1/150 at (0.00, 0.00, 0.00)]\n", ConsoleInput.Show("Background"));
+            Assert.True(Host.StepUntil(() => players[0].isPlaying));
+            Assert.Equal((1L, Vector3.zero), (players[0].frame, players[0].transform.localPosition));
         }
 
         [Fact]
