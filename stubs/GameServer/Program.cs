@@ -33,6 +33,8 @@ namespace GameServer
                 line = line.Trim();
                 if (line == "quit") { listener.Stop(); return 0; }
                 if (line.Length == 0) continue;
+                // "wait SECONDS" holds the following lines back (for piped sessions).
+                if (line.StartsWith("wait ")) { Thread.Sleep((int)(float.Parse(line.Substring(5), CultureInfo.InvariantCulture) * 1000)); continue; }
                 Message m;
                 try { m = Parse(line); }
                 catch (Exception ex) { Console.WriteLine($"error: {ex.Message} in line: {line}"); continue; }

@@ -14,8 +14,8 @@ using UnityEngine.Video;
 namespace UnityEngine
 {
     /// <summary>
-    /// The user's clicks and keys, typed as lines: click NAME, type NAME TEXT, pick NAME N,
-    /// key KEY [FRAMES], drag NAME X Y, show [NAME], wait SECONDS, quit. NAME is an object's name
+    /// The user's clicks and keys, typed as lines: click NAME, hold NAME SECONDS, type NAME TEXT,
+    /// pick NAME N, key KEY [FRAMES], drag NAME X Y, show [NAME], wait SECONDS, quit. NAME is an object's name
     /// or a path a/b/c.
     /// </summary>
     public static class ConsoleInput
@@ -93,6 +93,7 @@ namespace UnityEngine
             switch (command)
             {
                 case "click": Click(target); break;
+                case "hold": Hold(target, float.Parse(argument, CultureInfo.InvariantCulture)); break;
                 case "type": Type(target, argument); break;
                 case "pick": Pick(target, argument); break;
                 case "drag": Drag(target, argument); break;
@@ -113,6 +114,17 @@ namespace UnityEngine
             Engine.ComponentsOf(target).OfType<IPointerDownHandler>().ToList().ForEach(h => h.OnPointerDown(data));
             Engine.ComponentsOf(target).OfType<IPointerUpHandler>().ToList().ForEach(h => h.OnPointerUp(data));
             Engine.ComponentsOf(target).OfType<IPointerClickHandler>().ToList().ForEach(h => h.OnPointerClick(data));
+        }
+
+        /// <summary>Pointer down on the object, the mouse button held for the frames of that many seconds, then pointer up.</summary>
+        public static void Hold(GameObject target, float seconds)
+        {
+            var data = new PointerEventData { position = new Vector2(target.transform.position.x, target.transform.position.y) };
+            Engine.ComponentsOf(target).OfType<IPointerDownHandler>().ToList().ForEach(h => h.OnPointerDown(data));
+            Input.SetMouseButton(0, true);
+            for (float time = 0; time < seconds; time += Engine.DeltaTime) Engine.Step();
+            Input.SetMouseButton(0, false);
+            Engine.ComponentsOf(target).OfType<IPointerUpHandler>().ToList().ForEach(h => h.OnPointerUp(data));
         }
 
         /// <summary>An input field's text, then its end-edit event.</summary>
@@ -184,6 +196,8 @@ namespace UnityEngine
                 if (c is TMP_Dropdown dropdown) text.Append(" [dropdown ").Append(dropdown.value).Append(locked).Append(']');
                 if (c is Slider slider) text.Append(" [slider ").Append(slider.value.ToString(CultureInfo.InvariantCulture)).Append(locked).Append(']');
                 if (c is Toggle toggle) text.Append(toggle.isOn ? " [on" : " [off").Append(locked).Append(']');
+                if (c is Spine.Unity.SkeletonGraphic skeleton && skeleton.AnimationState.m_Name != null)
+                    text.Append(" [anim ").Append(skeleton.AnimationState.m_Name).Append(']');
                 if (c is VideoPlayer video) text.Append(" [video ").Append(video.isPlaying ? "playing " : "paused ").Append(video.frame)
                     .Append('/').Append(video.frameCount).Append(" at ").Append(t.localPosition).Append(']');
             }

@@ -17,9 +17,12 @@ namespace Spine
         public event TrackEntryDelegate Complete;
 
         internal readonly System.Collections.Generic.List<TrackEntry> m_Ending = new System.Collections.Generic.List<TrackEntry>();
+        /// <summary>The animation set last (show prints it).</summary>
+        internal string m_Name;
 
         public TrackEntry SetAnimation(int trackIndex, string animationName, bool loop)
         {
+            m_Name = animationName;
             var entry = new TrackEntry();
             if (!loop) m_Ending.Add(entry);
             return entry;
