@@ -37,8 +37,7 @@ public static class Program
         SceneManager.Register("Load", BuildLoad);
         SceneManager.Register("Login", BuildLogin);
         SceneManager.Register("Menu", BuildMenu);
-        SceneManager.Register("Game", () => new GameObject("Canvas", typeof(SystemGame), typeof(Room), typeof(Window), typeof(CardManager),
-            typeof(SkillManager), typeof(ButtonGame), typeof(ReferenceGame), typeof(ReferenceSeGame)));
+        SceneManager.Register("Game", BuildGame);
         SceneManager.Register("Single", () => new GameObject("Canvas", typeof(SingleManager), typeof(SingleReference), typeof(ButtonSingle)));
 
         // GameManager keeps its object across scenes, and with it the other components here.
@@ -399,6 +398,344 @@ public static class Program
             r.BanHeroWindow })
         {
             window.gameObject.SetActive(false);
+        }
+    }
+
+    private static void BuildGame()
+    {
+        GameObject canvas = new GameObject("Canvas", typeof(Canvas), typeof(CanvasScaler), typeof(SystemGame), typeof(Room), typeof(Window),
+            typeof(CardManager), typeof(SkillManager), typeof(ButtonGame), typeof(ReferenceGame), typeof(ReferenceSeGame), typeof(AnimManager));
+        Transform t = canvas.transform;
+        SystemGame game = canvas.GetComponent<SystemGame>();
+        ReferenceGame r = canvas.GetComponent<ReferenceGame>();
+        ButtonGame b = canvas.GetComponent<ButtonGame>();
+        Window w = canvas.GetComponent<Window>();
+        Room room = canvas.GetComponent<Room>();
+        r.Canvas = canvas.GetComponent<Canvas>();
+        // The card pool, the side panel (set-aside cards and statuses per seat) that slides in from
+        // the left, and the four groups of the sort window.
+        new GameObject("Cache", typeof(Cache)).transform.SetParent(t, false);
+        ExtraInfoWindow extra = new GameObject("m_ExtraInfoWindow", typeof(ExtraInfoWindow)).GetComponent<ExtraInfoWindow>();
+        extra.transform.SetParent(t, false);
+        extra.transform.localPosition = new Vector3(-2100, 0, 0);
+        b.m_ExtraInfoWindow = extra.transform;
+        r.SortCardWindow = new GameObject("SortCardWindow").transform;
+        r.SortCardWindow.SetParent(t, false);
+        for (int i = 0; i < 4; i++)
+        {
+            GameObject group = new GameObject("Sort" + (i + 1), typeof(TextMeshProUGUI), typeof(SortList));
+            group.transform.SetParent(r.SortCardWindow, false);
+            new GameObject("Image", typeof(Image)).transform.SetParent(group.transform, false);
+            new GameObject("List", typeof(CardList)).transform.SetParent(group.transform, false);
+            r.SortWindowList[i] = group.transform;
+            r.SortLists[i] = group.GetComponent<SortList>();
+            r.SortLists[i].Index = (byte)i;
+        }
+        SceneManager.FillReferences(canvas);
+        CardManager cards = game.CardManager;
+        // State the scene leaves empty: the player whose buff is being set, the card window open
+        // and its confirm button, each card's list.
+        Drop(game.SetBuffPlayer, w.Now, w.ConfirmButton);
+        game.SetBuffPlayer = null;
+        w.Now = null;
+        w.ConfirmButton = null;
+        CardParts(cards.CardPrefab, game.m_OriginJudge, game.m_JudgeCard, game.m_NormalJudgeCard, r.PinDianLeftCard, r.PinDianRightCard);
+        PlayerParts(game.PlayerPrefab, room.Self, r.ChooseHeroMe, r.ChooseHeroOther);
+        GamePlayerParts(game.PlayerPrefab, room.Self, r.ChooseHeroMe, r.ChooseHeroOther);
+        Transform prefabs = new GameObject("Prefabs").transform;
+        prefabs.SetParent(t, false);
+        prefabs.gameObject.SetActive(false);
+
+        // The table: the seats around, my seat, my hand, the discard area in the middle, the option
+        // bar, the prompt, the clock and counters, the lines between seats.
+        room.Self.transform.localPosition = new Vector3(760, -380, 0);
+        Under(cards.HandCardList.transform, cards.HandCardList.m_CardList);
+        Under(cards.ClearCardList.transform, cards.ClearCardList.m_CardList);
+        cards.HandCardList.transform.localPosition = new Vector3(-780, -405, 0);
+        cards.HandCardList.length = 1200;
+        cards.HandCardList.selectAdd = true;
+        cards.ClearCardList.length = 960;
+        cards.ClearCardList.center = true;
+        Labelled(game.OptionPrefab);
+        for (int i = 0; i < 9; i++)
+        {
+            new GameObject("Line" + i, typeof(LineRenderer)).transform.SetParent(game.m_LineRenderer, false);
+        }
+        foreach (Button skill in new[] { canvas.GetComponent<SkillManager>().SkillPrefab, w.SkillPrefab })
+        {
+            Labelled(skill);
+            new GameObject("Mask", typeof(Image)).transform.SetParent(skill.transform, false);
+            skill.transform.Find("Mask").gameObject.SetActive(false);
+        }
+
+        // The hero choice.
+        Under(r.ChooseHeroWindow.transform, r.ChooseHeroTip, r.ChooseHeroMeBack.transform, r.ChooseHeroOtherBack.transform, r.ChooseHeroMe,
+            r.ChooseHeroOther, r.ChooseHeroMeList, r.ChooseHeroOtherList, r.ChooseHeroTime, r.ChooseHeroPrepareButton, r.ChooseHeroHelpButton,
+            r.ChooseHeroConfirmButton);
+        Labelled(r.HeroWindowHide);
+
+        // The buttons around the table: left chat, eggs, skins, the side panel and the log; right
+        // the game menu; the leave button; the re-open of a hidden window; the debug buttons.
+        Button chat = NewButton("ChatOpenButton", r.LeftButtons.transform), egg = NewButton("EggButton", r.LeftButtons.transform),
+            skin = NewButton("SkinButton", r.LeftButtons.transform), info = NewButton("ExtraInfoButton", r.LeftButtons.transform),
+            record = NewButton("RecordButton", r.LeftButtons.transform), sort = NewButton("SortButton", r.RightButtons.transform),
+            debug = NewButton("FuntionButton", t), create = NewButton("CreateRoomButton", t), enter = NewButton("EnterRoomButton", t);
+        Under(r.RightButtons.transform, r.GameSettingButton);
+        Under(r.GameSettingWindow, r.TouXiangTip, r.TouXiangButton, r.CloseSettingButton);
+        Button touXiangYes = NewButton("TouXiangYesButton", r.TouXiangConfirmWindow), touXiangNo = NewButton("TouXiangNoButton", r.TouXiangConfirmWindow),
+            leaveYes = NewButton("LeaveYesButton", r.LeaveConfirmWindow), leaveNo = NewButton("LeaveNoButton", r.LeaveConfirmWindow);
+        r.LeaveRoomButton.interactable = false;
+
+        // Chat, tips, skins, alerts.
+        Under(r.ChatWindow.transform, r.ChatSW, r.ChatDrop, r.ChatInput, r.ChatButton);
+        Under(r.ChatSW.transform, r.ChatContent);
+        Under(r.ChatContent, r.ChatText);
+        Options(r.ChatDrop, "全部", "队伍");
+        Button chatClose = NewButton("CloseChatButton", r.ChatWindow.transform);
+        Under(r.TipWindow.transform, r.TipWindowSW, r.CloseTipWindowButton);
+        Under(r.TipWindowSW.transform, r.TipWindowContent);
+        Under(r.TipWindowContent, r.TipWindowText);
+        Under(r.SkinWindow, r.SkinWindowSW);
+        Under(r.SkinWindowSW.transform, r.SkinWindowContent);
+        Under(r.SkinWindowContent, r.SkinList);
+        Button skinClose = NewButton("CloseSkinButton", r.SkinWindow);
+        Under(r.Alert, r.AlertText);
+        TextMeshProUGUI reconnect = new GameObject("Text", typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
+        reconnect.text = "正在重新连接…";
+        Under(r.ReconnectText.transform, reconnect);
+
+        // The identity guess: a picker with three marks (none, loyalist, rebel).
+        string[] idens = { "none", "zhong", "fan" };
+        for (int i = 0; i < idens.Length; i++)
+        {
+            Iden mark = new GameObject("Iden_" + idens[i], typeof(Image), typeof(Iden)).GetComponent<Iden>();
+            mark.transform.SetParent(r.SetIdenWindow, false);
+            mark.WindowIden = i + 1;
+            // A mark of the picker belongs to no seat.
+            mark.Player = room.Self;
+        }
+        Under(r.SetIdenWindow, r.Identity);
+
+        // The side panel and the log, each with its column of seat heads.
+        Under(extra.transform, extra.Info, extra.m_HeadList);
+        Under(extra.Info.transform, extra.InfoContent);
+        Under(b.m_RecordWindow.transform, extra.Record, extra.m_RecordHeadList);
+        Under(extra.Record.transform, extra.RecordContent);
+        Under(extra.RecordContent, extra.RecordText);
+        extra.Record.gameObject.AddComponent<Drag>();
+        Under(prefabs, extra.PlayerHead);
+        Under(extra.ExtraCardWindowPrefab.transform, extra.ExtraCardWindowPrefab.NameText);
+        Under(extra.ExtraCardWindowPrefab.CardList.transform, extra.ExtraCardWindowPrefab.CardList.m_CardList);
+        extra.ExtraCardWindowPrefab.CardList.length = 400;
+        extra.ExtraCardWindowPrefab.Height = 200;
+        Under(extra.ExtraStatusWindowPrefab.m_Back, extra.ExtraStatusWindowPrefab.m_Text);
+
+        // The windows the server opens: judge, pin-dian, the card, option, hero and skill windows;
+        // each can be hidden and opened again (m_OpenWindow).
+        Under(game.m_JudgeWindow.transform, game.m_CardJudgeObj.transform, game.m_NormalJudgeObj.transform, game.m_JudgeLable);
+        Under(game.m_CardJudgeObj.transform, game.m_OriginJudge, game.m_JudgeCard, game.m_JudgeAnimLeft, game.m_JudgeAnimRight);
+        Under(game.m_NormalJudgeObj.transform, game.m_NormalJudgeCard, game.m_NormalAnim);
+        Under(r.PinDianWindow.transform, r.PinDianLable, r.PinDianLeftText, r.PinDianRightText, r.PinDianLeftCard, r.PinDianRightCard);
+        Hidable(b, game.m_JudgeWindow.transform, false);
+        Hidable(b, r.PinDianWindow.transform, false);
+        WindowParts(b, w.ChooseFullCardWindow, w.SendSelectMsg, w.CancelChooseCard, "Equip", "Judge");
+        WindowParts(b, w.ChooseLittleCardWindow, w.SendSelectMsg, w.CancelChooseCard, "List");
+        WindowParts(b, w.ChooseMiddleCardWindow, w.SendSelectMsg, w.CancelChooseCard);
+        // The double window sends the cards picked, or, when its cards are swapped, only confirms.
+        WindowParts(b, w.ChooseDoubleCardWindow, () => { if (w.HandleDoubleChoose) w.SendSelectMsg(); else w.SendFenPeiConfirm(); },
+            w.CancelChooseCard);
+        WindowParts(b, w.MoveCardWindow, w.SendSelectMsg, null, "Equip1", "Judge1", "Equip2", "Judge2");
+        WindowParts(b, w.FenPeiWindow, w.SendFenPeiConfirm, null);
+        WindowParts(b, w.ChooseSkillWindow, w.SendChooseSkillMsg, null);
+        // Named apart from the hero choice's ChooseHeroWindow.
+        w.ChooseHeroWindow.name = "HeroWindow";
+        WindowParts(b, w.ChooseHeroWindow, w.SendChooseHeroMsg, null);
+        WindowParts(b, w.ControlWindow, w.SendControlWindowMsg, null);
+        WindowParts(b, w.MultiWindow, w.SendControlWindowMsg, w.SortCardCancel);
+        WindowParts(b, r.SortCardWindow, w.SendSortCardWindowMsg, w.SortCardCancel);
+        Under(w.ChooseFullCardWindow, w.FullCardWindowHand);
+        Under(w.ChooseMiddleCardWindow, w.MiddleCardWindowHand);
+        Under(w.ChooseDoubleCardWindow, w.DoubleCardUp, w.DoubleCardDown, w.CardUpName, w.CardDownName);
+        Under(w.MoveCardWindow, w.MoveWindowName1, w.MoveWindowName2);
+        Under(w.ChooseSkillWindow, w.ChooseSkillList, w.ChooseSkillHeroList);
+        Under(w.ChooseHeroWindow, r.HeroWindowSR);
+        Under(r.HeroWindowSR.transform, r.HeroWindowContent);
+        Under(r.HeroWindowContent, r.HeroWindowHeroList, r.HeroWindowSkillList);
+        Under(w.ControlWindow, w.ControlWindowList);
+        Under(w.MultiWindow, w.MultiWindowList);
+        // FenPei: the cards to share out and three areas, each list with its name.
+        CardList[] fenpei = { w.FenPeiCard, w.FenPeiCard1, w.FenPeiCard2, w.FenPeiCard3 };
+        TextMeshProUGUI[] fenpeiNames = { w.FenPeiCardName, w.FenPeiCardName1, w.FenPeiCardName2, w.FenPeiCardName3 };
+        for (int i = 0; i < 4; i++)
+        {
+            Transform area = new GameObject("Area" + i).transform;
+            area.SetParent(w.FenPeiWindow, false);
+            Under(area, fenpei[i], fenpeiNames[i]);
+        }
+        CardListParts(w.FullCardWindowHand, w.MiddleCardWindowHand, w.DoubleCardUp, w.DoubleCardDown, w.FenPeiCard, w.FenPeiCard1,
+            w.FenPeiCard2, w.FenPeiCard3);
+        foreach (Transform group in r.SortWindowList)
+        {
+            CardListParts(group.Find("List").GetComponent<CardList>());
+            group.Find("Image").gameObject.SetActive(false);
+        }
+        // The options of the control window, and the column of the multi window: it keeps its
+        // template, child "0", and clones MultiList beside it.
+        OptionParts(w.ControlPrefab);
+        new GameObject("0").transform.SetParent(w.MultiWindowList, false);
+        Under(prefabs, w.MultiList);
+        Transform option = new GameObject("Option").transform;
+        option.SetParent(w.MultiList, false);
+        OptionParts(option);
+        w.HeroHeadPrefab.BanImage.SetActive(false);
+
+        Wire(chat, b.OpenChatWindow);
+        Wire(r.ChatButton, b.SendChatMsg);
+        Wire(chatClose, b.CloseChatWindow);
+        Wire(r.CloseTipWindowButton, b.CloseTipWindow);
+        Wire(egg, b.OpenEggWindow);
+        Wire(skin, b.CreateSkinWindow);
+        Wire(skinClose, b.CloseSkinWindow);
+        Wire(info, b.OpenExtraWindow);
+        Wire(record, b.OpenRecordWindow);
+        Wire(sort, cards.CardSort);
+        Wire(r.GameSettingButton, b.OpenSettingWindow);
+        Wire(r.CloseSettingButton, b.CloseSettingWindow);
+        Wire(r.TouXiangButton, b.OpenTouXiangConfirmWindow);
+        Wire(touXiangYes, b.TouXiang);
+        Wire(touXiangNo, b.CloseTouXiangConfirmWindow);
+        Wire(r.LeaveRoomButton, b.LeaveRoom);
+        Wire(leaveYes, b.LeaveConfirm);
+        Wire(leaveNo, b.CloseLeaveConfirmWindow);
+        Wire(r.ChooseHeroPrepareButton, b.PrepareHero);
+        Wire(r.ChooseHeroHelpButton, b.HelpHero);
+        Wire(r.ChooseHeroConfirmButton, b.ConfirmHero);
+        Wire(r.HeroWindowHide, b.HeroWindowButton);
+        Wire(b.m_OpenWindow, b.OpenNowWindow);
+        Wire(debug, b.ButtonFuntion);
+        Wire(create, b.CreateRoom);
+        Wire(enter, b.EnterRoom);
+
+        foreach (Component window in new Component[] { r.ChooseHeroWindow.transform, r.HeroWindowHide, r.Alert, r.TipWindow.transform,
+            r.GameSettingWindow, r.TouXiangConfirmWindow, r.LeaveConfirmWindow, r.ReconnectText.transform, r.PinDianWindow.transform,
+            r.SkinWindow, r.ChatWindow.transform, r.LeftButtons.transform, r.RightButtons.transform, r.EggWindow.transform,
+            r.SetIdenWindow, game.m_JudgeWindow.transform, game.m_Progress, game.m_TipBack.transform, game.m_SkAnim, game.m_SkAnimMain })
+        {
+            window.gameObject.SetActive(false);
+        }
+        // The card and option windows wait above the screen (WindowEnter slides them down), where
+        // what they are built with wakes at once.
+        foreach (Transform window in new[] { w.ChooseFullCardWindow, w.ChooseLittleCardWindow, w.ChooseMiddleCardWindow,
+            w.ChooseDoubleCardWindow, w.ChooseSkillWindow, w.MoveCardWindow, w.FenPeiWindow, w.ControlWindow, w.ChooseHeroWindow,
+            w.MultiWindow, r.SortCardWindow })
+        {
+            window.localPosition = new Vector3(0, 1035, 0);
+        }
+    }
+
+    /// <summary>
+    /// The parts of a player in the game beyond PlayerParts: the hero's name as Name/Text (its
+    /// prefix) and Name/Name, the portrait Image and MaskList (SetDoubleHero finds them), the texts
+    /// inside their badges; the marks that show now and then start hidden.
+    /// </summary>
+    private static void GamePlayerParts(params Player[] players)
+    {
+        foreach (Player p in players)
+        {
+            Transform name = new GameObject("Name").transform;
+            name.SetParent(p.transform, false);
+            p.m_NameText.name = "Text";
+            p.m_TrueNameText.name = "Name";
+            Under(name, p.m_NameText, p.m_TrueNameText);
+            p.m_Image.name = "Image";
+            new GameObject("MaskList").transform.SetParent(p.transform, false);
+            Under(p.m_HPTextList.transform, p.m_HPText, p.m_MaxHPText, p.m_HPTextGlass);
+            Under(p.m_CardCountObj.transform, p.m_CardCount);
+            Under(p.m_ChooseHeroTip.transform, p.m_ChooseHeroTipText);
+            Under(p.m_BuffSimple.transform, p.m_BuffSimpleText);
+            Under(p.m_DEF.transform, p.m_DEFText);
+            Under(p.ChatWindow.transform, p.ChatText);
+            foreach (GameObject part in new[] { p.m_Mask, p.m_Select, p.m_Link, p.m_Disappear, p.m_Turnover, p.m_BuffSimple, p.m_MarkSimple,
+                p.m_CardSimple, p.m_ChooseHeroTip, p.m_TuoGuan, p.m_DEF, p.ChatWindow, p.m_Progress.gameObject })
+            {
+                part.SetActive(false);
+            }
+            foreach (Transform list in new[] { p.m_EquipList, p.m_DEquipList, p.m_JudgeList, p.m_SkillWord })
+            {
+                for (int i = 0; i < list.childCount; i++) list.GetChild(i).gameObject.SetActive(false);
+            }
+        }
+    }
+
+    /// <summary>A card's badges hold their texts and start hidden; its list is the one it is put in later.</summary>
+    private static void CardParts(params Card[] cards)
+    {
+        foreach (Card c in cards)
+        {
+            Under(c.m_Tip.transform, c.m_TipText);
+            Under(c.m_Convert.transform, c.m_ConvertText);
+            Under(c.m_Mark.transform, c.m_MarkText);
+            Drop(c.CardList);
+            c.CardList = null;
+            foreach (GameObject part in new[] { c.m_Select, c.m_Mask, c.m_Tip, c.m_Convert, c.m_Mark }) part.SetActive(false);
+        }
+    }
+
+    private static void CardListParts(params CardList[] lists)
+    {
+        foreach (CardList list in lists)
+        {
+            Under(list.transform, list.m_CardList);
+            list.length = 800;
+        }
+    }
+
+    /// <summary>A window of the server: its title (Lable), Tip, Confirm and Cancel, the areas the code finds by name.</summary>
+    private static void WindowParts(ButtonGame b, Transform window, UnityAction confirm, UnityAction cancel, params string[] areas)
+    {
+        foreach (string text in new[] { "Lable", "Tip" })
+        {
+            new GameObject(text, typeof(TextMeshProUGUI)).transform.SetParent(window, false);
+        }
+        Wire(NewButton("Confirm", window), confirm);
+        Button no = NewButton("Cancel", window);
+        if (cancel != null) Wire(no, cancel);
+        foreach (string area in areas)
+        {
+            new GameObject(area).transform.SetParent(window, false);
+        }
+        Hidable(b, window, true);
+    }
+
+    /// <summary>
+    /// A window of the server that its HideButton hides and ButtonGame.m_OpenWindow opens again
+    /// (ExitAnim: it slides away by itself when closed).
+    /// </summary>
+    private static void Hidable(ButtonGame b, Transform window, bool exitAnim)
+    {
+        GameWindow shown = window.gameObject.AddComponent<GameWindow>();
+        shown.ExitAnim = exitAnim;
+        Wire(NewButton("HideButton", window), () =>
+        {
+            window.gameObject.SetActive(false);
+            b.NowWindow = shown;
+        });
+    }
+
+    /// <summary>An option of the control and multi windows: its Select mark and its Button with a Text.</summary>
+    private static void OptionParts(Transform option)
+    {
+        new GameObject("Select", typeof(Image)).transform.SetParent(option, false);
+        GameButton button = NewTab("Button", option);
+        new GameObject("Text", typeof(TextMeshProUGUI)).transform.SetParent(button.transform, false);
+    }
+
+    private static void Drop(params Component[] parts)
+    {
+        foreach (Component part in parts)
+        {
+            part.gameObject.SetActive(false);
+            UnityEngine.Object.Destroy(part.gameObject);
         }
     }
 
