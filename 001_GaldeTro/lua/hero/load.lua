@@ -23,15 +23,33 @@ local Heroes = {
     zuoci = { 3, 3, "Qun", "Male", { "huashen", "xinsheng" }, { S, S, S }, nil, nil, { "huashen_use" } },
 }
 
--- The skills the heroes hold: the number of their voice lines.
+-- A red card (as its holder sees it).
+local function Red(card)
+    local suit = card.Suit
+    return suit == CS.Suit.Heart or suit == CS.Suit.Diamond
+end
+
+-- Longdan turns the sha picked into a shan and the shan into a sha.
+local function LongDan()
+    local picked = CS.SystemGame.Instance.cardCache[0]
+    return { CS.CardInfo(picked.ConvertName == "sha" and "shan" or "sha", CS.Suit.None, 0) }
+end
+
+-- The skills the heroes hold: the number of their voice lines; a skill with a button (ui) names
+-- the periods it is used in and how often a turn (use); one that turns cards into another names
+-- that card, the area (region) and number (num) of cards it takes and which (filter).
 Skills = {
     jianxiong = { audio = 2 }, hujia = { audio = 2 }, fankui = { audio = 2 }, guicai = { audio = 2 },
-    rende = { audio = 2 }, jijiang = { audio = 2 }, wusheng = { audio = 2 }, longdan = { audio = 2 },
+    rende = { audio = 2, ui = true, period = { "UseCard" } }, jijiang = { audio = 2 },
+    wusheng = { audio = 2, ui = true, period = { "UseCard", "OutCard" }, card = { "sha" }, region = "he", num = 1, filter = Red },
+    longdan = { audio = 2, ui = true, period = { "UseCard", "OutCard" }, card = { "sha" }, region = "h", num = 1,
+        filter = function(card) return card.ConvertName == "sha" or card.ConvertName == "shan" end, after = LongDan },
     yajiao = { audio = 2 }, guanxing = { audio = 2 }, kongcheng = { audio = 2 }, bazhen = { audio = 2 },
-    huoji = { audio = 2 }, zhiheng = { audio = 2 }, jiuyuan = { audio = 2 }, yingzi = { audio = 2 },
-    fanjian = { audio = 2 }, tianxiang = { audio = 2 }, hongyan = { audio = 1 }, wushuang = { audio = 2 },
-    lijian = { audio = 2 }, biyue = { audio = 2 }, huashen = { audio = 2 }, xinsheng = { audio = 2 },
-    huashen_use = { audio = 1 },
+    huoji = { audio = 2, ui = true, period = { "UseCard" }, card = { "huogong" }, region = "h", num = 1, filter = Red },
+    zhiheng = { audio = 2, ui = true, period = { "UseCard" }, use = 1 }, jiuyuan = { audio = 2 }, yingzi = { audio = 2 },
+    fanjian = { audio = 2, ui = true, period = { "UseCard" }, use = 1 }, tianxiang = { audio = 2 }, hongyan = { audio = 1 },
+    wushuang = { audio = 2 }, lijian = { audio = 2, ui = true, period = { "UseCard" }, use = 1 }, biyue = { audio = 2 },
+    huashen = { audio = 2 }, xinsheng = { audio = 2 }, huashen_use = { audio = 1 },
 }
 
 local Trans = {
@@ -147,6 +165,27 @@ function LoadHero()
             if not skills.SkillList:ContainsKey(name) then
                 local skill = CS.Skill()
                 skill.audio = s.audio
+                skill.ui = s.ui == true
+                skill.use = s.use or 0
+                skill.region, skill.num, skill.cardFilter = s.region, s.num or 0, s.filter
+                if s.period ~= nil then
+                    local periods = {}
+                    for _, period in ipairs(s.period) do
+                        table.insert(periods, CS.Period[period])
+                    end
+                    skill.period = periods
+                end
+                if s.card ~= nil then
+                    local cards = {}
+                    for _, card in ipairs(s.card) do
+                        table.insert(cards, CS.CardInfo(card, CS.Suit.None, 0))
+                    end
+                    skill.card = cards
+                end
+                if s.after ~= nil then
+                    skill.extra = CS.SkillExtra()
+                    skill.extra.AfterChoose = s.after
+                end
                 skills.SkillList:Add(name, skill)
             end
         end
