@@ -446,8 +446,8 @@ public static class Program
         prefabs.SetParent(t, false);
         prefabs.gameObject.SetActive(false);
 
-        // The table: the seats around, my seat, my hand, the discard area in the middle, the option
-        // bar, the prompt, the clock and counters, the lines between seats.
+        // The table: my seat, my hand, the discard area in the middle, the option bar, the skill
+        // buttons, the lines between seats.
         room.Self.transform.localPosition = new Vector3(760, -380, 0);
         Under(cards.HandCardList.transform, cards.HandCardList.m_CardList);
         Under(cards.ClearCardList.transform, cards.ClearCardList.m_CardList);
@@ -475,7 +475,7 @@ public static class Program
         Labelled(r.HeroWindowHide);
 
         // The buttons around the table: left chat, eggs, skins, the side panel and the log; right
-        // the game menu; the leave button; the re-open of a hidden window; the debug buttons.
+        // the card sort and the game menu (surrender); the leave button; the debug buttons.
         Button chat = NewButton("ChatOpenButton", r.LeftButtons.transform), egg = NewButton("EggButton", r.LeftButtons.transform),
             skin = NewButton("SkinButton", r.LeftButtons.transform), info = NewButton("ExtraInfoButton", r.LeftButtons.transform),
             record = NewButton("RecordButton", r.LeftButtons.transform), sort = NewButton("SortButton", r.RightButtons.transform),
