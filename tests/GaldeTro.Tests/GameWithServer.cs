@@ -26,6 +26,7 @@ namespace GaldeTro.Tests
             Engine.DeltaTime = 0.01f;
             GameManager.status = 0;
             GameManager.dataComplete = false;
+            GameManager.send = true;
             Program.Start(Host.NewData(), true);
             Assert.True(Host.StepUntil(() => SystemLogin.Instance != null && GameManager.status == 1 && Client.Instance.socket.Connected));
             Accept();
