@@ -14,7 +14,7 @@ using UnityEngine.Video;
 namespace UnityEngine
 {
     /// <summary>
-    /// The user's clicks and keys, typed as lines: click NAME, type NAME TEXT, pick NAME N,
+    /// The user's clicks and keys, typed as lines: click NAME, hold NAME [SECONDS], type NAME TEXT, pick NAME N,
     /// key KEY [FRAMES], drag NAME X Y, show [NAME], wait SECONDS, quit. NAME is an object's name
     /// or a path a/b/c.
     /// </summary>
@@ -90,18 +90,26 @@ namespace UnityEngine
                 return;
             }
             string argument = words.Length > 2 ? words[2] : "";
-            switch (command)
+            if (command == "hold")
             {
-                case "click": Click(target); break;
-                case "type": Type(target, argument); break;
-                case "pick": Pick(target, argument); break;
-                case "drag": Drag(target, argument); break;
-                default: Console.WriteLine("? " + line); break;
+                Hold(target, argument);
+                return;
             }
+            Engine.InFrame(() =>
+            {
+                switch (command)
+                {
+                    case "click": Click(target); break;
+                    case "type": Type(target, argument); break;
+                    case "pick": Pick(target, argument); break;
+                    case "drag": Drag(target, argument); break;
+                    default: Console.WriteLine("? " + line); break;
+                }
+            });
         }
 
         /// <summary>A Button's onClick if it can be pressed, else the pointer handlers down, up, click.</summary>
-        public static void Click(GameObject target)
+        public static void Click(GameObject target) => Engine.InFrame(() =>
         {
             Button button = target.GetComponent<Button>();
             if (button != null && button.interactable && button.enabled && target.activeInHierarchy)
@@ -113,6 +121,16 @@ namespace UnityEngine
             Engine.ComponentsOf(target).OfType<IPointerDownHandler>().ToList().ForEach(h => h.OnPointerDown(data));
             Engine.ComponentsOf(target).OfType<IPointerUpHandler>().ToList().ForEach(h => h.OnPointerUp(data));
             Engine.ComponentsOf(target).OfType<IPointerClickHandler>().ToList().ForEach(h => h.OnPointerClick(data));
+        });
+
+        /// <summary>A long press: pointer down on the object, frames for SECONDS (1 if not given), then pointer up.</summary>
+        public static void Hold(GameObject target, string seconds)
+        {
+            var data = new PointerEventData { position = new Vector2(target.transform.position.x, target.transform.position.y) };
+            Engine.InFrame(() => Engine.ComponentsOf(target).OfType<IPointerDownHandler>().ToList().ForEach(h => h.OnPointerDown(data)));
+            float end = Time.time + (seconds == "" ? 1 : float.Parse(seconds, CultureInfo.InvariantCulture));
+            while (Time.time < end) Engine.Step();
+            Engine.InFrame(() => Engine.ComponentsOf(target).OfType<IPointerUpHandler>().ToList().ForEach(h => h.OnPointerUp(data)));
         }
 
         /// <summary>An input field's text, then its end-edit event.</summary>

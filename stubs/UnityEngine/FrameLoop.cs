@@ -51,13 +51,15 @@ namespace UnityEngine
         /// <summary>
         /// An object by name, or by a path a/b/c (matched against the end of its full path), over all
         /// roots; an active object is preferred over an inactive one. Null if there is none. NAME#N
-        /// is the N-th active object of that name (rows of a list share their name).
+        /// is the N-th active object of that name (rows of a list share their name); a part * is any name.
         /// </summary>
         public static GameObject Find(string nameOrPath)
         {
             int mark = nameOrPath.LastIndexOf('#');
-            int skip = mark > 0 && int.TryParse(nameOrPath.Substring(mark + 1), out int n) ? n - 1 : 0;
-            string[] parts = (skip > 0 ? nameOrPath.Substring(0, mark) : nameOrPath).Trim('/').Split('/');
+            int n = 0;
+            bool numbered = mark > 0 && int.TryParse(nameOrPath.Substring(mark + 1), out n);
+            int skip = numbered ? n - 1 : 0;
+            string[] parts = (numbered ? nameOrPath.Substring(0, mark) : nameOrPath).Trim('/').Split('/');
             GameObject inactive = null;
             foreach (GameObject root in s_Roots.ToArray())
             {
@@ -87,7 +89,7 @@ namespace UnityEngine
         {
             for (int i = parts.Length - 1; i >= 0; i--)
             {
-                if (t == null || t.gameObject.name != parts[i]) return false;
+                if (t == null || parts[i] != "*" && t.gameObject.name != parts[i]) return false;
                 t = t.parent;
             }
             return true;
@@ -243,6 +245,21 @@ namespace UnityEngine
         {
             s_Errors.Add(e);
             Debug.LogException(e);
+        }
+
+        /// <summary>
+        /// Runs the user's input as Unity's event system does, inside a frame: what it destroys goes at the end.
+        /// </summary>
+        internal static void InFrame(Action input)
+        {
+            bool was = s_InFrame;
+            s_InFrame = true;
+            try { input(); }
+            finally
+            {
+                s_InFrame = was;
+                if (!was) FlushDestroys();
+            }
         }
 
         // ---- destroy ----
