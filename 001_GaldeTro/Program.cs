@@ -252,6 +252,7 @@ public static class Program
         Under(r.HeroWindowContentList, r.HeroContent);
         Labelled(r.Package, r.HeroColumn, r.BanPackage);
         Group(r.HeroContent, true);
+        new GameObject("Num", typeof(TextMeshProUGUI)).transform.SetParent(r.AddTierPrefab, false);
         Button heroClose = NewButton("CloseHeroButton", r.HeroWindow), searchOpen = NewButton("SearchHeroButton", r.HeroWindow),
             newHero = NewButton("NewHeroButton", r.HeroWindow);
         string[] filters = { "FilterAll", "FilterOwned", "FilterNotOwned", "FilterForms", "FilterFree" };
@@ -316,7 +317,8 @@ public static class Program
         }
 
         // Bans: pack tabs, tier tabs named as Core.TierTrans names them, mode tabs named by ban mode.
-        Under(r.BanHeroWindow, r.BanWindowPackList, r.BanWindowColumnList, r.BanWindowModeList, r.BanWindowSR, r.BanTierList.transform);
+        Under(r.BanHeroWindow, r.BanWindowPackList, r.BanTierList.transform, r.BanWindowModeList, r.BanWindowSR);
+        Under(r.BanTierList.transform, r.BanWindowColumnList);
         Under(r.BanWindowPackList, r.BanPackage);
         Under(r.BanWindowSR.transform, r.BanWindowContent);
         for (Tier tier = Tier.C; tier <= Tier.SSS; tier++)
