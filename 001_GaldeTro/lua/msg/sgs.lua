@@ -26,6 +26,32 @@ handlers[5] = function(m) Menu():EnterGame() end
 -- 6 matchmaking ended
 handlers[6] = function(m) Menu():ClosePiPeiWindow() end
 
+-- 9 bought, or a collection reward claimed: strings the hero, or the skin as hero_skin
+handlers[9] = function(m) Menu():BuyHero(m.StrMsg[0]) end
+
+-- 10 heroes drawn: strings one or five heroes. One already owned shows its refund (a fifth of its
+-- price in boxes); the others become owned.
+handlers[10] = function(m)
+    Menu():SetZhaoMuResult(m.StrMsg)
+    for i = 0, m.StrMsg.Count - 1 do
+        if not Data.Heros:Contains(m.StrMsg[i]) then
+            Data.Heros:Add(m.StrMsg[i])
+        end
+    end
+end
+
+-- 11 a prize (what a skin draw gives): ints kind (0 money, 1 boxes, 2 mint, 3 gem) and amount of
+-- each item; strings the tip
+handlers[11] = function(m) Menu():GetPrize(m.IntMsg, m.StrMsg[0]) end
+
+-- 12 a ban's result: ints reason (0 banned, 1 unbanned, 2 too few heroes owned, 3 too few bans
+-- left), code (mode * 10 + tier); strings the hero
+handlers[12] = function(m) Menu():BanResult(m.IntMsg[0], m.IntMsg[1], m.StrMsg[0]) end
+
+-- 15 a purchase or a draw refused: ints what is short (0 money, 1 boxes, 2 mint, 3 gem)
+local Short = { [0] = "北宸券不足", "北宸宝盒不足", "北宸宝结不足", "北宸钻不足" }
+handlers[15] = function(m) Menu():Alert(Short[m.IntMsg[0]]) end
+
 -- 13 the menu's start data: ints the number of free heroes, the number of skins, then one ban
 -- code (mode * 10 + tier) per ban; strings the free heroes, the skins (hero_skin), then the
 -- hero of each ban
