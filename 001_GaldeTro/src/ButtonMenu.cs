@@ -1112,6 +1112,7 @@ public class ButtonMenu : ButtonCore
         for (int i = 0; i < h.Skin.Length; i++)
         {
             Player p = Create(hn, Reference.SkinList);
+            p.SetSkin(h.Skin[i]);
             p.transform.localScale = Vector3.one;
             // Six slots per row at a 300 by 350 pitch. Skin i = 5 is slot 6, the start of the
             // second row at (-740, -310).

@@ -921,16 +921,17 @@ public class SystemMenu : MonoBehaviour
     public void BuyHero(string hero)
     {
         // A trailing digit marks a skin, named with a "_N" suffix. N is parsed as short and
-        // recorded under the full name.
+        // recorded under the hero's name, where Core.HasSkin looks.
         if (hero.Last() >= '0' && hero.Last() <= '9')//买的是皮肤
         {
             Reference.ButtonMenu.skinHero = null;
             Reference.SkinWindow.gameObject.SetActive(false);
-            if (!Data.Skin.ContainsKey(hero))
+            string owner = hero.Substring(0, hero.LastIndexOf('_'));
+            if (!Data.Skin.ContainsKey(owner))
             {
-                Data.Skin.Add(hero, new List<short>());
+                Data.Skin.Add(owner, new List<short>());
             }
-            Data.Skin[hero].Add(System.Convert.ToInt16(hero.Split('_').Last()));
+            Data.Skin[owner].Add(System.Convert.ToInt16(hero.Split('_').Last()));
             // A button8 sprite means that shop tab is the one shown, so it is switched back and
             // clicked again to refresh the list.
             if (Reference.ShopSkinXianShi.GetComponent<Image>().sprite == Asset.GetAsset<Sprite>("img/ui/button8"))
