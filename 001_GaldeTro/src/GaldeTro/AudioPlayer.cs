@@ -33,6 +33,7 @@ public class AudioPlayer : MonoBehaviour
     public void PlaySE(AudioClip clip)
     {
         se = clip;
+        Debug.Log("[sound] " + clip.name);
     }
 
     public void SetBgmVoice(float v)
