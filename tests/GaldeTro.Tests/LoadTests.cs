@@ -53,6 +53,8 @@ namespace GaldeTro.Tests
             writer.Write(Convert.ToBase64String(aes.CreateEncryptor().TransformFinalBlock(plain, 0, plain.Length)));
         }
 
+        private static GameUpdateJson Manifest(string folder) => JsonUtility.FromJson<GameUpdateJson>(File.ReadAllText(Path.Combine(folder, "update.json")));
+
         private static void Click(Button button)
         {
             ConsoleInput.Click(button.gameObject);
@@ -99,6 +101,23 @@ namespace GaldeTro.Tests
             Assert.False(asked);
             Assert.Contains("scene/login", Asset.lua.Keys);
             Assert.Equal("1.0.0", GameManager.version);
+        }
+
+        [Fact]
+        public void AFreshDataFolderIsFilledFromTheBuiltUpdateSource()
+        {
+            string fresh = Path.Combine(source, "fresh"), built = Path.Combine(AppContext.BaseDirectory, "update");
+
+            Program.Start(fresh, false, built);
+            Assert.True(Host.StepUntil(() => Shown(r => r.DownloadYesButton)));
+            Click(Refer.DownloadYesButton);
+            Assert.True(Host.StepUntil(() => SceneManager.ActiveSceneName == "Login"));
+            foreach (string file in Directory.GetFiles(built, "*", SearchOption.AllDirectories))
+            {
+                Assert.True(File.Exists(Path.Combine(fresh, Path.GetRelativePath(built, file))), file);
+            }
+            Assert.Contains("msg/system", Asset.lua.Keys);
+            Assert.Equal(Manifest(built).Bundles, Manifest(Path.Combine(AppContext.BaseDirectory, "data")).Bundles);
         }
 
         [Fact]
