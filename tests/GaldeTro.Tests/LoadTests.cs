@@ -3,6 +3,7 @@ using System.IO;
 using System.IO.Compression;
 using System.Security.Cryptography;
 using System.Text;
+using GaldeTro.Scene;
 using LoadScene;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -118,6 +119,17 @@ namespace GaldeTro.Tests
             }
             Assert.Contains("msg/system", Asset.lua.Keys);
             Assert.Equal(Manifest(built).Bundles, Manifest(Path.Combine(AppContext.BaseDirectory, "data")).Bundles);
+        }
+
+        [Fact]
+        public void WithoutAnUpdateTheVersionShownIsTheDataFolders()
+        {
+            File.WriteAllText(Path.Combine(data, "update.json"), File.ReadAllText(Path.Combine(data, "update.json")).Replace("1.0.0", "1.0.2"));
+
+            Program.Start(data, false);
+            Assert.True(Host.StepUntil(() => SceneManager.ActiveSceneName == "Login" && !string.IsNullOrEmpty(SystemLogin.Instance.m_Version.text)));
+            Assert.Equal("V1.0.2", SystemLogin.Instance.m_Version.text);
+            Assert.Equal("V1.0.2", SystemLogin.Instance.m_SettingVersion.text);
         }
 
         [Fact]

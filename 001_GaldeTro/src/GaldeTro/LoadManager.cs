@@ -60,6 +60,12 @@ namespace GaldeTro
         private IEnumerator LoadGame()
         {
             yield return null;
+            // The version shown is the data folder's, unless an update below changes it.
+            string localPath = Application.persistentDataPath + "/" + ManifestName;
+            if (File.Exists(localPath))
+            {
+                SetVersion(JsonUtility.FromJson<GameUpdateJson>(File.ReadAllText(localPath)).Version);
+            }
             if (refer != null)
             {
                 if (!string.IsNullOrEmpty(updateSource))
