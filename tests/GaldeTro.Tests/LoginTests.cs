@@ -19,6 +19,7 @@ namespace GaldeTro.Tests
         {
             Click("m_loginButton");
             Assert.True(Host.StepUntil(() => GameManager.status == 2));
+            Accept();
         }
 
         private void AssertTip(string text)
@@ -185,6 +186,12 @@ namespace GaldeTro.Tests
             Assert.Equal(1, GameManager.status);
             Assert.False(Login.m_LoginSuccess.activeSelf);
             Assert.Empty(Data.Heros);
+
+            // Logged in again without a name: the placeholder, and Enter asks for a name.
+            LogIn("");
+            Assert.Equal("点击右方自定义id", Login.m_NameText.text);
+            Click("m_EnterGameButton");
+            AssertTip("请先自定义一个游戏名字");
         }
 
         [Fact]

@@ -36,9 +36,8 @@ handlers[1] = function(m)
         login.m_ButtonLogin.m_loginWindow.gameObject:SetActive(false)
         login.m_ButtonLogin.m_loginButton.gameObject:SetActive(false)
         login.m_LoginSuccess:SetActive(true)
-        if Data.name ~= "" then
-            login.m_NameText.text = Data.name
-        end
+        -- No name yet: the placeholder, which ButtonLogin.EnterGame takes as "choose a name first".
+        login.m_NameText.text = Data.name ~= "" and Data.name or "点击右方自定义id"
         login:SaveAccount()
     end
     GameManager.dataComplete = true
