@@ -107,7 +107,8 @@ namespace GaldeTro.Tests
         [Fact]
         public void AFreshDataFolderIsFilledFromTheBuiltUpdateSource()
         {
-            string fresh = Path.Combine(source, "fresh"), built = Path.Combine(AppContext.BaseDirectory, "update");
+            // 001_GaldeTro/update, which the game's build lays out; the tests run from tests/GaldeTro.Tests/bin/<config>/<tfm>.
+            string fresh = Path.Combine(source, "fresh"), built = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../../001_GaldeTro/update"));
 
             Program.Start(fresh, false, built);
             Assert.True(Host.StepUntil(() => Shown(r => r.DownloadYesButton)));
