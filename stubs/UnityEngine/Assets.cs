@@ -74,7 +74,8 @@ namespace UnityEngine
     /// <summary>A bundle file is a zip archive; its entries are the assets.</summary>
     public class AssetBundle : Object
     {
-        const int SubAssetPlaceholders = 32;
+        // A character sheet: 12 frames a row, 8 rows.
+        const int SubAssetPlaceholders = 96;
         static readonly HashSet<string> s_Loaded = new HashSet<string>(StringComparer.Ordinal);
 
         internal string m_Path;

@@ -15,7 +15,7 @@ namespace UnityEngine
 {
     /// <summary>
     /// The user's clicks and keys, typed as lines: click NAME, type NAME TEXT, pick NAME N,
-    /// key KEY [FRAMES], drag NAME X Y, show [NAME], wait SECONDS, quit. NAME is an object's name
+    /// key KEY [FRAMES], drag NAME X Y [FRAMES], show [NAME], wait SECONDS, quit. NAME is an object's name
     /// or a path a/b/c.
     /// </summary>
     public static class ConsoleInput
@@ -143,14 +143,16 @@ namespace UnityEngine
             else Console.WriteLine("? nothing to pick on " + target.name);
         }
 
-        /// <summary>Pointer down on the object, a drag to X Y, then pointer up there.</summary>
+        /// <summary>Pointer down on the object, a drag to X Y, held there for FRAMES frames (none if not given), then pointer up there.</summary>
         public static void Drag(GameObject target, string to)
         {
             string[] xy = to.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            int frames = xy.Length > 2 ? int.Parse(xy[2], CultureInfo.InvariantCulture) : 0;
             var start = new PointerEventData { position = new Vector2(target.transform.position.x, target.transform.position.y) };
             var end = new PointerEventData { position = new Vector2(float.Parse(xy[0], CultureInfo.InvariantCulture), float.Parse(xy[1], CultureInfo.InvariantCulture)) };
             Engine.ComponentsOf(target).OfType<IPointerDownHandler>().ToList().ForEach(h => h.OnPointerDown(start));
             Engine.ComponentsOf(target).OfType<IDragHandler>().ToList().ForEach(h => h.OnDrag(end));
+            for (int i = 0; i < frames; i++) Engine.Step();
             Engine.ComponentsOf(target).OfType<IPointerUpHandler>().ToList().ForEach(h => h.OnPointerUp(end));
         }
 
