@@ -2,6 +2,7 @@
 // folder, creates the objects that live across scenes, registers a builder for each scene, loads the
 // first scene and runs the frame loop on console input until quit.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using GaldeTro;
 using GaldeTro.Net;
@@ -39,7 +40,7 @@ public static class Program
         SceneManager.Register("Menu", BuildMenu);
         SceneManager.Register("Game", () => new GameObject("Canvas", typeof(SystemGame), typeof(Room), typeof(Window), typeof(CardManager),
             typeof(SkillManager), typeof(ButtonGame), typeof(ReferenceGame), typeof(ReferenceSeGame)));
-        SceneManager.Register("Single", () => new GameObject("Canvas", typeof(SingleManager), typeof(SingleReference), typeof(ButtonSingle)));
+        SceneManager.Register("Single", BuildSingle);
 
         // GameManager keeps its object across scenes, and with it the other components here.
         GameObject host = new GameObject("GameManager");
@@ -400,6 +401,154 @@ public static class Program
         {
             window.gameObject.SetActive(false);
         }
+    }
+
+    private static void BuildSingle()
+    {
+        GameObject canvas = new GameObject("Canvas", typeof(Canvas), typeof(SingleManager), typeof(SingleReference), typeof(ButtonSingle));
+        SingleReference r = canvas.GetComponent<SingleReference>();
+        ButtonSingle b = canvas.GetComponent<ButtonSingle>();
+        r.Canvas = canvas.GetComponent<Canvas>();
+        // Lists the scene file keeps empty for Awake to fill.
+        r.Head = new List<Sprite>();
+        r.NotGoX = new List<float>();
+        r.NotGoY = new List<float>();
+        r.NPCX = new List<float>();
+        r.NPCY = new List<float>();
+        r.NPCFace = new List<FaceTo>();
+        SceneManager.FillReferences(canvas);
+        PlayerParts(r.PlayerPrefab, r.EquipPlayer, r.RongHePlayer);
+
+        // The map: Back scrolls under the actor and holds Back2, the NPCs (each standing on a NotGo
+        // area) and a wall. The walk starts at (0, 0) facing down, toward NPC 1.
+        Under(r.Back, r.Back2);
+        Under(r.ActorMain, r.Actor);
+        Button npc1 = MapPart(r.Back2, "NPC1", "NPC", 0, -100, FaceTo.Up, 1).gameObject.AddComponent<Button>();
+        MapPart(r.Back2, "NPC2", "NPC", 250, 0, FaceTo.Left, 2);
+        MapPart(r.Back2, "NPC3", "NPC", 0, 250, FaceTo.Down, 3);
+        MapPart(r.Back2, "Wall", "NotGo", -300, 0, FaceTo.Down, 0);
+        Under(r.OpMain, r.LeftOp, r.RightOp);
+        Button equip = NewButton("EquipButton", r.OpMain), ronghe = NewButton("RongHeOpenButton", r.OpMain), exit = NewButton("ExitButton", r.OpMain);
+
+        // Speech, answers, prizes, the hero choice, tips; the mask until the map state arrives.
+        Under(r.SayObj.transform, r.SayFace, r.LongText, r.ShortText, r.SayConfirm);
+        UnityAction[] answers = { b.Select1, b.Select2, b.Select3 };
+        for (int i = 0; i < 3; i++)
+        {
+            Button answer = NewButton("Select" + (i + 1), r.SelectGroup.transform);
+            Labelled(answer);
+            Wire(answer, answers[i]);
+        }
+        Under(r.PrizeWindow.transform, r.PrizeTip, r.PrizeListObj);
+        Button prizeClose = NewButton("ClosePrizeButton", r.PrizeWindow.transform);
+        for (int i = 1; i <= 4; i++)
+        {
+            new GameObject(i.ToString(), typeof(Image)).transform.SetParent(r.PrizeListObj, false);
+        }
+        new GameObject("Text", typeof(TextMeshProUGUI)).transform.SetParent(r.PrizeListObj.Find("4"), false);
+        Under(r.ChooseHeroWindow.transform, r.HeroTip, r.HeroListObj);
+        Button choose = NewButton("ConfirmChooseButton", r.ChooseHeroWindow.transform);
+        Under(r.TipWindow.transform, r.TipWindowSW, r.TipWindowButton);
+        Under(r.TipWindowSW.transform, r.TipWindowContent);
+        Under(r.TipWindowContent, r.TipWindowText);
+        Button maskExit = NewButton("MaskExitButton", r.Mask.transform);
+        r.CoinText.text = "0";
+
+        // Equipment (E1-E5) and the bag (1-20), the fusion window's bag and its two picks, the
+        // shop's three goods (each E1 with its label and info) and the equipment it shows.
+        Under(r.EquipWindow, r.EquipParent, r.ItemParent, r.EquipPlayer, r.EquipTitle, r.EquipTipWindowSW);
+        Under(r.EquipTipWindowSW.transform, r.EquipTipWindowContent);
+        Under(r.EquipTipWindowContent, r.EquipTipWindowText);
+        Button equipClose = NewButton("CloseEquipButton", r.EquipWindow);
+        Under(r.RongHeWindow, r.RongHe1, r.RongHe2, r.RongHePlayer, r.RongHeParent, r.RongHeButton);
+        Button rongheClose = NewButton("CloseRongHeButton", r.RongHeWindow);
+        foreach (ItemSlot pick in new[] { r.RongHe1, r.RongHe2 })
+        {
+            pick.gameObject.AddComponent<Image>();
+            pick.IsRongHe = 2;
+        }
+        for (int i = 1; i <= 20; i++)
+        {
+            new GameObject(i.ToString(), typeof(Image), typeof(ItemSlot)).transform.SetParent(r.ItemParent, false);
+            Transform slot = new GameObject(i.ToString(), typeof(Image), typeof(ItemSlot)).transform;
+            slot.SetParent(r.RongHeParent, false);
+            slot.GetComponent<ItemSlot>().IsRongHe = 1;
+        }
+        List<EquipSlot> selects = new List<EquipSlot>();
+        for (int i = 1; i <= 5; i++)
+        {
+            selects.Add(new GameObject("E" + i, typeof(Image), typeof(EquipSlot)).GetComponent<EquipSlot>());
+            selects[i - 1].transform.SetParent(r.EquipParent, false);
+            new GameObject(i.ToString(), typeof(Image)).transform.SetParent(r.ShopEquipList, false);
+        }
+        Under(r.ShopWindow, r.ShopItemList, r.ShopEquipList, r.BuyConfirm);
+        Button cancelBuy = NewButton("CancelBuyButton", r.ShopWindow);
+        r.ShopItemLable = new TextMeshProUGUI[3];
+        r.ShopWindowText = new TextMeshProUGUI[3];
+        r.ShopWindowContent = new RectTransform[3];
+        r.ShopWindowSW = new ScrollRect[3];
+        for (int i = 0; i < 3; i++)
+        {
+            Transform goods = new GameObject((i + 1).ToString()).transform;
+            goods.SetParent(r.ShopItemList, false);
+            EquipSlot slot = new GameObject("E1", typeof(Image), typeof(EquipSlot)).GetComponent<EquipSlot>();
+            slot.IsShop = true;
+            selects.Add(slot);
+            r.ShopItemLable[i] = new GameObject("Label", typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
+            r.ShopWindowSW[i] = new GameObject("Info", typeof(ScrollRect)).GetComponent<ScrollRect>();
+            r.ShopWindowContent[i] = new GameObject("Content").GetComponent<RectTransform>();
+            r.ShopWindowText[i] = new GameObject("Text", typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
+            Under(goods, slot, r.ShopItemLable[i], r.ShopWindowSW[i]);
+            Under(r.ShopWindowSW[i].transform, r.ShopWindowContent[i]);
+            Under(r.ShopWindowContent[i], r.ShopWindowText[i]);
+        }
+        // The parts made here get their own fields (an NPC's Image and Name, a slot's Select).
+        SceneManager.FillReferences(canvas);
+        foreach (EquipSlot slot in selects)
+        {
+            slot.Select.SetActive(false);
+        }
+
+        Wire(r.RightOp, b.ActionButton);
+        Wire(npc1, b.NPC1);
+        Wire(r.SayConfirm, b.ConfirmSay);
+        Wire(choose, b.ConfirmChoose);
+        Wire(r.BuyConfirm, b.ConfirmBuy);
+        Wire(cancelBuy, b.CancelBuy);
+        Wire(equip, b.OpenEquipWindow);
+        Wire(equipClose, b.CloseEquipWindow);
+        Wire(ronghe, b.OpenRongHeWindow);
+        Wire(rongheClose, b.CloseRongHeWindwo);
+        Wire(r.RongHeButton, b.RongHe);
+        Wire(r.TipWindowButton, b.CloseTipWindow);
+        Wire(prizeClose, b.ClosePrizeWindow);
+        Wire(exit, b.Exit);
+        Wire(maskExit, canvas.GetComponent<SingleManager>().Exit);
+
+        // The equipment and fusion windows stay open until the map state arrives (SingleManager.Start).
+        foreach (GameObject window in new[] { r.SayObj, r.SelectGroup, r.PrizeWindow, r.ChooseHeroWindow, r.TipWindow, r.ShopWindow.gameObject })
+        {
+            window.SetActive(false);
+        }
+    }
+
+    /// <summary>An object of the map at X Y in Back2, tagged NPC (with its place, its facing and a NotGo area under it) or NotGo.</summary>
+    private static Transform MapPart(Transform back2, string name, string tag, float x, float y, FaceTo face, short pos)
+    {
+        GameObject part = new GameObject(name);
+        part.transform.tag = tag;
+        part.transform.SetParent(back2, false);
+        part.transform.localPosition = new Vector3(x, y, 0);
+        if (tag == "NPC")
+        {
+            NPC npc = part.AddComponent<NPC>();
+            npc.FaceTo = face;
+            npc.Pos = pos;
+            GameObject notGo = new GameObject("NotGo");
+            notGo.transform.tag = "NotGo";
+            notGo.transform.SetParent(part.transform, false);
+        }
+        return part.transform;
     }
 
     /// <summary>
