@@ -169,7 +169,7 @@ namespace GaldeTro.Net
                 {
                     return;
                 }
-                if(GameManager.status < 500)
+                if(GameManager.status < 500 && GameManager.status != 150)
                 {
                     SystemMenu.Instance.Reference.RoomWindow.SetActive(false);
                 }
@@ -204,7 +204,7 @@ namespace GaldeTro.Net
                 yield return null;
             }
             Debug.Log(1);
-            if(GameManager.status < 500)
+            if(GameManager.status < 500 && GameManager.status != 150)
             {
                 SystemMenu.Instance.SetMoney(Data.money, Data.baohe);
             }
