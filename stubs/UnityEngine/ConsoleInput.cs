@@ -14,8 +14,8 @@ using UnityEngine.Video;
 namespace UnityEngine
 {
     /// <summary>
-    /// The user's clicks and keys, typed as lines: click NAME, hold NAME SECONDS, type NAME TEXT,
-    /// pick NAME N, key KEY [FRAMES], drag NAME X Y, show [NAME], wait SECONDS, quit. NAME is an object's name
+    /// The user's clicks and keys, typed as lines: click NAME, hold NAME [SECONDS], type NAME TEXT, pick NAME N,
+    /// key KEY [FRAMES], drag NAME X Y [FRAMES], show [NAME], wait SECONDS, quit. NAME is an object's name
     /// or a path a/b/c.
     /// </summary>
     public static class ConsoleInput
@@ -90,19 +90,26 @@ namespace UnityEngine
                 return;
             }
             string argument = words.Length > 2 ? words[2] : "";
-            switch (command)
+            if (command == "hold")
             {
-                case "click": Click(target); break;
-                case "hold": Hold(target, float.Parse(argument, CultureInfo.InvariantCulture)); break;
-                case "type": Type(target, argument); break;
-                case "pick": Pick(target, argument); break;
-                case "drag": Drag(target, argument); break;
-                default: Console.WriteLine("? " + line); break;
+                Hold(target, argument);
+                return;
             }
+            Engine.InFrame(() =>
+            {
+                switch (command)
+                {
+                    case "click": Click(target); break;
+                    case "type": Type(target, argument); break;
+                    case "pick": Pick(target, argument); break;
+                    case "drag": Drag(target, argument); break;
+                    default: Console.WriteLine("? " + line); break;
+                }
+            });
         }
 
         /// <summary>A Button's onClick if it can be pressed, else the pointer handlers down, up, click.</summary>
-        public static void Click(GameObject target)
+        public static void Click(GameObject target) => Engine.InFrame(() =>
         {
             Button button = target.GetComponent<Button>();
             if (button != null && button.interactable && button.enabled && target.activeInHierarchy)
@@ -114,17 +121,19 @@ namespace UnityEngine
             Engine.ComponentsOf(target).OfType<IPointerDownHandler>().ToList().ForEach(h => h.OnPointerDown(data));
             Engine.ComponentsOf(target).OfType<IPointerUpHandler>().ToList().ForEach(h => h.OnPointerUp(data));
             Engine.ComponentsOf(target).OfType<IPointerClickHandler>().ToList().ForEach(h => h.OnPointerClick(data));
-        }
+        });
 
-        /// <summary>Pointer down on the object, the mouse button held for the frames of that many seconds, then pointer up.</summary>
-        public static void Hold(GameObject target, float seconds)
+        /// <summary>A long press: pointer down on the object, frames for SECONDS (1 if not given) with the mouse button held, then pointer up.</summary>
+        public static void Hold(GameObject target, string seconds)
         {
             var data = new PointerEventData { position = new Vector2(target.transform.position.x, target.transform.position.y) };
-            Engine.ComponentsOf(target).OfType<IPointerDownHandler>().ToList().ForEach(h => h.OnPointerDown(data));
+            Engine.InFrame(() => Engine.ComponentsOf(target).OfType<IPointerDownHandler>().ToList().ForEach(h => h.OnPointerDown(data)));
+            float end = Time.time + (seconds == "" ? 1 : float.Parse(seconds, CultureInfo.InvariantCulture));
+            // The mouse button is down for the whole press (SystemGame closes the egg window on it).
             Input.SetMouseButton(0, true);
-            for (float time = 0; time < seconds; time += Engine.DeltaTime) Engine.Step();
+            while (Time.time < end) Engine.Step();
             Input.SetMouseButton(0, false);
-            Engine.ComponentsOf(target).OfType<IPointerUpHandler>().ToList().ForEach(h => h.OnPointerUp(data));
+            Engine.InFrame(() => Engine.ComponentsOf(target).OfType<IPointerUpHandler>().ToList().ForEach(h => h.OnPointerUp(data)));
         }
 
         /// <summary>An input field's text, then its end-edit event.</summary>
@@ -155,14 +164,16 @@ namespace UnityEngine
             else Console.WriteLine("? nothing to pick on " + target.name);
         }
 
-        /// <summary>Pointer down on the object, a drag to X Y, then pointer up there.</summary>
+        /// <summary>Pointer down on the object, a drag to X Y, held there for FRAMES frames (none if not given), then pointer up there.</summary>
         public static void Drag(GameObject target, string to)
         {
             string[] xy = to.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            int frames = xy.Length > 2 ? int.Parse(xy[2], CultureInfo.InvariantCulture) : 0;
             var start = new PointerEventData { position = new Vector2(target.transform.position.x, target.transform.position.y) };
             var end = new PointerEventData { position = new Vector2(float.Parse(xy[0], CultureInfo.InvariantCulture), float.Parse(xy[1], CultureInfo.InvariantCulture)) };
             Engine.ComponentsOf(target).OfType<IPointerDownHandler>().ToList().ForEach(h => h.OnPointerDown(start));
             Engine.ComponentsOf(target).OfType<IDragHandler>().ToList().ForEach(h => h.OnDrag(end));
+            for (int i = 0; i < frames; i++) Engine.Step();
             Engine.ComponentsOf(target).OfType<IPointerUpHandler>().ToList().ForEach(h => h.OnPointerUp(end));
         }
 

@@ -185,7 +185,7 @@ namespace GaldeTro.Tests
         {
             SetTable();
             Click("EggButton");
-            ConsoleInput.Hold(Engine.Find("m_PlayerList/1"), 0.1f);
+            ConsoleInput.Hold(Engine.Find("m_PlayerList/1"), "0.1");
             Assert.Equal(3, Expect(8, 104).IntMsg[0]);
             Assert.False(Reference.EggWindow.activeSelf);
             Reply(5, 13, new[] { 2, 3, 1 });
@@ -262,7 +262,7 @@ namespace GaldeTro.Tests
             ConsoleInput.Click(Engine.Find("m_RecordHeadList/PlayerHead(Clone)#4"));
             Assert.True(Host.StepUntil(() => ExtraInfoWindow.Instance.RecordText.text == "\n<b>周瑜</b>发动了英姿"));
 
-            ConsoleInput.Hold(Engine.Find("m_PlayerList/1"), 1);
+            ConsoleInput.Hold(Engine.Find("m_PlayerList/1"), "1");
             Assert.StartsWith("<b>周瑜</b>    <i>当前玩家：Carol</i>\n<b>英姿</b>", Reference.TipWindowText.text);
             ConsoleInput.Click(Engine.Find("m_PlayerList/1/Iden"));
             Assert.True(Reference.SetIdenWindow.gameObject.activeSelf);

@@ -3,6 +3,7 @@ using System.IO;
 using System.IO.Compression;
 using System.Security.Cryptography;
 using System.Text;
+using GaldeTro.Scene;
 using LoadScene;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -53,6 +54,8 @@ namespace GaldeTro.Tests
             writer.Write(Convert.ToBase64String(aes.CreateEncryptor().TransformFinalBlock(plain, 0, plain.Length)));
         }
 
+        private static GameUpdateJson Manifest(string folder) => JsonUtility.FromJson<GameUpdateJson>(File.ReadAllText(Path.Combine(folder, "update.json")));
+
         private static void Click(Button button)
         {
             ConsoleInput.Click(button.gameObject);
@@ -99,6 +102,35 @@ namespace GaldeTro.Tests
             Assert.False(asked);
             Assert.Contains("scene/login", Asset.lua.Keys);
             Assert.Equal("1.0.0", GameManager.version);
+        }
+
+        [Fact]
+        public void AFreshDataFolderIsFilledFromTheBuiltUpdateSource()
+        {
+            // 001_GaldeTro/update, which the game's build lays out; the tests run from tests/GaldeTro.Tests/bin/<config>/<tfm>.
+            string fresh = Path.Combine(source, "fresh"), built = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../../001_GaldeTro/update"));
+
+            Program.Start(fresh, false, built);
+            Assert.True(Host.StepUntil(() => Shown(r => r.DownloadYesButton)));
+            Click(Refer.DownloadYesButton);
+            Assert.True(Host.StepUntil(() => SceneManager.ActiveSceneName == "Login"));
+            foreach (string file in Directory.GetFiles(built, "*", SearchOption.AllDirectories))
+            {
+                Assert.True(File.Exists(Path.Combine(fresh, Path.GetRelativePath(built, file))), file);
+            }
+            Assert.Contains("msg/system", Asset.lua.Keys);
+            Assert.Equal(Manifest(built).Bundles, Manifest(Path.Combine(AppContext.BaseDirectory, "data")).Bundles);
+        }
+
+        [Fact]
+        public void WithoutAnUpdateTheVersionShownIsTheDataFolders()
+        {
+            File.WriteAllText(Path.Combine(data, "update.json"), File.ReadAllText(Path.Combine(data, "update.json")).Replace("1.0.0", "1.0.2"));
+
+            Program.Start(data, false);
+            Assert.True(Host.StepUntil(() => SceneManager.ActiveSceneName == "Login" && !string.IsNullOrEmpty(SystemLogin.Instance.m_Version.text)));
+            Assert.Equal("V1.0.2", SystemLogin.Instance.m_Version.text);
+            Assert.Equal("V1.0.2", SystemLogin.Instance.m_SettingVersion.text);
         }
 
         [Fact]
