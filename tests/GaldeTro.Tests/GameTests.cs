@@ -19,15 +19,7 @@ namespace GaldeTro.Tests
         /// <summary>Logs in, enters the Menu, and the Game at the server's (4, subType).</summary>
         private void EnterGame(int subType = 5)
         {
-            Click("m_loginButton");
-            Type("m_Account", "alice12345");
-            Type("m_Password", "abc12345");
-            Click("m_loginGameButton");
-            Receive();
-            Reply(1, 1, new[] { 100, 20, 3, 4, 2 }, "Alice", "caocao", "liubei");
-            Assert.True(Host.StepUntil(() => GameManager.dataComplete));
-            Click("m_EnterGameButton");
-            Assert.True(Host.StepUntil(() => SceneManager.ActiveSceneName == "Menu"));
+            EnterTheMenu(new[] { 100, 20, 3, 4, 2 }, "Alice", "caocao", "liubei");
             Reply(4, 13, new[] { 0, 2 }, "caocao_1", "liubei_1");
             Reply(4, subType);
             Assert.True(Host.StepUntil(() => SceneManager.ActiveSceneName == "Game" && Client.Instance.handleMsg));

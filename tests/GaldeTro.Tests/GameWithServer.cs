@@ -53,6 +53,21 @@ namespace GaldeTro.Tests
             server.NoDelay = true;
         }
 
+        /// <summary>Logs in as alice12345 with the login reply's ints and strings (name, owned heroes), then opens the Menu.</summary>
+        protected void EnterTheMenu(int[] ints, params string[] strings)
+        {
+            Click("m_loginButton");
+            Assert.True(Host.StepUntil(() => GameManager.status == 2));
+            Type("m_Account", "alice12345");
+            Type("m_Password", "abc12345");
+            Click("m_loginGameButton");
+            Receive();
+            Reply(1, 1, ints, strings);
+            Assert.True(Host.StepUntil(() => GameManager.dataComplete));
+            Click("m_EnterGameButton");
+            Assert.True(Host.StepUntil(() => UnityEngine.SceneManagement.SceneManager.ActiveSceneName == "Menu"));
+        }
+
         protected static byte[] Frame(Message m)
         {
             return BitConverter.GetBytes((short)m.CalculateSize()).Concat(m.ToByteArray()).ToArray();

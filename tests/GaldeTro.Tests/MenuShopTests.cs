@@ -15,16 +15,7 @@ namespace GaldeTro.Tests
 
         public MenuShopTests()
         {
-            Click("m_loginButton");
-            Assert.True(Host.StepUntil(() => GameManager.status == 2));
-            Type("m_Account", "alice12345");
-            Type("m_Password", "abc12345");
-            Click("m_loginGameButton");
-            Receive();
-            Reply(1, 1, new[] { 100, 20, 60, 4, 2 }, "Alice", "caocao", "liubei", "guanyu", "sunquan", "zhouyu", "zhaoyun", "zhugeliang");
-            Assert.True(Host.StepUntil(() => GameManager.status == 6));
-            Click("m_EnterGameButton");
-            Assert.True(Host.StepUntil(() => SceneManager.ActiveSceneName == "Menu"));
+            EnterTheMenu(new[] { 100, 20, 60, 4, 2 }, "Alice", "caocao", "liubei", "guanyu", "sunquan", "zhouyu", "zhaoyun", "zhugeliang");
             Receive();
             Receive();
             Receive();

@@ -17,16 +17,7 @@ namespace GaldeTro.Tests
 
         public MenuTests()
         {
-            Click("m_loginButton");
-            Assert.True(Host.StepUntil(() => GameManager.status == 2));
-            Type("m_Account", "alice12345");
-            Type("m_Password", "abc12345");
-            Click("m_loginGameButton");
-            Receive();
-            Reply(1, 1, new[] { 100, 20, 3, 4, 2 }, "Alice", "caocao", "liubei");
-            Assert.True(Host.StepUntil(() => GameManager.status == 6));
-            Click("m_EnterGameButton");
-            Assert.True(Host.StepUntil(() => SceneManager.ActiveSceneName == "Menu"));
+            EnterTheMenu(new[] { 100, 20, 3, 4, 2 }, "Alice", "caocao", "liubei");
         }
 
         /// <summary>The client's next message, written as the server stand-in prints it.</summary>

@@ -15,15 +15,7 @@ namespace GaldeTro.Tests
         /// <summary>Logs in, opens the Menu, takes the map button and answers the map's request with its state and NPCs.</summary>
         public SingleTests()
         {
-            Click("m_loginButton");
-            Assert.True(Host.StepUntil(() => GameManager.status == 2));
-            Type("m_Account", "alice12345");
-            Type("m_Password", "abc12345");
-            Click("m_loginGameButton");
-            Receive();
-            Reply(1, 1, new[] { 100, 20, 3, 4, 2 }, "Alice", "caocao");
-            Assert.True(Host.StepUntil(() => GameManager.dataComplete));
-            Click("m_EnterGameButton");
+            EnterTheMenu(new[] { 100, 20, 3, 4, 2 }, "Alice", "caocao");
             for (int i = 0; i < 3; i++) Receive();
             Click("ZhengZhanButton");
             EnterTheMap();
