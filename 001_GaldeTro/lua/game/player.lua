@@ -66,9 +66,9 @@ local function CanTarget(name, card, self, target, limit)
     return target ~= self or AlsoSelf[name] == true
 end
 
--- With a target: may the card be used at it. Without: may it be used now; a card asked for
--- (OutCard) is the server's to judge, in my play phase shan and wuxiekeji are not, tao needs a
--- lost HP and sha is once a turn (limit) unless a zhugeliannu is held.
+-- With a target: may the card be used at it. Without: may it be used now; when cards are asked
+-- for, those named (msg/run keeps them in Asked), in my play phase shan and wuxiekeji are not,
+-- tao needs a lost HP and sha is once a turn (limit) unless a zhugeliannu is held.
 function CanUse(param)
     local name, self = param.cardname, CS.Room.Instance.Self
     local card = Card(name)
@@ -77,6 +77,9 @@ function CanUse(param)
     end
     if param.target ~= nil then
         return CanTarget(name, card, self, param.target, param.limit)
+    end
+    if Asked ~= nil then
+        return Asked[name] == true
     end
     if CS.SystemGame.Instance.Period == CS.Period.OutCard then
         return true
