@@ -35,21 +35,51 @@ local function LongDan()
     return { CS.CardInfo(picked.ConvertName == "sha" and "shan" or "sha", CS.Suit.None, 0) }
 end
 
+-- A skill chosen with a Param chooser (a coroutine of SkillManager): its 确定 ends the choice and
+-- sends what was chosen as the skill's use (8,1) op, cards, -1, targets | | "", 0, skill, 0.
+-- Pressing the skill again gives up.
+local function Choose(name, chooser)
+    return function(evt)
+        CS.SkillManager.Instance:StartCoroutine(chooser(evt))
+        CS.SystemGame.Instance.Options[0].onClick:AddListener(function()
+            evt:StopWait()
+            CS.CardManager.Instance.Skill = name
+            evt:SendUseCardMsg()
+            evt:AddSkillCount(name)
+        end)
+    end
+end
+
+-- Rende gives any of my hand cards to another seat.
+local function RenDe(evt)
+    local param = CS.ChooseParam()
+    param.num, param.num2, param.region, param.cancel = 1, 99, "h", false
+    param.filter = function(player) return player ~= evt.player end
+    return evt:ChooseCardTarget(param)
+end
+
+-- Zhiheng discards any of my cards (then the server draws as many).
+local function ZhiHeng(evt)
+    return evt:Discard(1, 99, "he")
+end
+
 -- The skills the heroes hold: the number of their voice lines; a skill with a button (ui) names
 -- the periods it is used in and how often a turn (use); one that turns cards into another names
 -- that card, the area (region) and number (num) of cards it takes and which (filter).
 Skills = {
     jianxiong = { audio = 2 }, hujia = { audio = 2 }, fankui = { audio = 2 }, guicai = { audio = 2 },
-    rende = { audio = 2, ui = true, period = { "UseCard" } }, jijiang = { audio = 2 },
+    rende = { audio = 2, ui = true, period = { "UseCard" }, content = Choose("rende", RenDe) }, jijiang = { audio = 2 },
     wusheng = { audio = 2, ui = true, period = { "UseCard", "OutCard" }, card = { "sha" }, region = "he", num = 1, filter = Red },
     longdan = { audio = 2, ui = true, period = { "UseCard", "OutCard" }, card = { "sha" }, region = "h", num = 1,
         filter = function(card) return card.ConvertName == "sha" or card.ConvertName == "shan" end, after = LongDan },
     yajiao = { audio = 2 }, guanxing = { audio = 2 }, kongcheng = { audio = 2 }, bazhen = { audio = 2 },
     huoji = { audio = 2, ui = true, period = { "UseCard" }, card = { "huogong" }, region = "h", num = 1, filter = Red },
-    zhiheng = { audio = 2, ui = true, period = { "UseCard" }, use = 1 }, jiuyuan = { audio = 2 }, yingzi = { audio = 2 },
+    zhiheng = { audio = 2, ui = true, period = { "UseCard" }, use = 1, content = Choose("zhiheng", ZhiHeng) }, jiuyuan = { audio = 2 }, yingzi = { audio = 2 },
     fanjian = { audio = 2, ui = true, period = { "UseCard" }, use = 1 }, tianxiang = { audio = 2 }, hongyan = { audio = 1 },
     wushuang = { audio = 2 }, lijian = { audio = 2, ui = true, period = { "UseCard" }, use = 1 }, biyue = { audio = 2 },
     huashen = { audio = 2 }, xinsheng = { audio = 2 }, huashen_use = { audio = 1 },
+    -- Not a hero's: Player.Skills counts the sha used in a turn under its name (game/player).
+    sha = { audio = 0 },
 }
 
 local Trans = {
@@ -168,6 +198,7 @@ function LoadHero()
                 skill.ui = s.ui == true
                 skill.use = s.use or 0
                 skill.region, skill.num, skill.cardFilter = s.region, s.num or 0, s.filter
+                skill.content = s.content
                 if s.period ~= nil then
                     local periods = {}
                     for _, period in ipairs(s.period) do
