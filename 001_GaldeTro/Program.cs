@@ -693,7 +693,7 @@ public static class Program
         }
     }
 
-    /// <summary>A window of the server: its title (Lable), Tip, Confirm and Cancel, the areas the code finds by name.</summary>
+    /// <summary>A window of the server: its title (Lable), Tip, Confirm and Cancel (hidden without a handler), the areas the code finds by name.</summary>
     private static void WindowParts(ButtonGame b, Transform window, UnityAction confirm, UnityAction cancel, params string[] areas)
     {
         foreach (string text in new[] { "Lable", "Tip" })
@@ -703,6 +703,7 @@ public static class Program
         Wire(NewButton("Confirm", window), confirm);
         Button no = NewButton("Cancel", window);
         if (cancel != null) Wire(no, cancel);
+        else no.gameObject.SetActive(false);
         foreach (string area in areas)
         {
             new GameObject(area).transform.SetParent(window, false);
