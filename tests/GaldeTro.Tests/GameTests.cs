@@ -10,56 +10,8 @@ namespace GaldeTro.Tests
     /// <summary>
     /// The Game scene's jobs, reached from the Menu, against the server played by the test.
     /// </summary>
-    public sealed class GameTests : GameWithServer
+    public sealed class GameTests : GameTable
     {
-        private static SystemGame Game => SystemGame.Instance;
-        private static ReferenceGame Reference => SystemGame.Instance.Reference;
-        private static Player Seat(int seat) => Room.Instance.PlayerList[seat];
-
-        /// <summary>Logs in, enters the Menu, and the Game at the server's (4, subType).</summary>
-        private void EnterGame(int subType = 5)
-        {
-            Click("m_loginButton");
-            Type("m_Account", "alice12345");
-            Type("m_Password", "abc12345");
-            Click("m_loginGameButton");
-            Receive();
-            Reply(1, 1, new[] { 100, 20, 3, 4, 2 }, "Alice", "caocao", "liubei");
-            Assert.True(Host.StepUntil(() => GameManager.dataComplete));
-            Click("m_EnterGameButton");
-            Assert.True(Host.StepUntil(() => SceneManager.ActiveSceneName == "Menu"));
-            Reply(4, 13, new[] { 0, 2 }, "caocao_1", "liubei_1");
-            Reply(4, subType);
-            Assert.True(Host.StepUntil(() => SceneManager.ActiveSceneName == "Game" && Client.Instance.handleMsg));
-        }
-
-        /// <summary>The client's next message of that type and subtype (the Menu's requests are passed over).</summary>
-        private Message Expect(int type, int subType)
-        {
-            Message m;
-            while ((m = Receive()).Type != type || m.SubType != subType) { }
-            return m;
-        }
-
-        /// <summary>A 2v2 table after the hero choice: I am Alice (liubei) at seat 2, Dave (caocao) at 4 my teammate.</summary>
-        private void SetTable()
-        {
-            EnterGame();
-            Reply(5, 1, new[] { 1, 2, 4 });
-            Reply(5, 7);
-            string[] names = { "Bob", "Alice", "Carol", "Dave" }, heroes = { "sunquan", "liubei", "zhouyu", "caocao" };
-            for (int seat = 1; seat <= 4; seat++)
-            {
-                Reply(5, 2, new[] { seat, 4, 4, 0, 0 }, names[seat - 1], heroes[seat - 1]);
-            }
-            Assert.True(Host.StepUntil(() => Room.Instance.PlayerList.Count == 4 && Seat(4).Hero == "caocao"));
-        }
-
-        private static void AssertAlert(string text)
-        {
-            Assert.True(Host.StepUntil(() => Reference.Alert.gameObject.activeSelf && Reference.AlertText.text == text), Reference.AlertText.text);
-        }
-
         [Fact]
         public void ReconnectRestoresAnIdentityTable()
         {
