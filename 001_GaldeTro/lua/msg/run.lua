@@ -1,6 +1,6 @@
 -- The server's Type 6 messages (in-game flow): each subtype maps to what the game shows.
--- Subtypes 1 to 15 are prompts: their first int is the op that the answer sends back. The rest
--- push the table's state.
+-- Subtypes 1 to 15 are prompts: their first int is the op that the answer sends back; 16 to 18
+-- follow a prompt; from 20 they push the table's state.
 local CS = CS
 local Vector2 = CS.UnityEngine.Vector2
 
@@ -54,7 +54,8 @@ local function Enter(window)
     w:StartCoroutine(w:WindowEnter(window, Vector2(0, 0)))
 end
 
--- The rule of a choice (game/func) and its number, read from ints first and first + 1.
+-- A new choice's filters (InitChooseParam), with its rule (game/func) and the rule's number from
+-- ints first and first + 1 when given.
 local function Rule(m, first)
     local cards = Cards()
     cards:InitChooseParam()
