@@ -27,6 +27,7 @@ namespace GaldeTro.Tests
             GameManager.status = 0;
             GameManager.dataComplete = false;
             GameManager.send = true;
+            GameManager.reconnect = false;
             Program.Start(Host.NewData(), true);
             Assert.True(Host.StepUntil(() => SystemLogin.Instance != null && GameManager.status == 1 && Client.Instance.socket.Connected));
             Accept();

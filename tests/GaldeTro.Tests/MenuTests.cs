@@ -208,7 +208,6 @@ namespace GaldeTro.Tests
         public void StillInAGameRejoinsIt()
         {
             StartRequests();
-            GameManager.reconnect = false;
             Reply(4, 14);
             Assert.True(Host.StepUntil(() => SceneManager.ActiveSceneName == "Game"));
             Assert.True(GameManager.reconnect);
