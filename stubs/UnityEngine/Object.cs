@@ -124,14 +124,7 @@ namespace UnityEngine
 
         public Component AddComponent(Type type)
         {
-            if (type == typeof(Transform)) return m_Transform;
-            if (type == typeof(RectTransform))
-            {
-                if (m_Transform is RectTransform existing) return existing;
-                var rt = new RectTransform();
-                rt.TakeOver(m_Transform);
-                return rt;
-            }
+            if (type == typeof(Transform) || type == typeof(RectTransform)) return m_Transform;
             var c = (Component)Activator.CreateInstance(type, true);
             c.m_GameObject = this;
             m_Components.Add(c);
@@ -210,23 +203,6 @@ namespace UnityEngine
         [SerializeField] internal Vector3 m_Euler = Vector3.zero;
 
         internal Transform() { }
-
-        /// <summary>Used when a RectTransform replaces the plain Transform of an object.</summary>
-        internal void TakeOver(Transform old)
-        {
-            GameObject go = old.m_GameObject;
-            m_GameObject = go;
-            m_LocalPosition = old.m_LocalPosition;
-            m_LocalScale = old.m_LocalScale;
-            m_Euler = old.m_Euler;
-            m_Parent = old.m_Parent;
-            if (m_Parent != null) m_Parent.m_Children[m_Parent.m_Children.IndexOf(old)] = this;
-            foreach (Transform c in old.m_Children) { c.m_Parent = this; m_Children.Add(c); }
-            old.m_Children.Clear();
-            go.m_Components[go.m_Components.IndexOf(old)] = this;
-            go.m_Transform = this;
-            old.m_Destroyed = true;
-        }
 
         public Transform parent
         {
