@@ -639,7 +639,7 @@ public static class Program
     /// <summary>
     /// The parts of a player in the game beyond PlayerParts: the hero's name as Name/Text (its
     /// prefix) and Name/Name, the portrait Image and MaskList (SetDoubleHero finds them), the texts
-    /// inside their badges; the marks that show now and then start hidden.
+    /// inside their badges.
     /// </summary>
     private static void GamePlayerParts(params Player[] players)
     {
@@ -658,11 +658,6 @@ public static class Program
             Under(p.m_BuffSimple.transform, p.m_BuffSimpleText);
             Under(p.m_DEF.transform, p.m_DEFText);
             Under(p.ChatWindow.transform, p.ChatText);
-            foreach (GameObject part in new[] { p.m_Mask, p.m_Select, p.m_Link, p.m_Disappear, p.m_Turnover, p.m_BuffSimple, p.m_MarkSimple,
-                p.m_CardSimple, p.m_ChooseHeroTip, p.m_TuoGuan, p.m_DEF, p.ChatWindow, p.m_Progress.gameObject })
-            {
-                part.SetActive(false);
-            }
             foreach (Transform list in new[] { p.m_EquipList, p.m_DEquipList, p.m_JudgeList, p.m_SkillWord })
             {
                 for (int i = 0; i < list.childCount; i++) list.GetChild(i).gameObject.SetActive(false);
@@ -894,7 +889,7 @@ public static class Program
     /// <summary>
     /// The parts of a player card that Player and the menus find by name: five HP pips, five equip
     /// and disabled-equip slots (each with Text and Num), four judge icons, four skill words, and
-    /// the HP back, tier badge and its back.
+    /// the HP back, tier badge and its back; the marks that show now and then start hidden.
     /// </summary>
     private static void PlayerParts(params Player[] players)
     {
@@ -921,6 +916,11 @@ public static class Program
                 new GameObject(part, typeof(Image)).transform.SetParent(p.transform, false);
             }
         }
+            foreach (GameObject part in new[] { p.m_Mask, p.m_Select, p.m_Link, p.m_Disappear, p.m_Turnover, p.m_BuffSimple, p.m_MarkSimple,
+                p.m_CardSimple, p.m_ChooseHeroTip, p.m_TuoGuan, p.m_DEF, p.ChatWindow, p.m_Progress.gameObject })
+            {
+                part.SetActive(false);
+            }
     }
 
     /// <summary>A tab: a GameButton with the Image whose sprite shows whether it is the one chosen.</summary>

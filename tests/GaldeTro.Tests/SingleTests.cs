@@ -98,6 +98,8 @@ namespace GaldeTro.Tests
             Reply(9, 10, new[] { 4 }, "请选择武将", "caocao", "liubei");
             Assert.True(Host.StepUntil(() => Ref.HeroList.Count == 2));
             Assert.Equal("请选择武将", Ref.HeroTip.text);
+            // No card shows a mark before a pick.
+            Assert.DoesNotContain(Ref.HeroList, p => p.m_Select.activeSelf || p.m_Mask.activeSelf || p.m_Link.activeSelf);
             ConsoleInput.Click(Engine.Find("PlayerPrefab(Clone)#2"));
             Click("ConfirmChooseButton");
             Assert.Equal(new[] { 4 }, Expect(9, 4, "liubei"));
