@@ -1622,6 +1622,7 @@ public class ButtonMenu : ButtonCore
             return;
         }
 
+        Reference.ShopSkinDuoBaoContent.SetActive(false);
         Reference.ShopBuyContent.SetActive(true);
         Reference.ShopDuoBaoContent.SetActive(false);
 

@@ -158,6 +158,7 @@ namespace GaldeTro.Tests
             Click("ShopSkinDuoBao");
             Assert.True(Menu.ShopSkinDuoBaoContent.activeSelf);
             Click("ShopXianShiButton");
+            Assert.False(Menu.ShopSkinDuoBaoContent.activeSelf);
             Assert.Equal("diaochan 50,jie_zhaoyun 300,lvbu 150,simayi 100,xiaoqiao 50", Children("PriceList"));
 
             Click("PriceList/diaochan");
