@@ -316,18 +316,19 @@ public static class Program
             tab.gameObject.AddComponent<Image>();
         }
 
-        // Bans: pack tabs, tier tabs named as Core.TierTrans names them, mode tabs named by ban mode.
+        // Bans: pack tabs, tier tabs named and captioned as Core.TierTrans names them, mode tabs named by ban mode and captioned with it.
         Under(r.BanHeroWindow, r.BanWindowPackList, r.BanTierList.transform, r.BanWindowModeList, r.BanWindowSR);
         Under(r.BanTierList.transform, r.BanWindowColumnList);
         Under(r.BanWindowPackList, r.BanPackage);
         Under(r.BanWindowSR.transform, r.BanWindowContent);
         for (Tier tier = Tier.C; tier <= Tier.SSS; tier++)
         {
-            Labelled(NewTab(Core.TierTrans(tier), r.BanWindowColumnList));
+            Caption(NewTab(Core.TierTrans(tier), r.BanWindowColumnList), Core.TierTrans(tier));
         }
+        string[] banModes = { "2V2", "斗地主", "身份", "个战" };
         for (int i = 0; i < 4; i++)
         {
-            NewTab(i.ToString(), r.BanWindowModeList);
+            Caption(NewTab(i.ToString(), r.BanWindowModeList), banModes[i]);
         }
         Button banClose = NewButton("CloseBanHeroButton", r.BanHeroWindow), banTip = NewButton("BanTipButton", r.BanHeroWindow);
 
@@ -915,12 +916,12 @@ public static class Program
             {
                 new GameObject(part, typeof(Image)).transform.SetParent(p.transform, false);
             }
-        }
             foreach (GameObject part in new[] { p.m_Mask, p.m_Select, p.m_Link, p.m_Disappear, p.m_Turnover, p.m_BuffSimple, p.m_MarkSimple,
                 p.m_CardSimple, p.m_ChooseHeroTip, p.m_TuoGuan, p.m_DEF, p.ChatWindow, p.m_Progress.gameObject })
             {
                 part.SetActive(false);
             }
+        }
     }
 
     /// <summary>A tab: a GameButton with the Image whose sprite shows whether it is the one chosen.</summary>
@@ -939,6 +940,13 @@ public static class Program
             if (button.GetComponent<Image>() == null) button.gameObject.AddComponent<Image>();
             new GameObject("Text", typeof(TextMeshProUGUI)).transform.SetParent(button.transform, false);
         }
+    }
+
+    /// <summary>A tab with its caption as its child Text.</summary>
+    private static void Caption(Button tab, string caption)
+    {
+        Labelled(tab);
+        tab.transform.Find("Text").GetComponent<TextMeshProUGUI>().text = caption;
     }
 
     /// <summary>A group of hero cards: Label/Name, the List of cards and, in the catalogue, the collection Price button.</summary>
