@@ -32,7 +32,7 @@ end
 
 -- 3 the map state on entry: ints op, coins, the five equipment ids (weapon, head/shield, body,
 -- legs, accessory; 0 empty), then the bag's item ids from slot 1 (slots not given are empty);
--- strings the run's hero (empty: none yet), then its skills (up to three)
+-- strings the run's hero, then its skills (up to three)
 handlers[3] = function(m)
     local map, i = Map(), m.IntMsg
     GameManager.op = i[0]

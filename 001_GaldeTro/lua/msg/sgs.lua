@@ -86,7 +86,7 @@ end
 handlers[14] = function(m) Menu():Reconnect() end
 
 -- 22 the friend list: ints head and state of each friend (0 idle, 1 in a game, 2 asks to be a
--- friend, 4 offline); strings their names. An empty list clears the window.
+-- friend, -1 offline); strings their names. An empty list clears the window.
 handlers[22] = function(m)
     if m.StrMsg.Count == 0 then
         Menu():SetFriend("", 0, 3)
