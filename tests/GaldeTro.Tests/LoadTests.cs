@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.IO.Compression;
+using System.Net;
+using System.Net.Sockets;
 using System.Security.Cryptography;
 using System.Text;
 using GaldeTro.Scene;
@@ -110,16 +112,40 @@ namespace GaldeTro.Tests
             // 001_GaldeTro/update, which the game's build lays out; the tests run from tests/GaldeTro.Tests/bin/<config>/<tfm>.
             string fresh = Path.Combine(source, "fresh"), built = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../../001_GaldeTro/update"));
 
-            Program.Start(fresh, false, built);
-            Assert.True(Host.StepUntil(() => Shown(r => r.DownloadYesButton)));
-            Click(Refer.DownloadYesButton);
-            Assert.True(Host.StepUntil(() => SceneManager.ActiveSceneName == "Login"));
-            foreach (string file in Directory.GetFiles(built, "*", SearchOption.AllDirectories))
+            // In local mode, as the README's first run of a new process: the client connects before
+            // there is any Lua, and nothing is read from a bundle yet.
+            Asset.lua.Clear();
+            Bundle.data.Clear();
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 12437);
+            listener.Start();
+            try
             {
-                Assert.True(File.Exists(Path.Combine(fresh, Path.GetRelativePath(built, file))), file);
+                Program.Start(fresh, true, built);
+                Assert.True(Host.StepUntil(() => Shown(r => r.DownloadYesButton)));
+                Click(Refer.DownloadYesButton);
+                Assert.True(Host.StepUntil(() => SceneManager.ActiveSceneName == "Login"));
+                foreach (string file in Directory.GetFiles(built, "*", SearchOption.AllDirectories))
+                {
+                    Assert.True(File.Exists(Path.Combine(fresh, Path.GetRelativePath(built, file))), file);
+                }
+                Assert.Contains("msg/system", Asset.lua.Keys);
+                Assert.Equal(Manifest(built).Bundles, Manifest(Path.Combine(AppContext.BaseDirectory, "data")).Bundles);
+
+                // What read the empty folder is made again: HeroManager's img/player, and the client's
+                // connection with its message handler, which then sends its heartbeat.
+                Assert.NotNull(HeroManager.Instance.Glass0);
+                Socket server = null;
+                while (server?.RemoteEndPoint.ToString() != GaldeTro.Net.Client.Instance.socket.LocalEndPoint.ToString())
+                {
+                    Assert.True(Host.StepUntil(() => listener.Pending()));
+                    server = listener.AcceptSocket();
+                }
+                Assert.True(Host.StepUntil(() => server.Available >= 2));
             }
-            Assert.Contains("msg/system", Asset.lua.Keys);
-            Assert.Equal(Manifest(built).Bundles, Manifest(Path.Combine(AppContext.BaseDirectory, "data")).Bundles);
+            finally
+            {
+                listener.Stop();
+            }
         }
 
         [Fact]

@@ -76,6 +76,7 @@ namespace GaldeTro
                 Tip("正在加载…");
             }
             // Modules read before a Lua bundle was downloaded (TestSystem.Awake) are read again.
+            bool noLua = Asset.lua.Count == 0;
             if (downloaded.Exists(b => b.StartsWith("bin/")))
             {
                 Asset.lua.Clear();
@@ -91,6 +92,24 @@ namespace GaldeTro
             GameManager.Instance.Fonts.Clear();
             TestSystem.LoadFonts();
             DefaultFont = GameManager.Instance.Fonts["kaiti"];
+            // What read the data folder before the download is made again: the bundles opened
+            // (on an empty folder, HeroManager found no img/player), and the message handler of a
+            // client that the local test mode connected before there was any Lua.
+            foreach (string bundle in downloaded.Where(Bundle.HasBundle))
+            {
+                Bundle.data[bundle]?.Unload(false);
+                Bundle.data.Remove(bundle);
+            }
+            if (downloaded.Contains("img/player"))
+            {
+                Destroy(HeroManager.Instance);
+                gameObject.AddComponent<HeroManager>();
+            }
+            if (noLua && Client.Instance.isConnect)
+            {
+                Client.Instance.socket.Close();
+                yield return Client.Instance.Connect(true);
+            }
             yield return SceneLoginLoad();
         }
 
