@@ -127,7 +127,7 @@ namespace GaldeTro.Tests
             Click("EquipButton");
             ConsoleInput.Click(Engine.Find("E1"));
             Assert.Equal("铁剑（武器）", Ref.EquipTitle.text);
-            Assert.Equal("攻击范围+1。", Ref.EquipTipWindowText.text);
+            Assert.Equal("装上后攻击范围+1。", Ref.EquipTipWindowText.text);
             Host.StepUntil(() => false, 60);
             ConsoleInput.Click(Engine.Find("ItemParent/2"));
             Assert.Equal(new[] { 1, 1 }, Expect(9, 6));
