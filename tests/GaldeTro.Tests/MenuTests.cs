@@ -184,17 +184,23 @@ namespace GaldeTro.Tests
         [Fact]
         public void HelpTipsOpenAndClose()
         {
-            var tips = new[] { ("MoneyTipButton", "北宸券"), ("BaoHeTipButton", "北宸宝盒"), ("ShopButton", null), ("GemTipButton", "北宸钻"),
-                ("MintTipButton", "北宸宝结"), ("BanHeroButton", null), ("BanTipButton", "禁选") };
-            foreach ((string button, string start) in tips)
+            void Tip(string button, string start)
             {
                 Click(button);
-                if (start == null) continue;
                 Assert.True(Menu.TipWindow.activeSelf);
                 Assert.StartsWith(start, Menu.TipWindowText.text);
                 Click("CloseTipWindowButton");
                 Assert.False(Menu.TipWindow.activeSelf);
             }
+            Tip("MoneyTipButton", "北宸券");
+            Tip("BaoHeTipButton", "北宸宝盒");
+            Click("ShopButton");
+            Assert.True(Menu.ShopWindow.gameObject.activeSelf);
+            Tip("GemTipButton", "北宸钻");
+            Tip("MintTipButton", "北宸宝结");
+            Click("BanHeroButton");
+            Assert.True(Menu.BanHeroWindow.gameObject.activeSelf);
+            Tip("BanTipButton", "禁选");
         }
 
         [Fact]
