@@ -514,7 +514,7 @@ public static class Program
             Iden mark = new GameObject("Iden_" + idens[i], typeof(Image), typeof(Iden)).GetComponent<Iden>();
             mark.transform.SetParent(r.SetIdenWindow, false);
             mark.WindowIden = i + 1;
-            // A mark of the picker belongs to no seat.
+            // A mark of the picker holds my seat: clicked before any seat's mark, it opens the picker at mine.
             mark.Player = room.Self;
         }
         Under(r.SetIdenWindow, r.Identity);
