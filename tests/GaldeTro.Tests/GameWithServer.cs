@@ -84,18 +84,24 @@ namespace GaldeTro.Tests
         {
             while (true)
             {
-                Assert.True(Host.StepUntil(() => server.Available >= 2));
-                byte[] length = new byte[2];
-                server.Receive(length);
-                byte[] body = new byte[BitConverter.ToInt16(length, 0)];
-                for (int read = 0; read < body.Length; read += server.Receive(body, read, body.Length - read, SocketFlags.None)) { }
-                Message m = Message.Parser.ParseFrom(body);
+                Message m = Read();
                 if (m.Type != 2)
                 {
                     return m;
                 }
                 Reply(2, 0);
             }
+        }
+
+        /// <summary>The client's next message.</summary>
+        protected Message Read()
+        {
+            Assert.True(Host.StepUntil(() => server.Available >= 2));
+            byte[] length = new byte[2];
+            server.Receive(length);
+            byte[] body = new byte[BitConverter.ToInt16(length, 0)];
+            for (int read = 0; read < body.Length; read += server.Receive(body, read, body.Length - read, SocketFlags.None)) { }
+            return Message.Parser.ParseFrom(body);
         }
 
         /// <summary>Clicks once the button can be pressed again (buttons rest 0.5 s after a click).</summary>

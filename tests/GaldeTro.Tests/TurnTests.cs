@@ -131,6 +131,8 @@ namespace GaldeTro.Tests
             Click("m_SkillList/rende");
             Tap(Hand[0]);
             Tap(Hand[1]);
+            // The choice spans a heartbeat: it goes out, and the link holds after the choice.
+            AnswerHeartbeats(5);
             Assert.True(Host.StepUntil(() => Seat(4).Selectable));
             Tap(Room.Instance.Self);
             Assert.False(Room.Instance.Self.IsSelect);
@@ -139,6 +141,20 @@ namespace GaldeTro.Tests
             Message use = Expect(8, 1);
             Assert.Equal(new[] { 30, 11, 12, -1, 4 }, use.IntMsg);
             Assert.Equal("rende", use.StrMsg[2]);
+            AnswerHeartbeats(5);
+            Assert.False(listener.Pending());
+        }
+
+        /// <summary>Steps SECONDS of frames, answering the client's heartbeats (its other messages are passed over).</summary>
+        private void AnswerHeartbeats(float seconds)
+        {
+            for (float end = Time.time + seconds; Time.time < end; Engine.Step())
+            {
+                if (server.Available >= 2 && Read().Type == 2)
+                {
+                    Reply(2, 0);
+                }
+            }
         }
 
         [Fact]

@@ -134,7 +134,7 @@ namespace GaldeTro.Net
             while (isConnect)
             {
                 receive = false;
-                Core.Send(HeartDetectMessage);
+                Send(HeartDetectMessage);
                 yield return Config.wait_3s;
                 yield return Config.wait_1s;
                 if (!receive && GameManager.send)
