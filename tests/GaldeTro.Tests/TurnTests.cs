@@ -312,6 +312,18 @@ namespace GaldeTro.Tests
             Assert.Equal(new[] { 23, 24 }, CardManager.Instance.ClearCardList.list.Select(c => c.Id));
             Assert.Equal(21, Hand.Single().Id);
             Assert.True(Seat(4).IsDead);
+
+            // A buff shows its badge and side-panel line until it ends; a card buff shows its cards.
+            List<ExtraWdBase> panel = ExtraInfoWindow.Instance.Cache[3];
+            Reply(6, 30, new[] { 3, 1 }, "jiu");
+            Assert.True(Host.StepUntil(() => carol.m_BuffSimple.activeSelf));
+            Assert.Equal("酒", carol.m_BuffSimpleText.text);
+            Assert.EndsWith("+1", panel.OfType<ExtraStatusWindow>().Single().Text);
+            Reply(6, 30, new[] { 3 }, "jiu");
+            Assert.True(Host.StepUntil(() => !carol.m_BuffSimple.activeSelf));
+            Assert.Empty(panel.OfType<ExtraStatusWindow>());
+            Reply(6, 30, new[] { 2, 21 }, "muniuliuma");
+            Assert.True(Host.StepUntil(() => ExtraInfoWindow.Instance.Cache[2].OfType<ExtraCardWindow>().Any(w => w.CardList.list.Count == 1)));
         }
     }
 }

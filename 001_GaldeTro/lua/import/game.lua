@@ -1,6 +1,6 @@
 -- The Game scene's per-scene glue, run again at every scene change (Core.LoadScene). Room.Start
 -- calls SetPlayer with my seat's player: it fills the scene's card table (CardManager.GameCardList)
--- and the cards' names.
+-- and the cards' names and buffs.
 local CS = CS
 local CardType, RangeLimit = CS.CardType, CS.RangeLimit
 
@@ -46,7 +46,7 @@ local Trans = {
     cisha = "刺杀", cisha_info = "目标须额外弃置一张手牌才能用【闪】抵消的【杀】。",
     shan = "闪", shan_info = "抵消一张【杀】。",
     tao = "桃", tao_info = "回复1点体力；或令一名濒死的角色回复1点体力。",
-    jiu = "酒", jiu_info = "本回合下一张【杀】伤害+1；或濒死时回复1点体力。",
+    jiu = "酒", jiu_info = "本回合下一张【杀】伤害+1；或濒死时回复1点体力。", jiu_simple = "酒",
     wuzhongshengyou = "无中生有", wuzhongshengyou_info = "摸两张牌。",
     guohechaiqiao = "过河拆桥", guohechaiqiao_info = "弃置一名其他角色区域里的一张牌。",
     shunshouqianyang = "顺手牵羊", shunshouqianyang_info = "获得距离为1的一名角色区域里的一张牌。",
@@ -72,6 +72,15 @@ local Trans = {
     equip = "装备区", judge = "判定区", hand = "手牌",
 }
 
+-- The buffs' texts that carry their numbers (msg/run's 30): 酒's is the damage its next sha adds.
+local NumTrans = {
+    jiu_buff = function(nums) return "酒：本回合下一张【杀】伤害+" .. nums[0] end,
+}
+
+-- The buffs whose numbers are card ids, shown in the seat's side panel: false when only the seat
+-- and its teammates see the cards (those set face down under 木牛流马).
+local CardBuffs = { muniuliuma = false }
+
 function SetPlayer(self)
     local list = CS.CardManager.Instance.GameCardList
     for name, c in pairs(Cards) do
@@ -91,6 +100,12 @@ function SetPlayer(self)
     end
     for k, v in pairs(Trans) do
         CS.GameManager.Trans[k] = v
+    end
+    for k, v in pairs(NumTrans) do
+        CS.GameManager.NumTrans[k] = v
+    end
+    for k, v in pairs(CardBuffs) do
+        CS.HeroManager.Instance.CardBuffTip[k] = v
     end
     self.Name = CS.Data.name
 end
