@@ -1,6 +1,6 @@
 -- The Game scene's per-scene glue, run again at every scene change (Core.LoadScene). Room.Start
 -- calls SetPlayer with my seat's player: it fills the scene's card table (CardManager.GameCardList)
--- and the cards' names.
+-- and the cards' names and buffs.
 local CS = CS
 local CardType, RangeLimit = CS.CardType, CS.RangeLimit
 
@@ -46,7 +46,7 @@ local Trans = {
     cisha = "刺杀", cisha_info = "一种【杀】：目标出【闪】时还得多弃一张手牌才算挡下。",
     shan = "闪", shan_info = "用来挡下一张【杀】。",
     tao = "桃", tao_info = "受伤时回复1点体力；也可给濒死的角色回复1点。",
-    jiu = "酒", jiu_info = "本回合下一张【杀】多造成1点伤害；濒死时用则回复1点体力。",
+    jiu = "酒", jiu_info = "本回合下一张【杀】多造成1点伤害；濒死时用则回复1点体力。", jiu_simple = "酒",
     wuzhongshengyou = "无中生有", wuzhongshengyou_info = "从牌堆拿两张牌。",
     guohechaiqiao = "过河拆桥", guohechaiqiao_info = "拆掉另一名角色手牌、装备或判定区中的一张牌。",
     shunshouqianyang = "顺手牵羊", shunshouqianyang_info = "从距离1内的一名角色手牌、装备或判定区中拿走一张牌。",
@@ -72,6 +72,15 @@ local Trans = {
     equip = "装备区", judge = "判定区", hand = "手牌",
 }
 
+-- The buffs' texts that carry their numbers (msg/run's 30): 酒's is the damage its next sha adds.
+local NumTrans = {
+    jiu_buff = function(nums) return "酒：本回合下一张【杀】伤害+" .. nums[0] end,
+}
+
+-- The buffs whose numbers are card ids, shown in the seat's side panel: false when only the seat
+-- and its teammates see the cards (those set face down under 木牛流马).
+local CardBuffs = { muniuliuma = false }
+
 function SetPlayer(self)
     local list = CS.CardManager.Instance.GameCardList
     for name, c in pairs(Cards) do
@@ -91,6 +100,12 @@ function SetPlayer(self)
     end
     for k, v in pairs(Trans) do
         CS.GameManager.Trans[k] = v
+    end
+    for k, v in pairs(NumTrans) do
+        CS.GameManager.NumTrans[k] = v
+    end
+    for k, v in pairs(CardBuffs) do
+        CS.HeroManager.Instance.CardBuffTip[k] = v
     end
     self.Name = CS.Data.name
 end
