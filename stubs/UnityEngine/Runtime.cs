@@ -80,9 +80,10 @@ namespace UnityEngine
         static void Set(string key, string kind, string value)
         {
             Values[key] = new[] { kind, value };
-            string file = Path.Combine(Application.persistentDataPath, FileName);
-            File.WriteAllText(file, JsonSerializer.Serialize(Values));
+            Save();
         }
+
+        static void Save() => File.WriteAllText(Path.Combine(Application.persistentDataPath, FileName), JsonSerializer.Serialize(Values));
 
         static string Get(string key, string kind) =>
             Values.TryGetValue(key, out string[] v) && v.Length == 2 && v[0] == kind ? v[1] : null;
@@ -96,6 +97,11 @@ namespace UnityEngine
         public static void SetString(string key, string value) => Set(key, "s", value ?? "");
         public static void SetInt(string key, int value) => Set(key, "i", value.ToString(CultureInfo.InvariantCulture));
         public static void SetFloat(string key, float value) => Set(key, "f", value.ToString("R", CultureInfo.InvariantCulture));
+
+        public static void DeleteKey(string key)
+        {
+            if (Values.Remove(key)) Save();
+        }
     }
 
     public enum KeyCode

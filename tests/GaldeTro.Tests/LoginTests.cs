@@ -68,7 +68,8 @@ namespace GaldeTro.Tests
             Assert.Equal(new[] { "caocao", "liubei" }, Data.Heros);
             Assert.Equal("Alice", Login.m_NameText.text);
             Assert.True(Login.m_LoginSuccess.activeSelf);
-            Assert.Equal("abc12345", PlayerPrefs.GetString("password"));
+            Assert.Equal("alice12345", PlayerPrefs.GetString("account"));
+            Assert.False(PlayerPrefs.HasKey("password"));
 
             Click("m_EnterGameButton");
             Assert.True(Host.StepUntil(() => SceneManager.ActiveSceneName == "Menu"));

@@ -30,6 +30,7 @@ namespace GaldeTro.Net
         public static Client Instance;
 
         public bool isConnect;//是否连接到了服务器
+        public string password;//the last login's password, for the reconnect's login; kept in memory only
 
         public bool handleMsg = true;
         public bool isDownloadSuccess;
@@ -165,7 +166,7 @@ namespace GaldeTro.Net
             }
             else
             {
-                if (!PlayerPrefs.HasKey("account") || !PlayerPrefs.HasKey("password"))
+                if (!PlayerPrefs.HasKey("account") || password == null)
                 {
                     return;
                 }
@@ -194,7 +195,7 @@ namespace GaldeTro.Net
                 yield return null;
             }
             yield return Config.wait_1s;
-            Core.Send(Core.CreateMessage(1, 9, PlayerPrefs.GetString("account"), PlayerPrefs.GetString("password")));
+            Core.Send(Core.CreateMessage(1, 9, PlayerPrefs.GetString("account"), password));
             float time = 0f;
             GameManager.dataComplete = false;
             GameManager.send = false;

@@ -57,7 +57,9 @@ namespace GaldeTro.Scene
         public void SaveAccount()
         {
             PlayerPrefs.SetString("account", m_ButtonLogin.m_Account.text);
-            PlayerPrefs.SetString("password", m_ButtonLogin.m_Password.text);
+            // The password stays in memory for this run (the reconnect's login), not on the device.
+            Net.Client.Instance.password = m_ButtonLogin.m_Password.text;
+            PlayerPrefs.DeleteKey("password");
         }
     }
 }

@@ -53,9 +53,9 @@ namespace GaldeTro.UI
             {
                 m_Account.text = PlayerPrefs.GetString("account");
             }
-            if (PlayerPrefs.HasKey("password"))
+            if (Net.Client.Instance.password != null)
             {
-                m_Password.text = PlayerPrefs.GetString("password");
+                m_Password.text = Net.Client.Instance.password;
             }
             if (PlayerPrefs.HasKey("fps"))
             {
