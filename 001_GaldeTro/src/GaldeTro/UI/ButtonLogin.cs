@@ -171,7 +171,7 @@ namespace GaldeTro.UI
 
         public void DetectVerifyCode(string text, TextMeshProUGUI tip)
         {
-            if (!Core.IsOnlyNumString(text))
+            if (!Core.IsOnlyNumString(text) || text.Length != 6)
             {
                 tip.text = "验证码应该是一个六位数字";
                 return;
@@ -203,7 +203,7 @@ namespace GaldeTro.UI
             }
 
             float time = 0;
-            while(time < 10000f && !GameManager.dataComplete)
+            while(time < 10f && !GameManager.dataComplete)
             {
                 time += Time.deltaTime;
                 yield return null;
@@ -212,6 +212,7 @@ namespace GaldeTro.UI
             if (!GameManager.dataComplete)
             {
                 SystemLogin.Instance.Tip("与服务器通讯出现问题");
+                SetEnableButton(true);
             }
             else
             {
