@@ -56,6 +56,8 @@ namespace GaldeTro.Tests
             Click("m_loginGameButton");
             Message login = Receive();
             Assert.Equal((1, 9), (login.Type, login.SubType));
+            // A reply that its handler cannot read (no account) is dropped; the next is handled.
+            Reply(1, 6);
             Reply(1, 2);
             AssertTip("账号或密码错误");
 

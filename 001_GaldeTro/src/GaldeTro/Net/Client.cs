@@ -50,7 +50,7 @@ namespace GaldeTro.Net
             try
             {
                 isConnect = false;
-                handler.Quests.Clear();
+                handler?.Quests.Clear();
                 socket.Dispose();
                 socket = null;
             }
@@ -250,8 +250,8 @@ namespace GaldeTro.Net
                 }
                 catch (Exception ex)
                 {
+                    // The message that failed is written down and dropped; the next ones are handled.
                     Core.WriteTextToFile("error.txt", ex.Message);
-                    yield break;
                 }
                 yield return null;
             }
@@ -535,6 +535,7 @@ namespace GaldeTro.Net
             {
                 Debug.Log("下载失败");
             }
+            request.Dispose();
             isDownloading = false;
         }
 
