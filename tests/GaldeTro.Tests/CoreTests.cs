@@ -79,12 +79,13 @@ namespace GaldeTro.Tests
         {
             string data = Host.NewData();
             Bundle.data.Clear();
-            for (int i = 1; i <= 7; i++)
+            void Pack(int i)
             {
                 using (ZipArchive zip = ZipFile.Open(Path.Combine(data, "pack" + i), ZipArchiveMode.Create))
                 using (StreamWriter w = new StreamWriter(zip.CreateEntry("note.txt").Open()))
                     w.Write("pack " + i);
             }
+            for (int i = 1; i <= 7; i++) Pack(i);
 
             for (int i = 1; i <= 6; i++) Assert.Equal("pack " + i, Asset.GetAsset<TextAsset>("pack" + i + "/note").text);
             Assert.Equal("pack 7", Asset.GetAsset<TextAsset>("pack7/note").text);
@@ -93,6 +94,12 @@ namespace GaldeTro.Tests
             Assert.False(Bundle.HasBundle("pack1"));
             Assert.True(Bundle.HasBundle("pack2"));
             Assert.True(Bundle.HasBundle("pack7"));
+
+            // A bundle file that is missing gives no asset and is not kept, so it opens once it is there.
+            Assert.Null(Asset.GetAsset<TextAsset>("pack8/note"));
+            Assert.False(Bundle.HasBundle("pack8"));
+            Pack(8);
+            Assert.Equal("pack 8", Asset.GetAsset<TextAsset>("pack8/note").text);
             Bundle.RemoveAllBundle();
         }
     }

@@ -20,8 +20,9 @@ namespace GaldeTro
             {
                 AddBundle(d);
             }
-            // A path ending in '/' still opens the bundle but returns null.
-            return f?.Length>0? data[d].LoadAsset<T>(f):default;
+            // A path ending in '/' still opens the bundle but returns null, and so does a bundle
+            // that could not be opened (it is tried again on the next call).
+            return f?.Length>0 && data.ContainsKey(d)? data[d].LoadAsset<T>(f):default;
         }
 
         public static void AddBundle(string path)
@@ -34,7 +35,7 @@ namespace GaldeTro
                 data.RemoveAt(0);
             }
             AssetBundle a = LoadFromFile(path);
-            data.Add(path, a);
+            if (a != null) data.Add(path, a);
         }
 
         public static void RemoveAllBundle()

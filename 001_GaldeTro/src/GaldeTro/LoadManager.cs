@@ -97,7 +97,7 @@ namespace GaldeTro
             // client that the local test mode connected before there was any Lua.
             foreach (string bundle in downloaded.Where(Bundle.HasBundle))
             {
-                Bundle.data[bundle]?.Unload(false);
+                Bundle.data[bundle].Unload(false);
                 Bundle.data.Remove(bundle);
             }
             if (downloaded.Contains("img/player"))
