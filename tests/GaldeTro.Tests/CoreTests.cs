@@ -59,6 +59,8 @@ namespace GaldeTro.Tests
             Data.Ban["caocao"] = new List<byte> { 23 };
             Assert.True(Core.IsBan("caocao", 2, (Tier)3));
             Assert.False(Core.IsBan("caocao", 3, (Tier)2));
+            // A lookup that fails again after the cache is emptied throws, once.
+            Assert.ThrowsAny<System.Exception>(() => Core.GetSkill(null));
         }
 
         [Fact]

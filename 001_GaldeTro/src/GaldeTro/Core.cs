@@ -295,6 +295,13 @@ namespace GaldeTro
                 skinpath = GetDirectoryName(path);
                 skinbundle = ab;
             }
+            // A bundle that could not be opened ends this load, and the next one tries again.
+            if (ab == null)
+            {
+                skinpath = null;
+                isLoadSkin = false;
+                yield break;
+            }
             Sprite skinSprite = null;
             AssetBundleRequest asset = ab.LoadAssetAsync<Sprite>(Path.GetFileName(path));
             yield return asset;
@@ -470,7 +477,8 @@ namespace GaldeTro
                 }
             }
             trynum = 0;
-            if (load)
+            // A clip loaded with load, now or earlier, plays from the cache.
+            if (AudioPlayer.Instance.cache.ContainsKey(path))
             {
                 AudioPlayer.Instance.PlaySE(AudioPlayer.Instance.cache[path]);
             }
@@ -554,9 +562,10 @@ namespace GaldeTro
             }
             catch
             {
-                // On any exception the cache is emptied and the lookup retried once from scratch.
+                // On any exception the cache is emptied and the lookup retried once from scratch;
+                // a second exception goes to the caller.
                 SkillCache.Clear();
-                return GetSkill(name);
+                return SkillManager.Instance.SkillList.TryGetValue(name, out Skill retried) ? retried : null;
             }
         }
 
@@ -667,7 +676,7 @@ namespace GaldeTro
                 }
                 // All "black" text becomes "white", including names produced by the translations
                 // above.
-                while (cur.IndexOf("black") > 0)
+                while (cur.IndexOf("black") >= 0)
                 {
                     cur = cur.Replace("black", "white");
                 }
@@ -769,7 +778,7 @@ namespace GaldeTro
             Player.IsLinkSelect = false;
             GameManager.ReloadLua("import/game");
             GameManager.ReloadLua("import/system");
-            SceneManager.LoadScene(scene, LoadSceneMode.Single);
+            SceneManager.LoadScene(scene, mode);
             Client.Instance.handleMsg = false;
             foreach(var pair in cache)
             {
