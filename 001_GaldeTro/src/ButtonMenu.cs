@@ -579,7 +579,8 @@ public class ButtonMenu : ButtonCore
             // 目标皮肤是否为联动皮肤
             if (ClickPlayer.Skin > 1000)
             {
-                StartCoroutine(HeroManager.Instance.PlayShareSkill(name, ClickPlayer.Skin, specialSkillPlayListern[UnityEngine.Random.Range(0, specialSkillPlayListern.Count)] ?? "", $"skill{data}/{specialSkillPlayListern[UnityEngine.Random.Range(0, specialSkillPlayListern.Count)] ?? ""}", false));
+                string line = specialSkillPlayListern[UnityEngine.Random.Range(0, specialSkillPlayListern.Count)] ?? "";
+                StartCoroutine(HeroManager.Instance.PlayShareSkill(name, ClickPlayer.Skin, line, $"skill{data}/{line}", false));
             }
             // 目标皮肤是否为外转皮肤
             else if (Core.IsConvertSkin(ClickPlayer.Skin))
@@ -1450,6 +1451,7 @@ public class ButtonMenu : ButtonCore
 
                 Transform price = i == 0 ? Reference.PriceDisplay : Instantiate(Reference.PriceDisplay, Reference.PriceList);
                 price.gameObject.SetActive(true);
+                price.GetComponent<GameButton>().onClick.RemoveListener(PriceOnClck);
                 price.GetComponent<GameButton>().onClick.AddListener(PriceOnClck);
                 price.name = xsbh.Key;
                 price.Find("Image").GetComponent<Image>().sprite = Asset.GetAsset<Sprite>("img/menu/gem");
@@ -1503,6 +1505,7 @@ public class ButtonMenu : ButtonCore
 
                 Transform price = i == 0 ? Reference.PriceDisplay : Instantiate(Reference.PriceDisplay, Reference.PriceList);
                 price.gameObject.SetActive(true);
+                price.GetComponent<GameButton>().onClick.RemoveListener(PriceOnClck);
                 price.GetComponent<GameButton>().onClick.AddListener(PriceOnClck);
                 price.name = xsbh.Key;
                 price.Find("Image").GetComponent<Image>().sprite = Asset.GetAsset<Sprite>("img/ui/coin");
@@ -1584,6 +1587,7 @@ public class ButtonMenu : ButtonCore
                 Transform price = i == 0 ? Reference.PriceDisplay : Instantiate(Reference.PriceDisplay, Reference.PriceList);
                 price.name = xsbh.Key;
                 price.gameObject.SetActive(true);
+                price.GetComponent<GameButton>().onClick.RemoveListener(PriceOnClck);
                 price.GetComponent<GameButton>().onClick.AddListener(PriceOnClck);
                 price.Find("Image").GetComponent<Image>().sprite = Asset.GetAsset<Sprite>("img/menu/mint");
                 price.Find("Image").Find("Text").GetComponent<TextMeshProUGUI>().text = xsbh.Value.ToString();
@@ -1682,6 +1686,7 @@ public class ButtonMenu : ButtonCore
                 Transform price = i == 0 ? Reference.PriceDisplay : Instantiate(Reference.PriceDisplay, Reference.PriceList);
                 price.name = xsbh.Key;
                 price.gameObject.SetActive(true);
+                price.GetComponent<GameButton>().onClick.RemoveListener(PriceOnClck);
                 price.GetComponent<GameButton>().onClick.AddListener(PriceOnClck);
                 price.Find("Image").GetComponent<Image>().sprite = Asset.GetAsset<Sprite>("img/menu/fuel1");
                 price.Find("Image").Find("Text").GetComponent<TextMeshProUGUI>().text = xsbh.Value.ToString();

@@ -124,7 +124,8 @@ public class HeroHead : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, I
                 else
                 {
                     // Counts only heroes that have Tiers and are in Data.Heros, checking bans at
-                    // Tier.SSS. Banning is refused when heroNum - unBanNum is 60 or less.
+                    // Tier.SSS. Banning is refused when unBanNum, the heroes not banned, is 60 or
+                    // less.
                     int heroNum = 0, unBanNum = 0;
                     foreach (var pair in HeroManager.Instance.HeroList)
                     {
@@ -133,7 +134,7 @@ public class HeroHead : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, I
                         heroNum++;
                         if (!Core.IsBan(pair.Key, bm.BanMode, Tier.SSS)) unBanNum++;
                     }
-                    if (heroNum - unBanNum <= 60)
+                    if (unBanNum <= 60)
                     {
                         SystemMenu.Instance.Alert("当前可禁用数不足，您当前拥有" + heroNum + "个角色");
                         return;

@@ -273,7 +273,7 @@ public class SystemMenu : MonoBehaviour
             // The badge shows the highest tier byte in Tiers, never lower than C. Tier bytes above
             // 3 get a double-width badge.
             Tier tt = Tier.C;//循环角色的所有强度 从C开始
-            foreach (Tier t in Core.GetHero(rs[0]).Tiers)
+            foreach (Tier t in Core.GetHero(rs[0]).Tiers ?? new Tier[0])
             {
                 if ((byte)t > (byte)tt)
                 {
@@ -322,7 +322,7 @@ public class SystemMenu : MonoBehaviour
                 Reference.HeroGets[i].gameObject.SetActive(true);
                 Reference.HeroGets[i].SetHero(rs[i - 1]);
                 Tier tt = Tier.C;//循环角色的所有强度 从C开始
-                foreach (Tier t in Core.GetHero(rs[i - 1]).Tiers)
+                foreach (Tier t in Core.GetHero(rs[i - 1]).Tiers ?? new Tier[0])
                 {
                     if ((byte)t > (byte)tt)
                     {

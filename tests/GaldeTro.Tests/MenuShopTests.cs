@@ -179,6 +179,13 @@ namespace GaldeTro.Tests
             Assert.True(Host.StepUntil(() => Menu.HeroGetWindow.gameObject.activeSelf));
             Assert.Equal(("guanyu", "4"), (Menu.HeroGets[0].Hero, Text("0/repeat/Text")));
             Click("CloseHeroGetButton");
+            // A hero without tiers (wolong) gets the C badge, and as it is new, no refund.
+            Click("ShopDuoBaoOneButton");
+            Assert.Equal("4 10 1 | ", Next());
+            Reply(4, 10, null, "wolong");
+            Assert.True(Host.StepUntil(() => Menu.HeroGets[0].Hero == "wolong" && !Menu.HeroGets[0].transform.Find("repeat").gameObject.activeSelf));
+            Assert.Equal(GameManager.TierSprites[Tier.C], Menu.HeroGets[0].transform.Find("Tier").GetComponent<UnityEngine.UI.Image>().sprite);
+            Click("CloseHeroGetButton");
             Click("ShopDuoBaoFiveButton");
             Assert.Equal("4 10 5 | ", Next());
             Reply(4, 10, null, "lvbu", "caocao", "diaochan", "zuoci", "simayi");
@@ -226,6 +233,14 @@ namespace GaldeTro.Tests
             Assert.False(Menu.BanWindowColumnList.gameObject.activeInHierarchy);
             Press("BanWindowContent/caocao");
             AssertAlert("当前可禁用数不足，您当前拥有7个角色");
+            // With more than 60 owned heroes not banned, mode 3 bans.
+            for (int i = 0; i < 60; i++)
+            {
+                HeroManager.Instance.HeroList["caocao" + i] = Core.GetHero("caocao");
+                Data.Heros.Add("caocao" + i);
+            }
+            Press("BanWindowContent/caocao");
+            Assert.Equal("4 12 1,36 | caocao", Next());
         }
     }
 }
