@@ -148,7 +148,7 @@ public class CardManager : MonoBehaviour
         sortTime = 1;
         list.Sort((a, b) =>
         {
-            if (SystemGame.Instance.tempCard.Contains(a)) return 1;
+            if (SystemGame.Instance.tempCard.Contains(a)) return SystemGame.Instance.tempCard.Contains(b) ? 0 : 1;
             if (SystemGame.Instance.tempCard.Contains(b)) return -1;
             CardType atype = a.Info.Name.GetGameCard().type;
             CardType btype = b.Info.Name.GetGameCard().type;
@@ -233,9 +233,9 @@ public class CardManager : MonoBehaviour
                 Cache.Instance.Destroy(c2);
             }
             Card c = Cache.Instance.Create(player.HandCard[i], m_CardList);
-            // Once any card in this call came from the discard area, fromClear stays true. Every
-            // later card in the call is then shown face up.
-            if (!fromClear && !visual)
+            // A card that came from the discard area was seen there, so it stays face up; the
+            // others are face down unless visual.
+            if (index < 0 && !visual)
             {
                 c.SetCardBack();
             }

@@ -77,7 +77,8 @@ public class SkillManager : MonoBehaviour
                 // A card skill needs at least num cards in its region and a passing filter. It
                 // also needs at least one listed card that Room.CanUse accepts. When
                 // extra.NoUseCount is set, that CanUse check is skipped, so any listed card is
-                // enough. An empty card list leaves the button disabled.
+                // enough. An empty card list leaves the button disabled, and so do too few cards when
+                // the skill has no content.
                 if(status.card != null && Room.Instance.Self.CountCardWhenUse(status.region,period == Period.OutCard) >= status.num)
                 {
                     bool k = false;
@@ -132,6 +133,10 @@ public class SkillManager : MonoBehaviour
                             j.Value.interactable = false;
                         }
                     }
+                }
+                else if(status.card != null)
+                {
+                    j.Value.interactable = false;
                 }
             }
             else

@@ -538,7 +538,11 @@ public class SystemGame : MonoBehaviour
                         foreach (var item in hero.Skin)
                         {
                             if (item < 1000)
+                            {
                                 allnum++;
+                                if (Core.HasSkin(heroKey, item))
+                                    hasnum++;
+                            }
                         }
                     }
                     if (allnum > 0 && hasnum == allnum)
@@ -932,8 +936,9 @@ public class SystemGame : MonoBehaviour
             yield return null;
         }
         m_img.GetComponent<Image>().sprite = (sprite.asset as Sprite);
-        // Passing false keeps the sprite loaded above after the bundle unloads.
-        task.assetBundle.UnloadAsync(false);
+        // Passing false keeps the sprite loaded above after the bundle unloads. The next load
+        // waits for the unload, since it may open the same file.
+        yield return task.assetBundle.UnloadAsync(false);
         setTask = false;
     }
 

@@ -302,6 +302,7 @@ public class Window : MonoBehaviour
     {
         ReferenceGame Reference = SystemGame.Instance.Reference;
         ConfirmButton = Reference.SortCardWindow.Find("Confirm").GetComponent<Button>();
+        target = Core.GetPlayer(seat);
 
         int i = 0;
         ControlRange = new Vector2Int(num1, num2);
@@ -481,6 +482,7 @@ public class Window : MonoBehaviour
     public void CreateFenPeiWindow(int seat, bool visual, string lable, string tip, string main, string[] names)
     {
         ClearCache();
+        target = Core.GetPlayer(seat);
         IsFenPei = true;
         // FenPeiNum is shared with the hero window. SendChooseHeroMsg reads whatever value the
         // last built window left here.
@@ -879,6 +881,7 @@ public class Window : MonoBehaviour
     public void CreateChooseDoubleCardsWindow(int seat, bool visual, List<CardInfo> cards1, List<CardInfo> cards2, int num, int num2, string label, string tip, string upname, string downname, bool choose,int advisual)
     {
         ClearCache();
+        target = Core.GetPlayer(seat);
         HandleDoubleChoose = choose;
         IsFenPei = false;
         SystemGame.Instance.cardRange = new Vector2Int(num, num2);
@@ -1362,8 +1365,8 @@ public class Window : MonoBehaviour
             if (!visual)
             {
                 // A card stays face up in a hidden list only if Room.Instance.Self may see it and
-                // target is set and lacks the "hidevh" buff. target is only set by the middle and
-                // full card windows, so other windows read whatever player was set last.
+                // target, the player each window sets (the cards' owner, or the window's seat),
+                // lacks the "hidevh" buff.
                 if (card.Info.IsVisual(Room.Instance.Self) && target != null && !target.HasBuff("hidevh"))
                 {
                     if(testcard == null) { testcard = new List<Card>(); }

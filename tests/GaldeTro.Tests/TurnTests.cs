@@ -310,6 +310,12 @@ namespace GaldeTro.Tests
             Assert.Null(carol.EquipCard[3]);
             Assert.False(carol.Equip[3].activeSelf);
             Assert.Equal(new[] { 23, 24 }, CardManager.Instance.ClearCardList.list.Select(c => c.Id));
+            // Carol draws the discarded 23 and an unseen card: only 23 flies face up.
+            Reply(6, 22, new[] { 3, 23, 4, 9, 31, 1, 2 }, "chitu", "sha");
+            Transform flying = CardManager.Instance.m_CardList;
+            Card Drawn(int id) => Enumerable.Range(0, flying.childCount).Select(k => flying.GetChild(k).GetComponent<Card>()).FirstOrDefault(c => c.gameObject.activeSelf && c.Id == id);
+            Assert.True(Host.StepUntil(() => Drawn(31) != null));
+            Assert.Equal((false, true), (Drawn(23).m_Image.sprite == Reference.CardBack, Drawn(31).m_Image.sprite == Reference.CardBack));
             Assert.Equal(21, Hand.Single().Id);
             Assert.True(Seat(4).IsDead);
 
