@@ -18,8 +18,8 @@ public class VideoPrepare : MonoBehaviour
     }
     void Start()
     {
-        // The switch point is half of the first clip's frame count, taken once at start and used
-        // for both players. For example, 300 frames gives 150.
+        // The switch point is half of the playing clip's frame count, taken here for the first
+        // and at each swap for the next. For example, 300 frames gives 150.
         frame = (long)player[0].frameCount / 2;
     }
 
@@ -44,8 +44,10 @@ public class VideoPrepare : MonoBehaviour
             // one is in view. The swap happens in the frame the old clip stops playing.
             NewlyVideo.transform.localPosition = new Vector3(0, 0, 0);
             NewlyVideo.Play();
-            // The flag flips here so the next Update treats the new player as the older one.
+            // The flag flips here so the next Update treats the new player as the older one, and
+            // the switch point becomes half of its clip.
             isFirstPlaying = !isFirstPlaying; //设置当前播放的视频
+            frame = (long)NewlyVideo.frameCount / 2;
             OlderVideo.transform.localPosition = new Vector3(100, 100, 0);
         }
 

@@ -35,7 +35,8 @@ public static class Data
 }
 
 /// <summary>
-/// One row of the friend list. status: 0 idle, 1 in game, 2 request, 3 clear, 4 offline.
+/// One row of the friend list. status: 0 idle, 1 in game, 2 request, -1 offline (SetFriend's 3
+/// clears the list).
 /// </summary>
 public class Friend
 {
