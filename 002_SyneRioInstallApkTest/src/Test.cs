@@ -29,9 +29,14 @@ namespace SyneRio.InstallApk.Test
             {
                 // On Android the streaming assets live inside the app package, so they are read
                 // through UnityWebRequest rather than System.IO.
-                var request = UnityWebRequest.Get(Application.streamingAssetsPath + "/AAA.apk");
-                yield return request.SendWebRequest();
-                System.IO.File.WriteAllBytes(Application.persistentDataPath + "/AAA.apk", request.downloadHandler.data);
+                using (var request = UnityWebRequest.Get(Application.streamingAssetsPath + "/AAA.apk"))
+                {
+                    yield return request.SendWebRequest();
+                    if (request.result == UnityWebRequest.Result.Success)
+                        System.IO.File.WriteAllBytes(Application.persistentDataPath + "/AAA.apk", request.downloadHandler.data);
+                    else
+                        print(request.error);
+                }
             }
             else
             {

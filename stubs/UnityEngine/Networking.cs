@@ -60,6 +60,8 @@ namespace UnityEngine.Networking
 
         public Result result => m_Result;
 
+        public string error => m_Error;
+
         public DownloadHandler downloadHandler { get; set; }
 
         public UnityWebRequestAsyncOperation SendWebRequest()
