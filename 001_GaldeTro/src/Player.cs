@@ -247,38 +247,30 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
                 // with no "_info" text. Then come temp skills not already listed through Skills.
                 if (GameManager.status >= 500)
                 {
-                    using (Dictionary<string, short>.KeyCollection.Enumerator enumerator4 = this.Skills.Keys.GetEnumerator())
+                    foreach (string skill3 in this.Skills.Keys)
                     {
-                        while (enumerator4.MoveNext())
+                        string text = skill3 + "_info";
+                        string trans = Core.GetTrans(text);
+                        if (!Core.GetHero(this.Hero).Skill.Contains(skill3) && !CardManager.Instance.GameCardList.Keys.Contains(skill3) && trans != text)
                         {
-                            string skill3 = enumerator4.Current;
-                            string text = skill3 + "_info";
-                            string trans = Core.GetTrans(text);
-                            if (!Core.GetHero(this.Hero).Skill.Contains(skill3) && !CardManager.Instance.GameCardList.Keys.Contains(skill3) && trans != text)
-                            {
-                                str = str + "<b>" + Core.GetTrans(skill3) + "</b>：" + Core.GetTrans(text) + "\n";
-                            }
+                            str = str + "<b>" + Core.GetTrans(skill3) + "</b>：" + Core.GetTrans(text) + "\n";
                         }
-                        foreach (string text2 in this.TempSkill)
+                    }
+                    foreach (string text2 in this.TempSkill)
+                    {
+                        string text3 = text2 + "_info";
+                        string trans2 = Core.GetTrans(text3);
+                        if (!Core.GetHero(this.Hero).Skill.Contains(text2) && trans2 != text3 && !this.Skills.ContainsKey(text2) && !CardManager.Instance.GameCardList.Keys.Contains(text2))
                         {
-                            string text3 = text2 + "_info";
-                            string trans2 = Core.GetTrans(text3);
-                            if (!Core.GetHero(this.Hero).Skill.Contains(text2) && trans2 != text3 && !this.Skills.ContainsKey(text2) && !CardManager.Instance.GameCardList.Keys.Contains(text2))
-                            {
-                                str = str + "<b>" + Core.GetTrans(text2) + "</b>" + (this.NoEffectSkill.Contains(text2) ? "（已失效）" : "") + "：" + Core.GetTrans(text3) + "\n";
-                            }
+                            str = str + "<b>" + Core.GetTrans(text2) + "</b>" + (this.NoEffectSkill.Contains(text2) ? "（已失效）" : "") + "：" + Core.GetTrans(text3) + "\n";
                         }
                     }
                 }
                 if (InWindow)
                 {
-                    using (List<string>.Enumerator enumerator5 = Core.GetHero(Hero).Skill.ToList().GetEnumerator())
+                    foreach (string skill4 in Core.GetHero(Hero).Skill.ToList())
                     {
-                        while (enumerator5.MoveNext())
-                        {
-                            string skill4 = enumerator5.Current;
-                            str = str + "<b>" + Core.GetTrans(skill4) + "</b>：" + Core.GetTrans(skill4 + "_info") + "\n";
-                        }
+                        str = str + "<b>" + Core.GetTrans(skill4) + "</b>：" + Core.GetTrans(skill4 + "_info") + "\n";
                     }
                 }
                 // The tip goes to SystemMenu below status 500, to SingleManager at 150 with that
@@ -291,18 +283,14 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
                     }
                     else
                     {
-                        using (List<string>.Enumerator enumerator6 = SingleManager.Instance.Skills.ToList().GetEnumerator())
+                        foreach (string s in SingleManager.Instance.Skills.ToList())
                         {
-                            while (enumerator6.MoveNext())
+                            if (!(s == ""))
                             {
-                                string s = enumerator6.Current;
-                                if (!(s == ""))
+                                string key = s + "_info";
+                                if (!(Core.GetTrans(key) == key))
                                 {
-                                    string key = s + "_info";
-                                    if (!(Core.GetTrans(key) == key))
-                                    {
-                                        str = str + "<b>" + Core.GetTrans(s) + "</b>：" + Core.GetTrans(key) + "\n";
-                                    }
+                                    str = str + "<b>" + Core.GetTrans(s) + "</b>：" + Core.GetTrans(key) + "\n";
                                 }
                             }
                         }
@@ -389,15 +377,11 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
     /// </summary>
     public void ForeachBuff(string name, Action<List<int>> action)
     {
-        using (Dictionary<string, List<int>>.Enumerator enumerator = Buffs.GetEnumerator())
+        foreach (KeyValuePair<string, List<int>> keyValuePair in Buffs)
         {
-            while (enumerator.MoveNext())
+            if (keyValuePair.Key == name)
             {
-                KeyValuePair<string, List<int>> keyValuePair = enumerator.Current;
-                if (keyValuePair.Key == name)
-                {
-                    action(keyValuePair.Value);
-                }
+                action(keyValuePair.Value);
             }
         }
     }
@@ -595,26 +579,22 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
                         playerHead.Hero.sprite = GaldeTro.Asset.GetAsset<Sprite>("img/head" + ((Core.GetHero(value).Data == 0) ? "" : Core.GetHero(value).Data.ToString()) + "/" + value);
                     }
                 }
-                using (List<ExtraWdBase>.Enumerator enumerator2 = ExtraInfoWindow.Instance.Cache[SeatId].GetEnumerator())
+                foreach (ExtraWdBase extraWdBase in ExtraInfoWindow.Instance.Cache[SeatId])
                 {
-                    while (enumerator2.MoveNext())
+                    if (extraWdBase.Name == "equip")
                     {
-                        ExtraWdBase extraWdBase = enumerator2.Current;
-                        if (extraWdBase.Name == "equip")
-                        {
-                            ((ExtraCardWindow)extraWdBase).NameText.text = Core.GetTrans(Hero) + "的装备";
-                        }
-                        else if (extraWdBase.Name == "judge")
-                        {
-                            ((ExtraCardWindow)extraWdBase).NameText.text = Core.GetTrans(Hero) + "的判定区";
-                        }
-                        else if (extraWdBase.Name == "hand")
-                        {
-                            ((ExtraCardWindow)extraWdBase).NameText.text = Core.GetTrans(Hero) + "的手牌";
-                        }
+                        ((ExtraCardWindow)extraWdBase).NameText.text = Core.GetTrans(Hero) + "的装备";
                     }
-                    return;
+                    else if (extraWdBase.Name == "judge")
+                    {
+                        ((ExtraCardWindow)extraWdBase).NameText.text = Core.GetTrans(Hero) + "的判定区";
+                    }
+                    else if (extraWdBase.Name == "hand")
+                    {
+                        ((ExtraCardWindow)extraWdBase).NameText.text = Core.GetTrans(Hero) + "的手牌";
+                    }
                 }
+                return;
             }
         }
     }
@@ -752,31 +732,27 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
             // way are not touched.
             if (!Card.IsChoose && CardManager.Instance.UseCardTargetFilter != null)
             {
-                using (Dictionary<int, Player>.ValueCollection.Enumerator enumerator3 = Room.Instance.PlayerList.Values.GetEnumerator())
+                foreach (Player player in Room.Instance.PlayerList.Values)
                 {
-                    while (enumerator3.MoveNext())
+                    if (player.Selectable)
                     {
-                        Player player = enumerator3.Current;
-                        if (player.Selectable)
-                        {
-                            if (!player.IsSelect)
-                            {
-                                player.Selectable = CardManager.Instance.UseCardTargetFilter(player);
-                                if (!player.Selectable)
-                                {
-                                    player.SetMask(true);
-                                    CardManager.Instance.UseCardTargetCache.Add(player);
-                                }
-                            }
-                        }
-                        else if (CardManager.Instance.UseCardTargetCache.Contains(player))
+                        if (!player.IsSelect)
                         {
                             player.Selectable = CardManager.Instance.UseCardTargetFilter(player);
-                            if (player.Selectable)
+                            if (!player.Selectable)
                             {
-                                player.SetMask(false);
-                                CardManager.Instance.UseCardTargetCache.Remove(player);
+                                player.SetMask(true);
+                                CardManager.Instance.UseCardTargetCache.Add(player);
                             }
+                        }
+                    }
+                    else if (CardManager.Instance.UseCardTargetCache.Contains(player))
+                    {
+                        player.Selectable = CardManager.Instance.UseCardTargetFilter(player);
+                        if (player.Selectable)
+                        {
+                            player.SetMask(false);
+                            CardManager.Instance.UseCardTargetCache.Remove(player);
                         }
                     }
                 }
@@ -990,13 +966,9 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
             ExtraInfoWindow.Instance.RemoveInfo(SeatId, name);
             GetCardByIdFunc getCardByIdFunc = GameManager.GetVar<GetCardByIdFunc>("game/func", "GetCardById");
             List<CardInfo> list = new List<CardInfo>();
-            using (List<int>.Enumerator enumerator = nums.GetEnumerator())
+            foreach (int id in nums)
             {
-                while (enumerator.MoveNext())
-                {
-                    int id = enumerator.Current;
-                    list.Add(getCardByIdFunc(id));
-                }
+                list.Add(getCardByIdFunc(id));
             }
             ExtraInfoWindow.Instance.AddInfo(SeatId, name, list, HeroManager.Instance.CardBuffTip[name]);
             ExtraInfoWindow.Instance.UpdateInfo(SeatId, name);
@@ -1041,15 +1013,11 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
         // The flag stays true only when every remaining buff is a card buff, and in that case the
         // text badge is hidden.
         bool flag = true;
-        using (Dictionary<string, List<int>>.KeyCollection.Enumerator enumerator = Buffs.Keys.GetEnumerator())
+        foreach (string key2 in Buffs.Keys)
         {
-            while (enumerator.MoveNext())
+            if (!HeroManager.Instance.CardBuffTip.ContainsKey(key2))
             {
-                string key2 = enumerator.Current;
-                if (!HeroManager.Instance.CardBuffTip.ContainsKey(key2))
-                {
-                    flag = false;
-                }
+                flag = false;
             }
         }
         if (Buffs.Count == 0 | flag)
@@ -1158,26 +1126,18 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
                 }
             }
         }
-        using (List<CardInfo>.Enumerator enumerator = JudgeCard.GetEnumerator())
+        foreach (CardInfo card in JudgeCard)
         {
-            while (enumerator.MoveNext())
+            if (Core.GetIndex<CardInfo>(target.JudgeCard, (CardInfo c) => c.ConvertName == card.ConvertName) < 0 && array.Contains(card.Id.ToString()))
             {
-                CardInfo card = enumerator.Current;
-                if (Core.GetIndex<CardInfo>(target.JudgeCard, (CardInfo c) => c.ConvertName == card.ConvertName) < 0 && array.Contains(card.Id.ToString()))
-                {
-                    return true;
-                }
+                return true;
             }
         }
-        using (List<CardInfo>.Enumerator enumerator = target.JudgeCard.GetEnumerator())
+        foreach (CardInfo card in target.JudgeCard)
         {
-            while (enumerator.MoveNext())
+            if (Core.GetIndex<CardInfo>(JudgeCard, (CardInfo c) => c.ConvertName == card.ConvertName) < 0 && array.Contains(card.Id.ToString()))
             {
-                CardInfo card = enumerator.Current;
-                if (Core.GetIndex<CardInfo>(JudgeCard, (CardInfo c) => c.ConvertName == card.ConvertName) < 0 && array.Contains(card.Id.ToString()))
-                {
-                    return true;
-                }
+                return true;
             }
         }
         return false;
@@ -2213,15 +2173,11 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
         }
         if (region.Contains('j'))
         {
-            using (List<CardInfo>.Enumerator enumerator = JudgeCard.GetEnumerator())
+            foreach (CardInfo cardInfo3 in JudgeCard)
             {
-                while (enumerator.MoveNext())
+                if (filter(cardInfo3))
                 {
-                    CardInfo cardInfo3 = enumerator.Current;
-                    if (filter(cardInfo3))
-                    {
-                        return true;
-                    }
+                    return true;
                 }
             }
         }
@@ -2493,28 +2449,20 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
         }
         if (!useout)
         {
-            using (Dictionary<string, List<CardInfo>>.Enumerator enumerator2 = ExtraCard.GetEnumerator())
+            foreach (KeyValuePair<string, List<CardInfo>> keyValuePair in ExtraCard)
             {
-                while (enumerator2.MoveNext())
+                if (SkillManager.Instance.UseCardExtraSkill.Contains(keyValuePair.Key))
                 {
-                    KeyValuePair<string, List<CardInfo>> keyValuePair = enumerator2.Current;
-                    if (SkillManager.Instance.UseCardExtraSkill.Contains(keyValuePair.Key))
-                    {
-                        num += keyValuePair.Value.Count;
-                    }
+                    num += keyValuePair.Value.Count;
                 }
-                return num;
             }
+            return num;
         }
-        using (Dictionary<string, List<CardInfo>>.Enumerator enumerator2 = ExtraCard.GetEnumerator())
+        foreach (KeyValuePair<string, List<CardInfo>> keyValuePair2 in ExtraCard)
         {
-            while (enumerator2.MoveNext())
+            if (SkillManager.Instance.OutCardExtraSkill.Contains(keyValuePair2.Key))
             {
-                KeyValuePair<string, List<CardInfo>> keyValuePair2 = enumerator2.Current;
-                if (SkillManager.Instance.OutCardExtraSkill.Contains(keyValuePair2.Key))
-                {
-                    num += keyValuePair2.Value.Count;
-                }
+                num += keyValuePair2.Value.Count;
             }
         }
         return num;
@@ -2556,15 +2504,11 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
         }
         if (SeatId == Room.Instance.SeatId)
         {
-            using (List<Card>.Enumerator enumerator = CardManager.Instance.HandCardList.list.GetEnumerator())
+            foreach (Card card in CardManager.Instance.HandCardList.list)
             {
-                while (enumerator.MoveNext())
+                if (card.Id == id)
                 {
-                    Card card = enumerator.Current;
-                    if (card.Id == id)
-                    {
-                        card.ConvertName = convert;
-                    }
+                    card.ConvertName = convert;
                 }
             }
         }
@@ -2600,18 +2544,14 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
                 return cardInfo3;
             }
         }
-        using (Dictionary<string, List<CardInfo>>.Enumerator enumerator4 = ExtraCard.GetEnumerator())
+        foreach (KeyValuePair<string, List<CardInfo>> keyValuePair in ExtraCard)
         {
-            while (enumerator4.MoveNext())
+            foreach (CardInfo cardInfo4 in keyValuePair.Value)
             {
-                KeyValuePair<string, List<CardInfo>> keyValuePair = enumerator4.Current;
-                foreach (CardInfo cardInfo4 in keyValuePair.Value)
+                if (cardInfo4.Id == id)
                 {
-                    if (cardInfo4.Id == id)
-                    {
-                        pos = keyValuePair.Value;
-                        return cardInfo4;
-                    }
+                    pos = keyValuePair.Value;
+                    return cardInfo4;
                 }
             }
         }
@@ -2730,23 +2670,19 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
         {
             return;
         }
-        using (List<CardInfo>.Enumerator enumerator = ExtraCard[extra].GetEnumerator())
+        foreach (CardInfo cardInfo in ExtraCard[extra])
         {
-            while (enumerator.MoveNext())
+            if (cardInfo.Id == id)
             {
-                CardInfo cardInfo = enumerator.Current;
-                if (cardInfo.Id == id)
+                // Mode -5 takes the card out of the pile without running ProcessCard.
+                if (mode != -5)
                 {
-                    // Mode -5 takes the card out of the pile without running ProcessCard.
-                    if (mode != -5)
-                    {
-                        ProcessCard(id, true, mode, null);
-                    }
-                    // The loop breaks right after Remove, so the enumerator never advances over
-                    // the changed list.
-                    ExtraCard[extra].Remove(cardInfo);
-                    break;
+                    ProcessCard(id, true, mode, null);
                 }
+                // The loop breaks right after Remove, so the enumerator never advances over
+                // the changed list.
+                ExtraCard[extra].Remove(cardInfo);
+                break;
             }
         }
         // An emptied pile is removed from both the window and ExtraCard, so its key is never kept
@@ -2766,18 +2702,14 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
     /// </summary>
     public bool HasBuff(string buff)
     {
-        using (Dictionary<string, short>.KeyCollection.Enumerator enumerator = Skills.Keys.GetEnumerator())
+        foreach (string text in Skills.Keys)
         {
-            while (enumerator.MoveNext())
+            if (!NoEffectSkill.Contains(text))
             {
-                string text = enumerator.Current;
-                if (!NoEffectSkill.Contains(text))
+                Skill skill = Core.GetSkill(text);
+                if (skill.buffs != null && skill.buffs.ContainsKey(buff))
                 {
-                    Skill skill = Core.GetSkill(text);
-                    if (skill.buffs != null && skill.buffs.ContainsKey(buff))
-                    {
-                        return true;
-                    }
+                    return true;
                 }
             }
         }
@@ -2789,20 +2721,16 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
     /// </summary>
     public bool HasBuff(List<string> buffs)
     {
-        using (Dictionary<string, short>.KeyCollection.Enumerator enumerator = Skills.Keys.GetEnumerator())
+        foreach (string text in Skills.Keys)
         {
-            while (enumerator.MoveNext())
+            Skill skill = Core.GetSkill(text);
+            if (skill.buffs != null)
             {
-                string text = enumerator.Current;
-                Skill skill = Core.GetSkill(text);
-                if (skill.buffs != null)
+                foreach (string item in skill.buffs.Keys)
                 {
-                    foreach (string item in skill.buffs.Keys)
+                    if (buffs.Contains(item))
                     {
-                        if (buffs.Contains(item))
-                        {
-                            return true;
-                        }
+                        return true;
                     }
                 }
             }
