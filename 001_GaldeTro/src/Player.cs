@@ -308,7 +308,7 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
             // once per press.
             if (GameManager.status >= 500 && SystemGame.Instance.IsEgg && SystemGame.Instance.ThrowingNum > 0)
             {
-                Core.Send(Core.CreateMessage(8, 104, new int[] { this.SeatId }));
+                Core.Send(Core.CreateMessage(MSG.Type.Request, 104, new int[] { this.SeatId }));
             }
         }
     }
@@ -1445,11 +1445,11 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
             {
                 StartCoroutine(HeroManager.Instance.PlayShareSkill(name, Skin, audio, "skill" + text + "/" + audio, false));
             }
-            else if (Core.IsConvertSkin((int)Skin))
+            else if (Core.IsConvertSkin(Skin))
             {
                 StartCoroutine(
                     Core.PlaySE(
-                        $"skin{text}/{Core.ConvertSkinIndex((int)Skin)}/{audio}_{Core.ConvertSkinIndex((int)Skin)}",
+                        $"skin{text}/{Core.ConvertSkinIndex(Skin)}/{audio}_{Core.ConvertSkinIndex(Skin)}",
                         true
                     )
                 );
@@ -1475,7 +1475,7 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
         else if (SkillManager.Instance.SkillList.ContainsKey(name))
         {
             Skill skill = Core.GetSkill(name);
-            int num = UnityEngine.Random.Range(0, (int)skill.audio);
+            int num = UnityEngine.Random.Range(0, skill.audio);
             // Heroes listed in audioother have their own lines for this skill, with file names
             // prefixed by "<hero>_".
             if (skill.audioother != null && skill.audioother.Contains(Hero))
@@ -1492,11 +1492,11 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
                         )
                     );
                 }
-                else if (Core.IsConvertSkin((int)Skin))
+                else if (Core.IsConvertSkin(Skin))
                 {
                     StartCoroutine(
                         Core.PlaySE(
-                            $"skin{text}/{Core.ConvertSkinIndex((int)Skin)}/{Hero}_{name}{num + 1}_{Core.ConvertSkinIndex((int)Skin)}",
+                            $"skin{text}/{Core.ConvertSkinIndex(Skin)}/{Hero}_{name}{num + 1}_{Core.ConvertSkinIndex(Skin)}",
                             true
                         )
                     );
@@ -1532,11 +1532,11 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
                     )
                 );
             }
-            else if (Core.IsConvertSkin((int)Skin))
+            else if (Core.IsConvertSkin(Skin))
             {
                 StartCoroutine(
                     Core.PlaySE(
-                        $"skin{text}/{Core.ConvertSkinIndex((int)Skin)}/{name}{num + 1}_{Core.ConvertSkinIndex((int)Skin)}",
+                        $"skin{text}/{Core.ConvertSkinIndex(Skin)}/{name}{num + 1}_{Core.ConvertSkinIndex(Skin)}",
                         true
                     )
                 );
@@ -1575,11 +1575,11 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
                     )
                 );
             }
-            else if (Core.IsConvertSkin((int)Skin))
+            else if (Core.IsConvertSkin(Skin))
             {
                 StartCoroutine(
                     Core.PlaySE(
-                        $"skin{text}/{Core.ConvertSkinIndex((int)Skin)}/{name}{num2 + 1}_{Core.ConvertSkinIndex((int)Skin)}",
+                        $"skin{text}/{Core.ConvertSkinIndex(Skin)}/{name}{num2 + 1}_{Core.ConvertSkinIndex(Skin)}",
                         true
                     )
                 );
@@ -2867,7 +2867,7 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
                 }
                 else if (Room.Instance.skinTime < 0.5f)
                 {
-                    Core.Send(Core.CreateMessage(8, 101, new int[] { Skin }));
+                    Core.Send(Core.CreateMessage(MSG.Type.Request, 101, new int[] { Skin }));
                     Room.Instance.skinTime = 5f;
                 }
                 else
@@ -2896,7 +2896,7 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
                 SkinInfo skinInfo = HeroManager.Instance.ShareSkin[Skin];
                 Core.GetHero(skinInfo.hero);
                 string str = string.Format("{0}_{1}", skinInfo.hero, skinInfo.skin);
-                if (!Core.HasSkin(skinInfo.hero, (int)skinInfo.skin))
+                if (!Core.HasSkin(skinInfo.hero, skinInfo.skin))
                 {
                     Dictionary<string, int> var = GameManager.GetVar<Dictionary<string, int>>("game/shop", "Skin");
                     if (var.ContainsKey(str))
@@ -2907,7 +2907,7 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
             }
             else
             {
-                if (Skin > 0 && !Core.HasSkin(Hero, (int)Skin))
+                if (Skin > 0 && !Core.HasSkin(Hero, Skin))
                 {
                     Dictionary<string, int> var2 = GameManager.GetVar<Dictionary<string, int>>("game/shop", "Skin");
                     if (var2.ContainsKey(string.Format("{0}_{1}", Hero, Skin)))
@@ -2987,11 +2987,11 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
             if (!Core.IsConvertSkin(index))
             {
                 string text = string.Format("{0}_{1}", Hero, index);
-                GameManager.Instance.StartCoroutine(GameManager.Instance.LoadHeroImage(this, string.Format("img/skin{0}/{1}/{2}", (GetHero().Data == 0) ? "" : GetHero().Data.ToString(), Skin, text), Hero, (int)Skin));
+                GameManager.Instance.StartCoroutine(GameManager.Instance.LoadHeroImage(this, string.Format("img/skin{0}/{1}/{2}", (GetHero().Data == 0) ? "" : GetHero().Data.ToString(), Skin, text), Hero, Skin));
                 return text;
             }
             string text2 = string.Format("{0}_{1}", Hero, index);
-            GameManager.Instance.StartCoroutine(GameManager.Instance.LoadHeroImage(this, string.Format("img/skin{0}/50/{1}", (GetHero().Data == 0) ? "" : GetHero().Data.ToString(), text2), Hero, (int)Skin));
+            GameManager.Instance.StartCoroutine(GameManager.Instance.LoadHeroImage(this, string.Format("img/skin{0}/50/{1}", (GetHero().Data == 0) ? "" : GetHero().Data.ToString(), text2), Hero, Skin));
             return text2;
         }
         else
@@ -3002,11 +3002,11 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
             string text3 = string.Format("{0}_{1}", hero, skin);
             if (!Core.IsConvertSkin(skin))
             {
-                GameManager.Instance.StartCoroutine(GameManager.Instance.LoadHeroImage(this, string.Format("img/skin{0}/{1}/{2}", (hero2.Data == 0) ? "" : hero2.Data.ToString(), skin, text3), Hero, (int)Skin));
+                GameManager.Instance.StartCoroutine(GameManager.Instance.LoadHeroImage(this, string.Format("img/skin{0}/{1}/{2}", (hero2.Data == 0) ? "" : hero2.Data.ToString(), skin, text3), Hero, Skin));
             }
             else
             {
-                GameManager.Instance.StartCoroutine(GameManager.Instance.LoadHeroImage(this, string.Format("img/skin{0}/50/{1}", (hero2.Data == 0) ? "" : hero2.Data.ToString(), text3), Hero, (int)Skin));
+                GameManager.Instance.StartCoroutine(GameManager.Instance.LoadHeroImage(this, string.Format("img/skin{0}/50/{1}", (hero2.Data == 0) ? "" : hero2.Data.ToString(), text3), Hero, Skin));
             }
             return text3;
         }
