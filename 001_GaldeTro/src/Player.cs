@@ -1101,10 +1101,9 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
             if (EquipCard[i] != null && target.HasEquipSlot(EquipSlot[i], true))
             {
                 string text = EquipCard[i].Id.ToString();
-                string[] array2 = array;
-                for (int j = 0; j < array2.Length; j++)
+                for (int j = 0; j < array.Length; j++)
                 {
-                    if (array2[j] == text)
+                    if (array[j] == text)
                     {
                         return true;
                     }
@@ -1116,10 +1115,9 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
             if (target.EquipCard[k] != null && HasEquipSlot(target.EquipSlot[k], true))
             {
                 string text2 = target.EquipCard[k].Id.ToString();
-                string[] array2 = array;
-                for (int j = 0; j < array2.Length; j++)
+                for (int j = 0; j < array.Length; j++)
                 {
-                    if (array2[j] == text2)
+                    if (array[j] == text2)
                     {
                         return true;
                     }
@@ -1838,8 +1836,7 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
                                 StartCoroutine(CardManager.Instance.CardAnim(card2, transform.localPosition));
                                 StartCoroutine(CardManager.Instance.ClearDraw(card2));
                             }
-                            int index = i;
-                            i = index + 1;
+                            i++;
                         }
                     }
                     else
