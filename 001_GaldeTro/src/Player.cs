@@ -235,11 +235,11 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
                 }
                 if (Core.GetHero(this.Hero).AddSkill != null)
                 {
-                    foreach (string skill2 in Core.GetHero(this.Hero).AddSkill)
+                    foreach (string skill in Core.GetHero(this.Hero).AddSkill)
                     {
-                        if (!this.TempSkill.Contains(skill2))
+                        if (!this.TempSkill.Contains(skill))
                         {
-                            str = str + "<b>" + Core.GetTrans(skill2) + "</b>（衍生技）：" + Core.GetTrans(skill2 + "_info") + "\n";
+                            str = str + "<b>" + Core.GetTrans(skill) + "</b>（衍生技）：" + Core.GetTrans(skill + "_info") + "\n";
                         }
                     }
                 }
@@ -247,30 +247,30 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
                 // with no "_info" text. Then come temp skills not already listed through Skills.
                 if (GameManager.status >= 500)
                 {
-                    foreach (string skill3 in this.Skills.Keys)
+                    foreach (string skill in this.Skills.Keys)
                     {
-                        string text = skill3 + "_info";
-                        string trans = Core.GetTrans(text);
-                        if (!Core.GetHero(this.Hero).Skill.Contains(skill3) && !CardManager.Instance.GameCardList.Keys.Contains(skill3) && trans != text)
+                        string infoKey = skill + "_info";
+                        string trans = Core.GetTrans(infoKey);
+                        if (!Core.GetHero(this.Hero).Skill.Contains(skill) && !CardManager.Instance.GameCardList.Keys.Contains(skill) && trans != infoKey)
                         {
-                            str = str + "<b>" + Core.GetTrans(skill3) + "</b>：" + Core.GetTrans(text) + "\n";
+                            str = str + "<b>" + Core.GetTrans(skill) + "</b>：" + Core.GetTrans(infoKey) + "\n";
                         }
                     }
-                    foreach (string text2 in this.TempSkill)
+                    foreach (string skill in this.TempSkill)
                     {
-                        string text3 = text2 + "_info";
-                        string trans2 = Core.GetTrans(text3);
-                        if (!Core.GetHero(this.Hero).Skill.Contains(text2) && trans2 != text3 && !this.Skills.ContainsKey(text2) && !CardManager.Instance.GameCardList.Keys.Contains(text2))
+                        string infoKey = skill + "_info";
+                        string trans = Core.GetTrans(infoKey);
+                        if (!Core.GetHero(this.Hero).Skill.Contains(skill) && trans != infoKey && !this.Skills.ContainsKey(skill) && !CardManager.Instance.GameCardList.Keys.Contains(skill))
                         {
-                            str = str + "<b>" + Core.GetTrans(text2) + "</b>" + (this.NoEffectSkill.Contains(text2) ? "（已失效）" : "") + "：" + Core.GetTrans(text3) + "\n";
+                            str = str + "<b>" + Core.GetTrans(skill) + "</b>" + (this.NoEffectSkill.Contains(skill) ? "（已失效）" : "") + "：" + Core.GetTrans(infoKey) + "\n";
                         }
                     }
                 }
                 if (InWindow)
                 {
-                    foreach (string skill4 in Core.GetHero(Hero).Skill.ToList())
+                    foreach (string skill in Core.GetHero(Hero).Skill.ToList())
                     {
-                        str = str + "<b>" + Core.GetTrans(skill4) + "</b>：" + Core.GetTrans(skill4 + "_info") + "\n";
+                        str = str + "<b>" + Core.GetTrans(skill) + "</b>：" + Core.GetTrans(skill + "_info") + "\n";
                     }
                 }
                 // The tip goes to SystemMenu below status 500, to SingleManager at 150 with that
@@ -425,54 +425,54 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
         {
             // A value outside these cases leaves both names null, so the sprite paths end at
             // "img/player/" and "img/player/border".
-            string text = null;
+            string icon = null;
             Color color = Color.white;
-            string text2 = null;
+            string border = null;
             switch (value)
             {
                 case Group.Shu:
-                    text = "shu";
-                    text2 = "jin";
+                    icon = "shu";
+                    border = "jin";
                     color = new Color(1f, 1f, 0f, 1f);
                     break;
                 case Group.Wei:
-                    text = "wei";
-                    text2 = "wei";
+                    icon = "wei";
+                    border = "wei";
                     color = new Color(1f, 1f, 1f, 1f);
                     break;
                 case Group.Wu:
-                    text = "wu";
-                    text2 = "wu";
+                    icon = "wu";
+                    border = "wu";
                     color = new Color(1f, 1f, 1f, 1f);
                     break;
                 case Group.Qun:
-                    text = "qun";
-                    text2 = "qun";
+                    icon = "qun";
+                    border = "qun";
                     color = new Color(1f, 1f, 1f, 1f);
                     break;
                 case Group.Shen:
-                    text = "shen";
-                    text2 = "qun";
+                    icon = "shen";
+                    border = "qun";
                     color = new Color(1f, 1f, 0f, 1f);
                     break;
                 case Group.Zhan:
-                    text = "zhan";
-                    text2 = "shu";
+                    icon = "zhan";
+                    border = "shu";
                     color = new Color(1f, 1f, 1f, 1f);
                     break;
                 case Group.Huan:
-                    text = "huan";
-                    text2 = "qun";
+                    icon = "huan";
+                    border = "qun";
                     color = new Color(0f, 0f, 0f, 1f);
                     break;
                 case Group.Wen:
-                    text = "wen";
-                    text2 = "jin";
+                    icon = "wen";
+                    border = "jin";
                     color = new Color(1f, 1f, 1f, 1f);
                     break;
             }
-            m_Group.sprite = GaldeTro.Asset.GetAsset<Sprite>("img/player/" + text);
-            m_NameBack.sprite = GaldeTro.Asset.GetAsset<Sprite>("img/player/border" + text2);
+            m_Group.sprite = GaldeTro.Asset.GetAsset<Sprite>("img/player/" + icon);
+            m_NameBack.sprite = GaldeTro.Asset.GetAsset<Sprite>("img/player/border" + border);
             m_NameBack.color = color;
             group = value;
         }
@@ -509,37 +509,37 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
             // becomes the prefix label, with "S" widened to "SP", and the text after "</b>"
             // becomes the name. For example, "<b>S</b>abc" gives the prefix "SP" and the name
             // "abc".
-            int num = trans.IndexOf("<b>");
-            string text;
-            string text2;
-            if (num >= 0)
+            int index = trans.IndexOf("<b>");
+            string prefix;
+            string trueName;
+            if (index >= 0)
             {
-                text = trans.Substring(num + 3, 1);
-                num = trans.IndexOf("</b>");
-                if (text == "S")
+                prefix = trans.Substring(index + 3, 1);
+                index = trans.IndexOf("</b>");
+                if (prefix == "S")
                 {
-                    text = "SP";
+                    prefix = "SP";
                 }
-                text2 = trans.Substring(num + 4);
+                trueName = trans.Substring(index + 4);
             }
             else
             {
-                text2 = trans;
-                text = "";
+                trueName = trans;
+                prefix = "";
             }
-            m_NameText.text = text;
+            m_NameText.text = prefix;
             m_NameText.fontSize = 32f;
             m_TrueNameText.fontSize = 32f;
-            if (text.Length == 0)
+            if (prefix.Length == 0)
             {
-                m_TrueNameText.text = text2;
+                m_TrueNameText.text = trueName;
             }
             else
             {
-                m_TrueNameText.text = "  " + text2;
+                m_TrueNameText.text = "  " + trueName;
                 // Names of one to five characters move the prefix up and shrink the fonts step by
                 // step. Longer names keep the defaults set above, with the fonts at 32.
-                switch (text2.Length)
+                switch (trueName.Length)
                 {
                     case 1:
                         m_NameText.transform.localPosition = new Vector2(m_NameText.transform.localPosition.x, 55f);
@@ -553,13 +553,13 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
                     case 4:
                         m_NameText.transform.localPosition = new Vector2(m_NameText.transform.localPosition.x, 97f);
                         m_TrueNameText.fontSize = 27f;
-                        m_TrueNameText.text = "   " + text2;
+                        m_TrueNameText.text = "   " + trueName;
                         break;
                     case 5:
                         m_NameText.transform.localPosition = new Vector2(m_NameText.transform.localPosition.x, 102f);
                         m_TrueNameText.fontSize = 24f;
                         m_NameText.fontSize = 27f;
-                        m_TrueNameText.text = "    " + text2;
+                        m_TrueNameText.text = "    " + trueName;
                         break;
                 }
             }
@@ -704,21 +704,21 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
                 // the rule are deselected too.
                 if (!Card.IsChoose)
                 {
-                    foreach (string key2 in Room.Instance.Self.TempSkill)
+                    foreach (string key in Room.Instance.Self.TempSkill)
                     {
-                        if (!Room.Instance.Self.NoEffectSkill.Contains(key2))
+                        if (!Room.Instance.Self.NoEffectSkill.Contains(key))
                         {
-                            Skill skill2 = Core.GetSkill(key2);
-                            if (skill2 != null && skill2.extra != null && skill2.extra.LinkSelect != null)
+                            Skill skill = Core.GetSkill(key);
+                            if (skill != null && skill.extra != null && skill.extra.LinkSelect != null)
                             {
-                                foreach (Player linked2 in Room.Instance.PlayerList.Values)
+                                foreach (Player linked in Room.Instance.PlayerList.Values)
                                 {
-                                    if (linked2 != this && SystemGame.Instance.targetCache.Contains(linked2.SeatId) && linked2.IsIn && linked2.Selectable && skill2.extra.LinkSelect(this, linked2))
+                                    if (linked != this && SystemGame.Instance.targetCache.Contains(linked.SeatId) && linked.IsIn && linked.Selectable && skill.extra.LinkSelect(this, linked))
                                     {
-                                        SystemGame.Instance.targetCache.Remove(linked2.SeatId);
-                                        linked2.m_Select.SetActive(false);
-                                        linked2.SetMask(false);
-                                        linked2.isSelect = false;
+                                        SystemGame.Instance.targetCache.Remove(linked.SeatId);
+                                        linked.m_Select.SetActive(false);
+                                        linked.SetMask(false);
+                                        linked.isSelect = false;
                                     }
                                 }
                             }
@@ -976,14 +976,14 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
         }
         else
         {
-            string text = name + "_buff";
-            string text2 = name + "_simple";
-            string trans = Core.GetTrans(text, nums);
-            string trans2 = Core.GetTrans(text2, nums);
-            if (trans2 != text2)
+            string buffKey = name + "_buff";
+            string simpleKey = name + "_simple";
+            string buffTrans = Core.GetTrans(buffKey, nums);
+            string simpleTrans = Core.GetTrans(simpleKey, nums);
+            if (simpleTrans != simpleKey)
             {
                 m_BuffSimple.SetActive(true);
-                m_BuffSimpleText.text = trans2;
+                m_BuffSimpleText.text = simpleTrans;
             }
             else
             {
@@ -991,9 +991,9 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
             }
             // The "_buff" text updates an existing status entry when there is one and is added as
             // new otherwise.
-            if (trans != text && !ExtraInfoWindow.Instance.UpdateStatusInfo(SeatId, text, trans))
+            if (buffTrans != buffKey && !ExtraInfoWindow.Instance.UpdateStatusInfo(SeatId, buffKey, buffTrans))
             {
-                ExtraInfoWindow.Instance.AddInfo(SeatId, text, trans);
+                ExtraInfoWindow.Instance.AddInfo(SeatId, buffKey, buffTrans);
             }
             return;
         }
@@ -1012,15 +1012,15 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
         ExtraInfoWindow.Instance.RemoveInfo(SeatId, key);
         // The flag stays true only when every remaining buff is a card buff, and in that case the
         // text badge is hidden.
-        bool flag = true;
-        foreach (string key2 in Buffs.Keys)
+        bool onlyCardBuffs = true;
+        foreach (string buff in Buffs.Keys)
         {
-            if (!HeroManager.Instance.CardBuffTip.ContainsKey(key2))
+            if (!HeroManager.Instance.CardBuffTip.ContainsKey(buff))
             {
-                flag = false;
+                onlyCardBuffs = false;
             }
         }
-        if (Buffs.Count == 0 | flag)
+        if (Buffs.Count == 0 | onlyCardBuffs)
         {
             m_BuffSimple.SetActive(false);
             return;
@@ -1030,9 +1030,9 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
         // text. If none has one, the badge keeps its current text.
         for (int i = list.Count - 1; i >= 0; i--)
         {
-            string key3 = list[i] + "_simple";
-            string trans = Core.GetTrans(key3, Buffs[list[i]]);
-            if (trans != key3)
+            string simpleKey = list[i] + "_simple";
+            string trans = Core.GetTrans(simpleKey, Buffs[list[i]]);
+            if (trans != simpleKey)
             {
                 m_BuffSimple.SetActive(true);
                 m_BuffSimpleText.text = trans;
