@@ -1095,15 +1095,15 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
         // filter is a comma-separated list of card ids, such as "12,40". It returns true if a
         // listed equip can move into an empty matching slot on the other side, or if a listed
         // judge card has no card of the same ConvertName in the other judge zone.
-        string[] array = filter.Split(',', StringSplitOptions.None);
+        string[] ids = filter.Split(',', StringSplitOptions.None);
         for (int i = 0; i < 5; i++)
         {
             if (EquipCard[i] != null && target.HasEquipSlot(EquipSlot[i], true))
             {
-                string text = EquipCard[i].Id.ToString();
-                for (int j = 0; j < array.Length; j++)
+                string id = EquipCard[i].Id.ToString();
+                for (int j = 0; j < ids.Length; j++)
                 {
-                    if (array[j] == text)
+                    if (ids[j] == id)
                     {
                         return true;
                     }
@@ -1114,10 +1114,10 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
         {
             if (target.EquipCard[k] != null && HasEquipSlot(target.EquipSlot[k], true))
             {
-                string text2 = target.EquipCard[k].Id.ToString();
-                for (int j = 0; j < array.Length; j++)
+                string id = target.EquipCard[k].Id.ToString();
+                for (int j = 0; j < ids.Length; j++)
                 {
-                    if (array[j] == text2)
+                    if (ids[j] == id)
                     {
                         return true;
                     }
@@ -1126,14 +1126,14 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
         }
         foreach (CardInfo card in JudgeCard)
         {
-            if (Core.GetIndex<CardInfo>(target.JudgeCard, (CardInfo c) => c.ConvertName == card.ConvertName) < 0 && array.Contains(card.Id.ToString()))
+            if (Core.GetIndex<CardInfo>(target.JudgeCard, (CardInfo c) => c.ConvertName == card.ConvertName) < 0 && ids.Contains(card.Id.ToString()))
             {
                 return true;
             }
         }
         foreach (CardInfo card in target.JudgeCard)
         {
-            if (Core.GetIndex<CardInfo>(JudgeCard, (CardInfo c) => c.ConvertName == card.ConvertName) < 0 && array.Contains(card.Id.ToString()))
+            if (Core.GetIndex<CardInfo>(JudgeCard, (CardInfo c) => c.ConvertName == card.ConvertName) < 0 && ids.Contains(card.Id.ToString()))
             {
                 return true;
             }
@@ -1143,11 +1143,11 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
 
     public void Hurt(int afterHP, bool isLose, Nature nature)
     {
-        int num = HP - afterHP;
+        int damage = HP - afterHP;
         // damage = HP - afterHP. For example, HP 4 hurt down to 1 gives 3, which plays the bonus
         // effect plus the 3-damage animation on the main skeleton. Damage of 4 or more plays the
         // other main-screen animation.
-        bool flag = HP - afterHP > 1;
+        bool bonus = HP - afterHP > 1;
         // StartCoroutine runs _Hurt up to its first yield at once, so HP already equals afterHP
         // after this line. That is why the damage amount has to be taken from HP on the lines
         // above.
@@ -1158,7 +1158,7 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
             StartCoroutine(Core.PlaySE("effect/losehp", true));
             return;
         }
-        if (flag)
+        if (bonus)
         {
             // There is no default case, so any other nature plays no bonus sound or animation
             // here, though the 3-or-more checks below still run.
@@ -1177,18 +1177,18 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
                     PlayAnim(AnimType.BonusFire, true, false, false);
                     break;
             }
-            if (num == 3)
+            if (damage == 3)
             {
                 SkeletonGraphic skeleton = SystemGame.Instance.m_SkAnimMain;
                 StartCoroutine(Core.PlaySE("effect/diankuang", true));
                 SystemGame.Instance.PlayAnim(AnimType.DianKuang, skeleton, false);
                 return;
             }
-            if (num > 3)
+            if (damage > 3)
             {
-                SkeletonGraphic skeleton2 = SystemGame.Instance.m_SkAnimMain;
+                SkeletonGraphic skeleton = SystemGame.Instance.m_SkAnimMain;
                 StartCoroutine(Core.PlaySE("effect/wushuang", true));
-                SystemGame.Instance.PlayAnim(AnimType.WuShuang, skeleton2, false);
+                SystemGame.Instance.PlayAnim(AnimType.WuShuang, skeleton, false);
                 return;
             }
         }
@@ -1229,10 +1229,10 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
             transform.localScale = Vector3.one;
             gameObject.AddComponent<Image>();
         }
-        Image component = transform.GetComponent<Image>();
-        component.GetComponent<RectTransform>().sizeDelta = new Vector2(60f, 70f);
+        Image image = transform.GetComponent<Image>();
+        image.GetComponent<RectTransform>().sizeDelta = new Vector2(60f, 70f);
         transform.localPosition = new Vector2(103f, 86f);
-        component.sprite = GaldeTro.Asset.GetAsset<Sprite>("img/player/i" + iden);
+        image.sprite = GaldeTro.Asset.GetAsset<Sprite>("img/player/i" + iden);
         // "none" attaches an Iden component linked to this player. Any other identity with clear
         // removes that component.
         if (iden == "none")
@@ -1242,10 +1242,10 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
         }
         if (clear)
         {
-            Iden component2 = transform.GetComponent<Iden>();
-            if (component2 != null)
+            Iden attached = transform.GetComponent<Iden>();
+            if (attached != null)
             {
-                UnityEngine.Object.Destroy(component2);
+                UnityEngine.Object.Destroy(attached);
                 return;
             }
         }
@@ -1356,17 +1356,17 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
             {
                 return;
             }
-            int index2 = Core.GetIndex<Card>(CardManager.Instance.list, (Card card) => card.Id == id);
-            if (index2 < 0)
+            int index = Core.GetIndex<Card>(CardManager.Instance.list, (Card card) => card.Id == id);
+            if (index < 0)
             {
                 return;
             }
-            Card card3 = CardManager.Instance.list[index2];
-            string trans2 = Core.GetTrans(mark);
-            if (trans2 != mark)
+            Card card3 = CardManager.Instance.list[index];
+            string trans = Core.GetTrans(mark);
+            if (trans != mark)
             {
                 card3.m_Mark.SetActive(true);
-                card3.m_MarkText.text = trans2;
+                card3.m_MarkText.text = trans;
                 return;
             }
         }
@@ -1391,7 +1391,7 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
             return;
         }
         Card card2 = CardManager.Instance.list[index];
-        bool flag = false;
+        bool found = false;
         // The label falls back to the most recently added mark that still has a translation. It is
         // hidden when none is left.
         for (int i = cardInfo.Marks.Count - 1; i >= 0; i--)
@@ -1400,11 +1400,11 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
             if (trans != cardInfo.Marks[i])
             {
                 card2.m_MarkText.text = trans;
-                flag = true;
+                found = true;
                 break;
             }
         }
-        if (!flag)
+        if (!found)
         {
             card2.m_Mark.SetActive(false);
         }
@@ -1425,14 +1425,14 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
 
     public void DoSkill(string name, string audio)
     {
-        string text = string.Empty;
+        string data = string.Empty;
         if (SkillManager.Instance.SkillList.ContainsKey(name))
         {
-            text = SkillManager.Instance.SkillList[name].data.ToString();
+            data = SkillManager.Instance.SkillList[name].data.ToString();
         }
-        if (text == "0")
+        if (data == "0")
         {
-            text = string.Empty;
+            data = string.Empty;
         }
         if (audio != null)
         {
@@ -1441,13 +1441,13 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
             // index.
             if (Skin > 1000)
             {
-                StartCoroutine(HeroManager.Instance.PlayShareSkill(name, Skin, audio, "skill" + text + "/" + audio, false));
+                StartCoroutine(HeroManager.Instance.PlayShareSkill(name, Skin, audio, "skill" + data + "/" + audio, false));
             }
             else if (Core.IsConvertSkin(Skin))
             {
                 StartCoroutine(
                     Core.PlaySE(
-                        $"skin{text}/{Core.ConvertSkinIndex(Skin)}/{audio}_{Core.ConvertSkinIndex(Skin)}",
+                        $"skin{data}/{Core.ConvertSkinIndex(Skin)}/{audio}_{Core.ConvertSkinIndex(Skin)}",
                         true
                     )
                 );
@@ -1456,14 +1456,14 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
             {
                 StartCoroutine(
                     Core.PlaySE(
-                        $"skin{text}/{Skin}/{audio}_{Skin}",
+                        $"skin{data}/{Skin}/{audio}_{Skin}",
                         true
                     )
                 );
             }
             else
             {
-                StartCoroutine(Core.PlaySE("skill" + text + "/" + audio, true));
+                StartCoroutine(Core.PlaySE("skill" + data + "/" + audio, true));
             }
         }
         else if (CardManager.Instance.GameCardList.ContainsKey(name))
@@ -1473,7 +1473,7 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
         else if (SkillManager.Instance.SkillList.ContainsKey(name))
         {
             Skill skill = Core.GetSkill(name);
-            int num = UnityEngine.Random.Range(0, skill.audio);
+            int line = UnityEngine.Random.Range(0, skill.audio);
             // Heroes listed in audioother have their own lines for this skill, with file names
             // prefixed by "<hero>_".
             if (skill.audioother != null && skill.audioother.Contains(Hero))
@@ -1484,8 +1484,8 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
                         HeroManager.Instance.PlayShareSkill(
                             name,
                             Skin,
-                            $"{Hero}_{name}{num + 1}",
-                            $"skill{text}/{Hero}_{name}{num + 1}",
+                            $"{Hero}_{name}{line + 1}",
+                            $"skill{data}/{Hero}_{name}{line + 1}",
                             true
                         )
                     );
@@ -1494,7 +1494,7 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
                 {
                     StartCoroutine(
                         Core.PlaySE(
-                            $"skin{text}/{Core.ConvertSkinIndex(Skin)}/{Hero}_{name}{num + 1}_{Core.ConvertSkinIndex(Skin)}",
+                            $"skin{data}/{Core.ConvertSkinIndex(Skin)}/{Hero}_{name}{line + 1}_{Core.ConvertSkinIndex(Skin)}",
                             true
                         )
                     );
@@ -1503,7 +1503,7 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
                 {
                     StartCoroutine(
                         Core.PlaySE(
-                            $"skin{text}/{Skin}/{Hero}_{name}{num + 1}_{Skin}",
+                            $"skin{data}/{Skin}/{Hero}_{name}{line + 1}_{Skin}",
                             true
                         )
                     );
@@ -1512,7 +1512,7 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
                 {
                     StartCoroutine(
                         Core.PlaySE(
-                            $"skill{text}/{Hero}_{name}{num + 1}",
+                            $"skill{data}/{Hero}_{name}{line + 1}",
                             true
                         )
                     );
@@ -1524,8 +1524,8 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
                     HeroManager.Instance.PlayShareSkill(
                         name,
                         Skin,
-                        $"{name}{num + 1}",
-                        $"skill{text}/{name}{num + 1}",
+                        $"{name}{line + 1}",
+                        $"skill{data}/{name}{line + 1}",
                         false
                     )
                 );
@@ -1534,7 +1534,7 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
             {
                 StartCoroutine(
                     Core.PlaySE(
-                        $"skin{text}/{Core.ConvertSkinIndex(Skin)}/{name}{num + 1}_{Core.ConvertSkinIndex(Skin)}",
+                        $"skin{data}/{Core.ConvertSkinIndex(Skin)}/{name}{line + 1}_{Core.ConvertSkinIndex(Skin)}",
                         true
                     )
                 );
@@ -1543,7 +1543,7 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
             {
                 StartCoroutine(
                     Core.PlaySE(
-                        $"skin{text}/{Skin}/{name}{num + 1}_{Skin}",
+                        $"skin{data}/{Skin}/{name}{line + 1}_{Skin}",
                         true
                     )
                 );
@@ -1552,7 +1552,7 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
             {
                 StartCoroutine(
                     Core.PlaySE(
-                        $"skill{text}/{name}{num + 1}",
+                        $"skill{data}/{name}{line + 1}",
                         true
                     )
                 );
@@ -1560,15 +1560,15 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
         }
         else
         {
-            int num2 = UnityEngine.Random.Range(0, 2);
+            int line = UnityEngine.Random.Range(0, 2);
             if (Skin > 1000)
             {
                 StartCoroutine(
                     HeroManager.Instance.PlayShareSkill(
                         name,
                         Skin,
-                        $"{name}{num2 + 1}",
-                        $"skill{text}/{name}{num2 + 1}",
+                        $"{name}{line + 1}",
+                        $"skill{data}/{name}{line + 1}",
                         false
                     )
                 );
@@ -1577,7 +1577,7 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
             {
                 StartCoroutine(
                     Core.PlaySE(
-                        $"skin{text}/{Core.ConvertSkinIndex(Skin)}/{name}{num2 + 1}_{Core.ConvertSkinIndex(Skin)}",
+                        $"skin{data}/{Core.ConvertSkinIndex(Skin)}/{name}{line + 1}_{Core.ConvertSkinIndex(Skin)}",
                         true
                     )
                 );
@@ -1586,7 +1586,7 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
             {
                 StartCoroutine(
                     Core.PlaySE(
-                        $"skin{text}/{Skin}/{name}{num2 + 1}_{Skin}",
+                        $"skin{data}/{Skin}/{name}{line + 1}_{Skin}",
                         true
                     )
                 );
@@ -1595,7 +1595,7 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
             {
                 StartCoroutine(
                     Core.PlaySE(
-                        $"skill{text}/{name}{num2 + 1}",
+                        $"skill{data}/{name}{line + 1}",
                         true
                     )
                 );
@@ -1604,44 +1604,44 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
         // Some long translations are swapped for shorter forms here, because only names of 2 to 4
         // characters are shown in the four word slots. Any other length plays the sound but shows
         // no words.
-        string text2 = Core.GetTrans(name);
-        if (text2 == "青龙偃月刀")
+        string skillName = Core.GetTrans(name);
+        if (skillName == "青龙偃月刀")
         {
-            text2 = "青龙刀";
+            skillName = "青龙刀";
         }
-        else if (text2 == "雌雄双股剑")
+        else if (skillName == "雌雄双股剑")
         {
-            text2 = "雌雄剑";
+            skillName = "雌雄剑";
         }
-        else if (text2 == "三尖两刃刀")
+        else if (skillName == "三尖两刃刀")
         {
-            text2 = "三尖刀";
+            skillName = "三尖刀";
         }
-        else if (text2 == "霹雳投石车")
+        else if (skillName == "霹雳投石车")
         {
-            text2 = "霹雳车";
+            skillName = "霹雳车";
         }
-        else if (text2 == "元戎精械弩")
+        else if (skillName == "元戎精械弩")
         {
-            text2 = "精械弩";
+            skillName = "精械弩";
         }
-        else if (text2 == "照月狮子盔")
+        else if (skillName == "照月狮子盔")
         {
-            text2 = "照月狮子";
+            skillName = "照月狮子";
         }
-        else if (text2 == "桐油百韧甲")
+        else if (skillName == "桐油百韧甲")
         {
-            text2 = "百韧甲";
+            skillName = "百韧甲";
         }
-        else if (text2 == "先天八卦阵")
+        else if (skillName == "先天八卦阵")
         {
-            text2 = "先天八卦";
+            skillName = "先天八卦";
         }
-        else if (text2 == "仁王金刚盾")
+        else if (skillName == "仁王金刚盾")
         {
-            text2 = "金刚盾";
+            skillName = "金刚盾";
         }
-        if (text2.Length <= 4 && text2.Length >= 2)
+        if (skillName.Length <= 4 && skillName.Length >= 2)
         {
             // Running word animations are stopped and their words hidden first, so a new skill
             // does not share slots with a half-faded earlier one.
@@ -1654,15 +1654,15 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
                 }
             }
             m_SkillWordBack.color = new Color(m_SkillWordBack.color.r, m_SkillWordBack.color.g, m_SkillWordBack.color.b, 0.5f);
-            for (int i = 0; i < text2.Length; i++)
+            for (int i = 0; i < skillName.Length; i++)
             {
-                WordList[i].text = text2[i].ToString();
+                WordList[i].text = skillName[i].ToString();
                 WordList[i].gameObject.SetActive(true);
                 WordList[i].color = new Color(WordList[i].color.r, WordList[i].color.g, WordList[i].color.b, 1f);
             }
             // Each word starts 80 units out and moves inwards. Two words sit side by side, three
             // form a triangle, and four form a square.
-            if (text2.Length == 2)
+            if (skillName.Length == 2)
             {
                 WordList[0].transform.localPosition = new Vector2(-80f, 0f);
                 WordList[1].transform.localPosition = new Vector2(80f, 0f);
@@ -1670,7 +1670,7 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
                 WordAnim[1] = StartCoroutine(_DoSkill(1, new Vector2(30f, 0f)));
                 return;
             }
-            if (text2.Length == 3)
+            if (skillName.Length == 3)
             {
                 WordList[0].transform.localPosition = new Vector2(-80f, 60f);
                 WordList[1].transform.localPosition = new Vector2(80f, 60f);
@@ -1680,7 +1680,7 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
                 WordAnim[2] = StartCoroutine(_DoSkill(2, new Vector2(0f, -25f)));
                 return;
             }
-            if (text2.Length == 4)
+            if (skillName.Length == 4)
             {
                 WordList[0].transform.localPosition = new Vector2(-80f, 60f);
                 WordList[1].transform.localPosition = new Vector2(80f, 60f);
@@ -1789,15 +1789,15 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
                     }
                     else if (anim)
                     {
-                        List<CardInfo> list2 = new List<CardInfo>();
+                        List<CardInfo> newCards = new List<CardInfo>();
                         // HandCard entries from index CardCount onwards are the ones not yet
                         // shown. They are drawn here, and then CardCount catches up to
                         // HandCard.Count.
                         for (int i = this.CardCount; i < this.HandCard.Count; i++)
                         {
-                            list2.Add(this.HandCard[i]);
+                            newCards.Add(this.HandCard[i]);
                         }
-                        CardManager.Instance.DrawCard(list2.ToArray(), true);
+                        CardManager.Instance.DrawCard(newCards.ToArray(), true);
                         this.CardCount = this.HandCard.Count;
                         target.CardCount = target.HandCard.Count;
                         if (Room.Instance.IsTeamVisual(target.SeatId))
@@ -1818,13 +1818,13 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
                         int i = CardCount;
                         while (i < HandCard.Count)
                         {
-                            int index2 = Core.GetIndex<Card>(CardManager.Instance.list, (Card card) => card.Id == HandCard[i].Id);
-                            if (index2 >= 0)
+                            int index = Core.GetIndex<Card>(CardManager.Instance.list, (Card card) => card.Id == HandCard[i].Id);
+                            if (index >= 0)
                             {
-                                card2 = CardManager.Instance.list[index2];
+                                card2 = CardManager.Instance.list[index];
                                 card2.Status = CardStatus.Process;
                                 card2.transform.SetParent(CardManager.Instance.m_CardList);
-                                CardManager.Instance.ListRemove(index2);
+                                CardManager.Instance.ListRemove(index);
                                 StartCoroutine(CardManager.Instance.CardAnim(card2, this.transform.localPosition));
                                 StartCoroutine(CardManager.Instance.ClearDraw(card2));
                             }
@@ -2088,34 +2088,34 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
             {
                 return;
             }
-            bool flag = false;
-            foreach (Player player2 in SystemGame.Instance.Reference.HeroMeList)
+            bool inOtherList = false;
+            foreach (Player player in SystemGame.Instance.Reference.HeroMeList)
             {
-                if (player2.m_Select.activeSelf)
+                if (player.m_Select.activeSelf)
                 {
-                    player2.m_Select.SetActive(false);
+                    player.m_Select.SetActive(false);
                 }
             }
             if (SystemGame.Instance.Reference.HeroOtherList != null)
             {
-                foreach (Player player3 in SystemGame.Instance.Reference.HeroOtherList)
+                foreach (Player player in SystemGame.Instance.Reference.HeroOtherList)
                 {
-                    if (player3 == this)
+                    if (player == this)
                     {
-                        flag = true;
+                        inOtherList = true;
                     }
-                    if (player3.m_Select.activeSelf)
+                    if (player.m_Select.activeSelf)
                     {
-                        player3.m_Select.SetActive(false);
+                        player.m_Select.SetActive(false);
                     }
                 }
             }
             m_Select.SetActive(true);
             Room.Instance.ChooseHero = Hero;
-            // flag is true when this hero is in the other list. Prepare is enabled for heroes not
-            // in that list, help for heroes in it, and both in share mode.
-            SystemGame.Instance.Reference.ChooseHeroPrepareButton.interactable = (!flag || Room.Instance.ChooseShare);
-            SystemGame.Instance.Reference.ChooseHeroHelpButton.interactable = (flag || Room.Instance.ChooseShare);
+            // inOtherList is true when this hero is in the other list. Prepare is enabled for heroes
+            // not in that list, help for heroes in it, and both in share mode.
+            SystemGame.Instance.Reference.ChooseHeroPrepareButton.interactable = (!inOtherList || Room.Instance.ChooseShare);
+            SystemGame.Instance.Reference.ChooseHeroHelpButton.interactable = (inOtherList || Room.Instance.ChooseShare);
             return;
         }
         if (!Selectable || !Actionable)
@@ -2160,9 +2160,9 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
         }
         if (region.Contains('e'))
         {
-            foreach (CardInfo cardInfo2 in EquipCard)
+            foreach (CardInfo cardInfo in EquipCard)
             {
-                if (cardInfo2 != null && filter(cardInfo2))
+                if (cardInfo != null && filter(cardInfo))
                 {
                     return true;
                 }
@@ -2170,9 +2170,9 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
         }
         if (region.Contains('j'))
         {
-            foreach (CardInfo cardInfo3 in JudgeCard)
+            foreach (CardInfo cardInfo in JudgeCard)
             {
-                if (filter(cardInfo3))
+                if (filter(cardInfo))
                 {
                     return true;
                 }
@@ -2329,35 +2329,35 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
     public void RemoveEquipCard(int id)
     {
         CardInfo cardInfo = null;
-        int num = -1;
+        int slot = -1;
         for (int i = 0; i < EquipCard.Count; i++)
         {
             if (EquipCard[i] != null && EquipCard[i].Id == id)
             {
                 cardInfo = EquipCard[i];
-                num = i;
+                slot = i;
                 Equip[i].SetActive(false);
                 break;
             }
         }
-        if (num < 0)
+        if (slot < 0)
         {
             return;
         }
         // The entry is nulled only for the UpdateInfo call and then put back, so the window sees
         // the slot as empty while EquipCard keeps the card. A caller that really removes the
         // equipment must clear the entry itself, as Gain does.
-        EquipCard[num] = null;
+        EquipCard[slot] = null;
         ExtraInfoWindow.Instance.UpdateInfo(SeatId, "equip");
-        EquipCard[num] = cardInfo;
+        EquipCard[slot] = cardInfo;
     }
 
     public int CountCard(string region)
     {
-        int num = 0;
+        int count = 0;
         if (region.Contains('h'))
         {
-            num += HandCard.Count;
+            count += HandCard.Count;
         }
         if (region.Contains('e'))
         {
@@ -2365,56 +2365,56 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
             {
                 if (cardInfo != null)
                 {
-                    num++;
+                    count++;
                 }
             }
         }
         if (region.Contains('j'))
         {
-            num += JudgeCard.Count;
+            count += JudgeCard.Count;
         }
-        return num;
+        return count;
     }
 
     public int CountCards(string region, BoolAction<CardInfo> filter)
     {
-        int num = 0;
+        int count = 0;
         if (region.Contains('h'))
         {
             foreach (CardInfo cardInfo in HandCard)
             {
                 if (filter == null || filter(cardInfo))
                 {
-                    num++;
+                    count++;
                 }
             }
         }
         if (region.Contains('e'))
         {
-            foreach (CardInfo cardInfo2 in EquipCard)
+            foreach (CardInfo cardInfo in EquipCard)
             {
-                if (cardInfo2 != null && (filter == null || filter(cardInfo2)))
+                if (cardInfo != null && (filter == null || filter(cardInfo)))
                 {
-                    num++;
+                    count++;
                 }
             }
         }
         if (region.Contains('j'))
         {
-            foreach (CardInfo cardInfo3 in JudgeCard)
+            foreach (CardInfo cardInfo in JudgeCard)
             {
-                if (filter == null || filter(cardInfo3))
+                if (filter == null || filter(cardInfo))
                 {
-                    num++;
+                    count++;
                 }
             }
         }
-        return num;
+        return count;
     }
 
     public int CountCardWhenUse(string region, bool useout)
     {
-        int num = 0;
+        int count = 0;
         // Any region containing 'x' counts as 99, whatever is held.
         if (region.Contains('x'))
         {
@@ -2422,7 +2422,7 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
         }
         if (region.Contains('h'))
         {
-            num += HandCard.Count;
+            count += HandCard.Count;
         }
         if (region.Contains('e'))
         {
@@ -2430,19 +2430,19 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
             {
                 if (cardInfo != null)
                 {
-                    num++;
+                    count++;
                 }
             }
         }
         if (region.Contains('j'))
         {
-            num += JudgeCard.Count;
+            count += JudgeCard.Count;
         }
         // Extra piles count only when the hand is included. useout picks whether the out-card or
         // the use-card skill set decides which piles count.
         if (!region.Contains('h'))
         {
-            return num;
+            return count;
         }
         if (!useout)
         {
@@ -2450,19 +2450,19 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
             {
                 if (SkillManager.Instance.UseCardExtraSkill.Contains(keyValuePair.Key))
                 {
-                    num += keyValuePair.Value.Count;
+                    count += keyValuePair.Value.Count;
                 }
             }
-            return num;
+            return count;
         }
-        foreach (KeyValuePair<string, List<CardInfo>> keyValuePair2 in ExtraCard)
+        foreach (KeyValuePair<string, List<CardInfo>> keyValuePair in ExtraCard)
         {
-            if (SkillManager.Instance.OutCardExtraSkill.Contains(keyValuePair2.Key))
+            if (SkillManager.Instance.OutCardExtraSkill.Contains(keyValuePair.Key))
             {
-                num += keyValuePair2.Value.Count;
+                count += keyValuePair.Value.Count;
             }
         }
-        return num;
+        return count;
     }
 
     public void SetConvertName(int id, string convert)
@@ -2525,30 +2525,30 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
                 return cardInfo;
             }
         }
-        foreach (CardInfo cardInfo2 in EquipCard)
+        foreach (CardInfo cardInfo in EquipCard)
         {
-            if (cardInfo2 != null && cardInfo2.Id == id)
+            if (cardInfo != null && cardInfo.Id == id)
             {
                 pos = EquipCard;
-                return cardInfo2;
+                return cardInfo;
             }
         }
-        foreach (CardInfo cardInfo3 in JudgeCard)
+        foreach (CardInfo cardInfo in JudgeCard)
         {
-            if (cardInfo3.Id == id)
+            if (cardInfo.Id == id)
             {
                 pos = JudgeCard;
-                return cardInfo3;
+                return cardInfo;
             }
         }
         foreach (KeyValuePair<string, List<CardInfo>> keyValuePair in ExtraCard)
         {
-            foreach (CardInfo cardInfo4 in keyValuePair.Value)
+            foreach (CardInfo cardInfo in keyValuePair.Value)
             {
-                if (cardInfo4.Id == id)
+                if (cardInfo.Id == id)
                 {
                     pos = keyValuePair.Value;
-                    return cardInfo4;
+                    return cardInfo;
                 }
             }
         }
@@ -2699,11 +2699,11 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
     /// </summary>
     public bool HasBuff(string buff)
     {
-        foreach (string text in Skills.Keys)
+        foreach (string skillName in Skills.Keys)
         {
-            if (!NoEffectSkill.Contains(text))
+            if (!NoEffectSkill.Contains(skillName))
             {
-                Skill skill = Core.GetSkill(text);
+                Skill skill = Core.GetSkill(skillName);
                 if (skill.buffs != null && skill.buffs.ContainsKey(buff))
                 {
                     return true;
@@ -2718,14 +2718,14 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
     /// </summary>
     public bool HasBuff(List<string> buffs)
     {
-        foreach (string text in Skills.Keys)
+        foreach (string skillName in Skills.Keys)
         {
-            Skill skill = Core.GetSkill(text);
+            Skill skill = Core.GetSkill(skillName);
             if (skill.buffs != null)
             {
-                foreach (string item in skill.buffs.Keys)
+                foreach (string buff in skill.buffs.Keys)
                 {
-                    if (buffs.Contains(item))
+                    if (buffs.Contains(buff))
                     {
                         return true;
                     }
@@ -2887,7 +2887,7 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
             SystemMenu.Instance.Reference.DeadSkin.interactable = true;
             // The price stays 0 when the skin is owned or not listed in the shop, which disables
             // the buy button and shows "???". Prices are keyed "<hero>_<skin>".
-            int num = 0;
+            int price = 0;
             if (Skin > 1000)
             {
                 SkinInfo skinInfo = HeroManager.Instance.ShareSkin[Skin];
@@ -2895,10 +2895,10 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
                 string str = string.Format("{0}_{1}", skinInfo.hero, skinInfo.skin);
                 if (!Core.HasSkin(skinInfo.hero, skinInfo.skin))
                 {
-                    Dictionary<string, int> var = GameManager.GetVar<Dictionary<string, int>>("game/shop", "Skin");
-                    if (var.ContainsKey(str))
+                    Dictionary<string, int> prices = GameManager.GetVar<Dictionary<string, int>>("game/shop", "Skin");
+                    if (prices.ContainsKey(str))
                     {
-                        num = var[str];
+                        price = prices[str];
                     }
                 }
             }
@@ -2906,15 +2906,15 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
             {
                 if (Skin > 0 && !Core.HasSkin(Hero, Skin))
                 {
-                    Dictionary<string, int> var2 = GameManager.GetVar<Dictionary<string, int>>("game/shop", "Skin");
-                    if (var2.ContainsKey(string.Format("{0}_{1}", Hero, Skin)))
+                    Dictionary<string, int> prices = GameManager.GetVar<Dictionary<string, int>>("game/shop", "Skin");
+                    if (prices.ContainsKey(string.Format("{0}_{1}", Hero, Skin)))
                     {
-                        num = var2[string.Format("{0}_{1}", Hero, Skin)];
+                        price = prices[string.Format("{0}_{1}", Hero, Skin)];
                     }
                 }
             }
-            SystemMenu.Instance.Reference.BuySkin.interactable = (num > 0);
-            SystemMenu.Instance.Reference.BuySkinText.text = ((num > 0) ? num.ToString() : "???");
+            SystemMenu.Instance.Reference.BuySkin.interactable = (price > 0);
+            SystemMenu.Instance.Reference.BuySkinText.text = ((price > 0) ? price.ToString() : "???");
             return;
         }
         if (InWindow)
@@ -2983,29 +2983,29 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
         {
             if (!Core.IsConvertSkin(index))
             {
-                string text = string.Format("{0}_{1}", Hero, index);
-                GameManager.Instance.StartCoroutine(GameManager.Instance.LoadHeroImage(this, string.Format("img/skin{0}/{1}/{2}", (GetHero().Data == 0) ? "" : GetHero().Data.ToString(), Skin, text), Hero, Skin));
-                return text;
+                string file = string.Format("{0}_{1}", Hero, index);
+                GameManager.Instance.StartCoroutine(GameManager.Instance.LoadHeroImage(this, string.Format("img/skin{0}/{1}/{2}", (GetHero().Data == 0) ? "" : GetHero().Data.ToString(), Skin, file), Hero, Skin));
+                return file;
             }
-            string text2 = string.Format("{0}_{1}", Hero, index);
-            GameManager.Instance.StartCoroutine(GameManager.Instance.LoadHeroImage(this, string.Format("img/skin{0}/50/{1}", (GetHero().Data == 0) ? "" : GetHero().Data.ToString(), text2), Hero, Skin));
-            return text2;
+            string convertFile = string.Format("{0}_{1}", Hero, index);
+            GameManager.Instance.StartCoroutine(GameManager.Instance.LoadHeroImage(this, string.Format("img/skin{0}/50/{1}", (GetHero().Data == 0) ? "" : GetHero().Data.ToString(), convertFile), Hero, Skin));
+            return convertFile;
         }
         else
         {
-            string hero = HeroManager.Instance.ShareSkin[Skin].hero;
-            Hero hero2 = Core.GetHero(hero);
+            string owner = HeroManager.Instance.ShareSkin[Skin].hero;
+            Hero ownerHero = Core.GetHero(owner);
             int skin = HeroManager.Instance.ShareSkin[Skin].skin;
-            string text3 = string.Format("{0}_{1}", hero, skin);
+            string shareFile = string.Format("{0}_{1}", owner, skin);
             if (!Core.IsConvertSkin(skin))
             {
-                GameManager.Instance.StartCoroutine(GameManager.Instance.LoadHeroImage(this, string.Format("img/skin{0}/{1}/{2}", (hero2.Data == 0) ? "" : hero2.Data.ToString(), skin, text3), Hero, Skin));
+                GameManager.Instance.StartCoroutine(GameManager.Instance.LoadHeroImage(this, string.Format("img/skin{0}/{1}/{2}", (ownerHero.Data == 0) ? "" : ownerHero.Data.ToString(), skin, shareFile), Hero, Skin));
             }
             else
             {
-                GameManager.Instance.StartCoroutine(GameManager.Instance.LoadHeroImage(this, string.Format("img/skin{0}/50/{1}", (hero2.Data == 0) ? "" : hero2.Data.ToString(), text3), Hero, Skin));
+                GameManager.Instance.StartCoroutine(GameManager.Instance.LoadHeroImage(this, string.Format("img/skin{0}/50/{1}", (ownerHero.Data == 0) ? "" : ownerHero.Data.ToString(), shareFile), Hero, Skin));
             }
-            return text3;
+            return shareFile;
         }
     }
 }
