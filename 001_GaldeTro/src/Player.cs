@@ -235,11 +235,11 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
                 }
                 if (Core.GetHero(this.Hero).AddSkill != null)
                 {
-                    foreach (string skill2 in Core.GetHero(this.Hero).AddSkill)
+                    foreach (string skill in Core.GetHero(this.Hero).AddSkill)
                     {
-                        if (!this.TempSkill.Contains(skill2))
+                        if (!this.TempSkill.Contains(skill))
                         {
-                            str = str + "<b>" + Core.GetTrans(skill2) + "</b>（衍生技）：" + Core.GetTrans(skill2 + "_info") + "\n";
+                            str = str + "<b>" + Core.GetTrans(skill) + "</b>（衍生技）：" + Core.GetTrans(skill + "_info") + "\n";
                         }
                     }
                 }
@@ -247,38 +247,30 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
                 // with no "_info" text. Then come temp skills not already listed through Skills.
                 if (GameManager.status >= 500)
                 {
-                    using (Dictionary<string, short>.KeyCollection.Enumerator enumerator4 = this.Skills.Keys.GetEnumerator())
+                    foreach (string skill in this.Skills.Keys)
                     {
-                        while (enumerator4.MoveNext())
+                        string infoKey = skill + "_info";
+                        string trans = Core.GetTrans(infoKey);
+                        if (!Core.GetHero(this.Hero).Skill.Contains(skill) && !CardManager.Instance.GameCardList.Keys.Contains(skill) && trans != infoKey)
                         {
-                            string skill3 = enumerator4.Current;
-                            string text = skill3 + "_info";
-                            string trans = Core.GetTrans(text);
-                            if (!Core.GetHero(this.Hero).Skill.Contains(skill3) && !CardManager.Instance.GameCardList.Keys.Contains(skill3) && trans != text)
-                            {
-                                str = str + "<b>" + Core.GetTrans(skill3) + "</b>：" + Core.GetTrans(text) + "\n";
-                            }
+                            str = str + "<b>" + Core.GetTrans(skill) + "</b>：" + Core.GetTrans(infoKey) + "\n";
                         }
-                        foreach (string text2 in this.TempSkill)
+                    }
+                    foreach (string skill in this.TempSkill)
+                    {
+                        string infoKey = skill + "_info";
+                        string trans = Core.GetTrans(infoKey);
+                        if (!Core.GetHero(this.Hero).Skill.Contains(skill) && trans != infoKey && !this.Skills.ContainsKey(skill) && !CardManager.Instance.GameCardList.Keys.Contains(skill))
                         {
-                            string text3 = text2 + "_info";
-                            string trans2 = Core.GetTrans(text3);
-                            if (!Core.GetHero(this.Hero).Skill.Contains(text2) && trans2 != text3 && !this.Skills.ContainsKey(text2) && !CardManager.Instance.GameCardList.Keys.Contains(text2))
-                            {
-                                str = str + "<b>" + Core.GetTrans(text2) + "</b>" + (this.NoEffectSkill.Contains(text2) ? "（已失效）" : "") + "：" + Core.GetTrans(text3) + "\n";
-                            }
+                            str = str + "<b>" + Core.GetTrans(skill) + "</b>" + (this.NoEffectSkill.Contains(skill) ? "（已失效）" : "") + "：" + Core.GetTrans(infoKey) + "\n";
                         }
                     }
                 }
                 if (InWindow)
                 {
-                    using (List<string>.Enumerator enumerator5 = Core.GetHero(Hero).Skill.ToList().GetEnumerator())
+                    foreach (string skill in Core.GetHero(Hero).Skill.ToList())
                     {
-                        while (enumerator5.MoveNext())
-                        {
-                            string skill4 = enumerator5.Current;
-                            str = str + "<b>" + Core.GetTrans(skill4) + "</b>：" + Core.GetTrans(skill4 + "_info") + "\n";
-                        }
+                        str = str + "<b>" + Core.GetTrans(skill) + "</b>：" + Core.GetTrans(skill + "_info") + "\n";
                     }
                 }
                 // The tip goes to SystemMenu below status 500, to SingleManager at 150 with that
@@ -291,18 +283,14 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
                     }
                     else
                     {
-                        using (List<string>.Enumerator enumerator6 = SingleManager.Instance.Skills.ToList().GetEnumerator())
+                        foreach (string s in SingleManager.Instance.Skills.ToList())
                         {
-                            while (enumerator6.MoveNext())
+                            if (!(s == ""))
                             {
-                                string s = enumerator6.Current;
-                                if (!(s == ""))
+                                string key = s + "_info";
+                                if (!(Core.GetTrans(key) == key))
                                 {
-                                    string key = s + "_info";
-                                    if (!(Core.GetTrans(key) == key))
-                                    {
-                                        str = str + "<b>" + Core.GetTrans(s) + "</b>：" + Core.GetTrans(key) + "\n";
-                                    }
+                                    str = str + "<b>" + Core.GetTrans(s) + "</b>：" + Core.GetTrans(key) + "\n";
                                 }
                             }
                         }
@@ -320,7 +308,7 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
             // once per press.
             if (GameManager.status >= 500 && SystemGame.Instance.IsEgg && SystemGame.Instance.ThrowingNum > 0)
             {
-                Core.Send(Core.CreateMessage(8, 104, new int[] { this.SeatId }));
+                Core.Send(Core.CreateMessage(MSG.Type.Request, 104, new int[] { this.SeatId }));
             }
         }
     }
@@ -389,15 +377,11 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
     /// </summary>
     public void ForeachBuff(string name, Action<List<int>> action)
     {
-        using (Dictionary<string, List<int>>.Enumerator enumerator = Buffs.GetEnumerator())
+        foreach (KeyValuePair<string, List<int>> keyValuePair in Buffs)
         {
-            while (enumerator.MoveNext())
+            if (keyValuePair.Key == name)
             {
-                KeyValuePair<string, List<int>> keyValuePair = enumerator.Current;
-                if (keyValuePair.Key == name)
-                {
-                    action(keyValuePair.Value);
-                }
+                action(keyValuePair.Value);
             }
         }
     }
@@ -441,54 +425,54 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
         {
             // A value outside these cases leaves both names null, so the sprite paths end at
             // "img/player/" and "img/player/border".
-            string text = null;
+            string icon = null;
             Color color = Color.white;
-            string text2 = null;
+            string border = null;
             switch (value)
             {
                 case Group.Shu:
-                    text = "shu";
-                    text2 = "jin";
+                    icon = "shu";
+                    border = "jin";
                     color = new Color(1f, 1f, 0f, 1f);
                     break;
                 case Group.Wei:
-                    text = "wei";
-                    text2 = "wei";
+                    icon = "wei";
+                    border = "wei";
                     color = new Color(1f, 1f, 1f, 1f);
                     break;
                 case Group.Wu:
-                    text = "wu";
-                    text2 = "wu";
+                    icon = "wu";
+                    border = "wu";
                     color = new Color(1f, 1f, 1f, 1f);
                     break;
                 case Group.Qun:
-                    text = "qun";
-                    text2 = "qun";
+                    icon = "qun";
+                    border = "qun";
                     color = new Color(1f, 1f, 1f, 1f);
                     break;
                 case Group.Shen:
-                    text = "shen";
-                    text2 = "qun";
+                    icon = "shen";
+                    border = "qun";
                     color = new Color(1f, 1f, 0f, 1f);
                     break;
                 case Group.Zhan:
-                    text = "zhan";
-                    text2 = "shu";
+                    icon = "zhan";
+                    border = "shu";
                     color = new Color(1f, 1f, 1f, 1f);
                     break;
                 case Group.Huan:
-                    text = "huan";
-                    text2 = "qun";
+                    icon = "huan";
+                    border = "qun";
                     color = new Color(0f, 0f, 0f, 1f);
                     break;
                 case Group.Wen:
-                    text = "wen";
-                    text2 = "jin";
+                    icon = "wen";
+                    border = "jin";
                     color = new Color(1f, 1f, 1f, 1f);
                     break;
             }
-            m_Group.sprite = GaldeTro.Asset.GetAsset<Sprite>("img/player/" + text);
-            m_NameBack.sprite = GaldeTro.Asset.GetAsset<Sprite>("img/player/border" + text2);
+            m_Group.sprite = GaldeTro.Asset.GetAsset<Sprite>("img/player/" + icon);
+            m_NameBack.sprite = GaldeTro.Asset.GetAsset<Sprite>("img/player/border" + border);
             m_NameBack.color = color;
             group = value;
         }
@@ -525,37 +509,37 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
             // becomes the prefix label, with "S" widened to "SP", and the text after "</b>"
             // becomes the name. For example, "<b>S</b>abc" gives the prefix "SP" and the name
             // "abc".
-            int num = trans.IndexOf("<b>");
-            string text;
-            string text2;
-            if (num >= 0)
+            int index = trans.IndexOf("<b>");
+            string prefix;
+            string trueName;
+            if (index >= 0)
             {
-                text = trans.Substring(num + 3, 1);
-                num = trans.IndexOf("</b>");
-                if (text == "S")
+                prefix = trans.Substring(index + 3, 1);
+                index = trans.IndexOf("</b>");
+                if (prefix == "S")
                 {
-                    text = "SP";
+                    prefix = "SP";
                 }
-                text2 = trans.Substring(num + 4);
+                trueName = trans.Substring(index + 4);
             }
             else
             {
-                text2 = trans;
-                text = "";
+                trueName = trans;
+                prefix = "";
             }
-            m_NameText.text = text;
+            m_NameText.text = prefix;
             m_NameText.fontSize = 32f;
             m_TrueNameText.fontSize = 32f;
-            if (text.Length == 0)
+            if (prefix.Length == 0)
             {
-                m_TrueNameText.text = text2;
+                m_TrueNameText.text = trueName;
             }
             else
             {
-                m_TrueNameText.text = "  " + text2;
+                m_TrueNameText.text = "  " + trueName;
                 // Names of one to five characters move the prefix up and shrink the fonts step by
                 // step. Longer names keep the defaults set above, with the fonts at 32.
-                switch (text2.Length)
+                switch (trueName.Length)
                 {
                     case 1:
                         m_NameText.transform.localPosition = new Vector2(m_NameText.transform.localPosition.x, 55f);
@@ -569,13 +553,13 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
                     case 4:
                         m_NameText.transform.localPosition = new Vector2(m_NameText.transform.localPosition.x, 97f);
                         m_TrueNameText.fontSize = 27f;
-                        m_TrueNameText.text = "   " + text2;
+                        m_TrueNameText.text = "   " + trueName;
                         break;
                     case 5:
                         m_NameText.transform.localPosition = new Vector2(m_NameText.transform.localPosition.x, 102f);
                         m_TrueNameText.fontSize = 24f;
                         m_NameText.fontSize = 27f;
-                        m_TrueNameText.text = "    " + text2;
+                        m_TrueNameText.text = "    " + trueName;
                         break;
                 }
             }
@@ -595,26 +579,22 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
                         playerHead.Hero.sprite = GaldeTro.Asset.GetAsset<Sprite>("img/head" + ((Core.GetHero(value).Data == 0) ? "" : Core.GetHero(value).Data.ToString()) + "/" + value);
                     }
                 }
-                using (List<ExtraWdBase>.Enumerator enumerator2 = ExtraInfoWindow.Instance.Cache[SeatId].GetEnumerator())
+                foreach (ExtraWdBase extraWdBase in ExtraInfoWindow.Instance.Cache[SeatId])
                 {
-                    while (enumerator2.MoveNext())
+                    if (extraWdBase.Name == "equip")
                     {
-                        ExtraWdBase extraWdBase = enumerator2.Current;
-                        if (extraWdBase.Name == "equip")
-                        {
-                            ((ExtraCardWindow)extraWdBase).NameText.text = Core.GetTrans(Hero) + "的装备";
-                        }
-                        else if (extraWdBase.Name == "judge")
-                        {
-                            ((ExtraCardWindow)extraWdBase).NameText.text = Core.GetTrans(Hero) + "的判定区";
-                        }
-                        else if (extraWdBase.Name == "hand")
-                        {
-                            ((ExtraCardWindow)extraWdBase).NameText.text = Core.GetTrans(Hero) + "的手牌";
-                        }
+                        ((ExtraCardWindow)extraWdBase).NameText.text = Core.GetTrans(Hero) + "的装备";
                     }
-                    return;
+                    else if (extraWdBase.Name == "judge")
+                    {
+                        ((ExtraCardWindow)extraWdBase).NameText.text = Core.GetTrans(Hero) + "的判定区";
+                    }
+                    else if (extraWdBase.Name == "hand")
+                    {
+                        ((ExtraCardWindow)extraWdBase).NameText.text = Core.GetTrans(Hero) + "的手牌";
+                    }
                 }
+                return;
             }
         }
     }
@@ -724,21 +704,21 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
                 // the rule are deselected too.
                 if (!Card.IsChoose)
                 {
-                    foreach (string key2 in Room.Instance.Self.TempSkill)
+                    foreach (string key in Room.Instance.Self.TempSkill)
                     {
-                        if (!Room.Instance.Self.NoEffectSkill.Contains(key2))
+                        if (!Room.Instance.Self.NoEffectSkill.Contains(key))
                         {
-                            Skill skill2 = Core.GetSkill(key2);
-                            if (skill2 != null && skill2.extra != null && skill2.extra.LinkSelect != null)
+                            Skill skill = Core.GetSkill(key);
+                            if (skill != null && skill.extra != null && skill.extra.LinkSelect != null)
                             {
-                                foreach (Player linked2 in Room.Instance.PlayerList.Values)
+                                foreach (Player linked in Room.Instance.PlayerList.Values)
                                 {
-                                    if (linked2 != this && SystemGame.Instance.targetCache.Contains(linked2.SeatId) && linked2.IsIn && linked2.Selectable && skill2.extra.LinkSelect(this, linked2))
+                                    if (linked != this && SystemGame.Instance.targetCache.Contains(linked.SeatId) && linked.IsIn && linked.Selectable && skill.extra.LinkSelect(this, linked))
                                     {
-                                        SystemGame.Instance.targetCache.Remove(linked2.SeatId);
-                                        linked2.m_Select.SetActive(false);
-                                        linked2.SetMask(false);
-                                        linked2.isSelect = false;
+                                        SystemGame.Instance.targetCache.Remove(linked.SeatId);
+                                        linked.m_Select.SetActive(false);
+                                        linked.SetMask(false);
+                                        linked.isSelect = false;
                                     }
                                 }
                             }
@@ -752,31 +732,27 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
             // way are not touched.
             if (!Card.IsChoose && CardManager.Instance.UseCardTargetFilter != null)
             {
-                using (Dictionary<int, Player>.ValueCollection.Enumerator enumerator3 = Room.Instance.PlayerList.Values.GetEnumerator())
+                foreach (Player player in Room.Instance.PlayerList.Values)
                 {
-                    while (enumerator3.MoveNext())
+                    if (player.Selectable)
                     {
-                        Player player = enumerator3.Current;
-                        if (player.Selectable)
-                        {
-                            if (!player.IsSelect)
-                            {
-                                player.Selectable = CardManager.Instance.UseCardTargetFilter(player);
-                                if (!player.Selectable)
-                                {
-                                    player.SetMask(true);
-                                    CardManager.Instance.UseCardTargetCache.Add(player);
-                                }
-                            }
-                        }
-                        else if (CardManager.Instance.UseCardTargetCache.Contains(player))
+                        if (!player.IsSelect)
                         {
                             player.Selectable = CardManager.Instance.UseCardTargetFilter(player);
-                            if (player.Selectable)
+                            if (!player.Selectable)
                             {
-                                player.SetMask(false);
-                                CardManager.Instance.UseCardTargetCache.Remove(player);
+                                player.SetMask(true);
+                                CardManager.Instance.UseCardTargetCache.Add(player);
                             }
+                        }
+                    }
+                    else if (CardManager.Instance.UseCardTargetCache.Contains(player))
+                    {
+                        player.Selectable = CardManager.Instance.UseCardTargetFilter(player);
+                        if (player.Selectable)
+                        {
+                            player.SetMask(false);
+                            CardManager.Instance.UseCardTargetCache.Remove(player);
                         }
                     }
                 }
@@ -990,13 +966,9 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
             ExtraInfoWindow.Instance.RemoveInfo(SeatId, name);
             GetCardByIdFunc getCardByIdFunc = GameManager.GetVar<GetCardByIdFunc>("game/func", "GetCardById");
             List<CardInfo> list = new List<CardInfo>();
-            using (List<int>.Enumerator enumerator = nums.GetEnumerator())
+            foreach (int id in nums)
             {
-                while (enumerator.MoveNext())
-                {
-                    int id = enumerator.Current;
-                    list.Add(getCardByIdFunc(id));
-                }
+                list.Add(getCardByIdFunc(id));
             }
             ExtraInfoWindow.Instance.AddInfo(SeatId, name, list, HeroManager.Instance.CardBuffTip[name]);
             ExtraInfoWindow.Instance.UpdateInfo(SeatId, name);
@@ -1004,14 +976,14 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
         }
         else
         {
-            string text = name + "_buff";
-            string text2 = name + "_simple";
-            string trans = Core.GetTrans(text, nums);
-            string trans2 = Core.GetTrans(text2, nums);
-            if (trans2 != text2)
+            string buffKey = name + "_buff";
+            string simpleKey = name + "_simple";
+            string buffTrans = Core.GetTrans(buffKey, nums);
+            string simpleTrans = Core.GetTrans(simpleKey, nums);
+            if (simpleTrans != simpleKey)
             {
                 m_BuffSimple.SetActive(true);
-                m_BuffSimpleText.text = trans2;
+                m_BuffSimpleText.text = simpleTrans;
             }
             else
             {
@@ -1019,9 +991,9 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
             }
             // The "_buff" text updates an existing status entry when there is one and is added as
             // new otherwise.
-            if (trans != text && !ExtraInfoWindow.Instance.UpdateStatusInfo(SeatId, text, trans))
+            if (buffTrans != buffKey && !ExtraInfoWindow.Instance.UpdateStatusInfo(SeatId, buffKey, buffTrans))
             {
-                ExtraInfoWindow.Instance.AddInfo(SeatId, text, trans);
+                ExtraInfoWindow.Instance.AddInfo(SeatId, buffKey, buffTrans);
             }
             return;
         }
@@ -1040,19 +1012,15 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
         ExtraInfoWindow.Instance.RemoveInfo(SeatId, key);
         // The flag stays true only when every remaining buff is a card buff, and in that case the
         // text badge is hidden.
-        bool flag = true;
-        using (Dictionary<string, List<int>>.KeyCollection.Enumerator enumerator = Buffs.Keys.GetEnumerator())
+        bool onlyCardBuffs = true;
+        foreach (string buff in Buffs.Keys)
         {
-            while (enumerator.MoveNext())
+            if (!HeroManager.Instance.CardBuffTip.ContainsKey(buff))
             {
-                string key2 = enumerator.Current;
-                if (!HeroManager.Instance.CardBuffTip.ContainsKey(key2))
-                {
-                    flag = false;
-                }
+                onlyCardBuffs = false;
             }
         }
-        if (Buffs.Count == 0 | flag)
+        if (Buffs.Count == 0 | onlyCardBuffs)
         {
             m_BuffSimple.SetActive(false);
             return;
@@ -1062,9 +1030,9 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
         // text. If none has one, the badge keeps its current text.
         for (int i = list.Count - 1; i >= 0; i--)
         {
-            string key3 = list[i] + "_simple";
-            string trans = Core.GetTrans(key3, Buffs[list[i]]);
-            if (trans != key3)
+            string simpleKey = list[i] + "_simple";
+            string trans = Core.GetTrans(simpleKey, Buffs[list[i]]);
+            if (trans != simpleKey)
             {
                 m_BuffSimple.SetActive(true);
                 m_BuffSimpleText.text = trans;
@@ -1127,16 +1095,15 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
         // filter is a comma-separated list of card ids, such as "12,40". It returns true if a
         // listed equip can move into an empty matching slot on the other side, or if a listed
         // judge card has no card of the same ConvertName in the other judge zone.
-        string[] array = filter.Split(',', StringSplitOptions.None);
+        string[] ids = filter.Split(',', StringSplitOptions.None);
         for (int i = 0; i < 5; i++)
         {
             if (EquipCard[i] != null && target.HasEquipSlot(EquipSlot[i], true))
             {
-                string text = EquipCard[i].Id.ToString();
-                string[] array2 = array;
-                for (int j = 0; j < array2.Length; j++)
+                string id = EquipCard[i].Id.ToString();
+                for (int j = 0; j < ids.Length; j++)
                 {
-                    if (array2[j] == text)
+                    if (ids[j] == id)
                     {
                         return true;
                     }
@@ -1147,37 +1114,28 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
         {
             if (target.EquipCard[k] != null && HasEquipSlot(target.EquipSlot[k], true))
             {
-                string text2 = target.EquipCard[k].Id.ToString();
-                string[] array2 = array;
-                for (int j = 0; j < array2.Length; j++)
+                string id = target.EquipCard[k].Id.ToString();
+                for (int j = 0; j < ids.Length; j++)
                 {
-                    if (array2[j] == text2)
+                    if (ids[j] == id)
                     {
                         return true;
                     }
                 }
             }
         }
-        using (List<CardInfo>.Enumerator enumerator = JudgeCard.GetEnumerator())
+        foreach (CardInfo card in JudgeCard)
         {
-            while (enumerator.MoveNext())
+            if (Core.GetIndex<CardInfo>(target.JudgeCard, (CardInfo c) => c.ConvertName == card.ConvertName) < 0 && ids.Contains(card.Id.ToString()))
             {
-                CardInfo card = enumerator.Current;
-                if (Core.GetIndex<CardInfo>(target.JudgeCard, (CardInfo c) => c.ConvertName == card.ConvertName) < 0 && array.Contains(card.Id.ToString()))
-                {
-                    return true;
-                }
+                return true;
             }
         }
-        using (List<CardInfo>.Enumerator enumerator = target.JudgeCard.GetEnumerator())
+        foreach (CardInfo card in target.JudgeCard)
         {
-            while (enumerator.MoveNext())
+            if (Core.GetIndex<CardInfo>(JudgeCard, (CardInfo c) => c.ConvertName == card.ConvertName) < 0 && ids.Contains(card.Id.ToString()))
             {
-                CardInfo card = enumerator.Current;
-                if (Core.GetIndex<CardInfo>(JudgeCard, (CardInfo c) => c.ConvertName == card.ConvertName) < 0 && array.Contains(card.Id.ToString()))
-                {
-                    return true;
-                }
+                return true;
             }
         }
         return false;
@@ -1185,11 +1143,11 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
 
     public void Hurt(int afterHP, bool isLose, Nature nature)
     {
-        int num = HP - afterHP;
+        int damage = HP - afterHP;
         // damage = HP - afterHP. For example, HP 4 hurt down to 1 gives 3, which plays the bonus
         // effect plus the 3-damage animation on the main skeleton. Damage of 4 or more plays the
         // other main-screen animation.
-        bool flag = HP - afterHP > 1;
+        bool bonus = HP - afterHP > 1;
         // StartCoroutine runs _Hurt up to its first yield at once, so HP already equals afterHP
         // after this line. That is why the damage amount has to be taken from HP on the lines
         // above.
@@ -1200,7 +1158,7 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
             StartCoroutine(Core.PlaySE("effect/losehp", true));
             return;
         }
-        if (flag)
+        if (bonus)
         {
             // There is no default case, so any other nature plays no bonus sound or animation
             // here, though the 3-or-more checks below still run.
@@ -1219,18 +1177,18 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
                     PlayAnim(AnimType.BonusFire, true, false, false);
                     break;
             }
-            if (num == 3)
+            if (damage == 3)
             {
                 SkeletonGraphic skeleton = SystemGame.Instance.m_SkAnimMain;
                 StartCoroutine(Core.PlaySE("effect/diankuang", true));
                 SystemGame.Instance.PlayAnim(AnimType.DianKuang, skeleton, false);
                 return;
             }
-            if (num > 3)
+            if (damage > 3)
             {
-                SkeletonGraphic skeleton2 = SystemGame.Instance.m_SkAnimMain;
+                SkeletonGraphic skeleton = SystemGame.Instance.m_SkAnimMain;
                 StartCoroutine(Core.PlaySE("effect/wushuang", true));
-                SystemGame.Instance.PlayAnim(AnimType.WuShuang, skeleton2, false);
+                SystemGame.Instance.PlayAnim(AnimType.WuShuang, skeleton, false);
                 return;
             }
         }
@@ -1271,10 +1229,10 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
             transform.localScale = Vector3.one;
             gameObject.AddComponent<Image>();
         }
-        Image component = transform.GetComponent<Image>();
-        component.GetComponent<RectTransform>().sizeDelta = new Vector2(60f, 70f);
+        Image image = transform.GetComponent<Image>();
+        image.GetComponent<RectTransform>().sizeDelta = new Vector2(60f, 70f);
         transform.localPosition = new Vector2(103f, 86f);
-        component.sprite = GaldeTro.Asset.GetAsset<Sprite>("img/player/i" + iden);
+        image.sprite = GaldeTro.Asset.GetAsset<Sprite>("img/player/i" + iden);
         // "none" attaches an Iden component linked to this player. Any other identity with clear
         // removes that component.
         if (iden == "none")
@@ -1284,10 +1242,10 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
         }
         if (clear)
         {
-            Iden component2 = transform.GetComponent<Iden>();
-            if (component2 != null)
+            Iden attached = transform.GetComponent<Iden>();
+            if (attached != null)
             {
-                UnityEngine.Object.Destroy(component2);
+                UnityEngine.Object.Destroy(attached);
                 return;
             }
         }
@@ -1398,17 +1356,17 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
             {
                 return;
             }
-            int index2 = Core.GetIndex<Card>(CardManager.Instance.list, (Card card) => card.Id == id);
-            if (index2 < 0)
+            int index = Core.GetIndex<Card>(CardManager.Instance.list, (Card card) => card.Id == id);
+            if (index < 0)
             {
                 return;
             }
-            Card card3 = CardManager.Instance.list[index2];
-            string trans2 = Core.GetTrans(mark);
-            if (trans2 != mark)
+            Card card3 = CardManager.Instance.list[index];
+            string trans = Core.GetTrans(mark);
+            if (trans != mark)
             {
                 card3.m_Mark.SetActive(true);
-                card3.m_MarkText.text = trans2;
+                card3.m_MarkText.text = trans;
                 return;
             }
         }
@@ -1433,7 +1391,7 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
             return;
         }
         Card card2 = CardManager.Instance.list[index];
-        bool flag = false;
+        bool found = false;
         // The label falls back to the most recently added mark that still has a translation. It is
         // hidden when none is left.
         for (int i = cardInfo.Marks.Count - 1; i >= 0; i--)
@@ -1442,11 +1400,11 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
             if (trans != cardInfo.Marks[i])
             {
                 card2.m_MarkText.text = trans;
-                flag = true;
+                found = true;
                 break;
             }
         }
-        if (!flag)
+        if (!found)
         {
             card2.m_Mark.SetActive(false);
         }
@@ -1467,14 +1425,14 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
 
     public void DoSkill(string name, string audio)
     {
-        string text = string.Empty;
+        string data = string.Empty;
         if (SkillManager.Instance.SkillList.ContainsKey(name))
         {
-            text = SkillManager.Instance.SkillList[name].data.ToString();
+            data = SkillManager.Instance.SkillList[name].data.ToString();
         }
-        if (text == "0")
+        if (data == "0")
         {
-            text = string.Empty;
+            data = string.Empty;
         }
         if (audio != null)
         {
@@ -1483,13 +1441,13 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
             // index.
             if (Skin > 1000)
             {
-                StartCoroutine(HeroManager.Instance.PlayShareSkill(name, Skin, audio, "skill" + text + "/" + audio, false));
+                StartCoroutine(HeroManager.Instance.PlayShareSkill(name, Skin, audio, "skill" + data + "/" + audio, false));
             }
-            else if (Core.IsConvertSkin((int)Skin))
+            else if (Core.IsConvertSkin(Skin))
             {
                 StartCoroutine(
                     Core.PlaySE(
-                        $"skin{text}/{Core.ConvertSkinIndex((int)Skin)}/{audio}_{Core.ConvertSkinIndex((int)Skin)}",
+                        $"skin{data}/{Core.ConvertSkinIndex(Skin)}/{audio}_{Core.ConvertSkinIndex(Skin)}",
                         true
                     )
                 );
@@ -1498,14 +1456,14 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
             {
                 StartCoroutine(
                     Core.PlaySE(
-                        $"skin{text}/{Skin}/{audio}_{Skin}",
+                        $"skin{data}/{Skin}/{audio}_{Skin}",
                         true
                     )
                 );
             }
             else
             {
-                StartCoroutine(Core.PlaySE("skill" + text + "/" + audio, true));
+                StartCoroutine(Core.PlaySE("skill" + data + "/" + audio, true));
             }
         }
         else if (CardManager.Instance.GameCardList.ContainsKey(name))
@@ -1515,7 +1473,7 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
         else if (SkillManager.Instance.SkillList.ContainsKey(name))
         {
             Skill skill = Core.GetSkill(name);
-            int num = UnityEngine.Random.Range(0, (int)skill.audio);
+            int line = UnityEngine.Random.Range(0, skill.audio);
             // Heroes listed in audioother have their own lines for this skill, with file names
             // prefixed by "<hero>_".
             if (skill.audioother != null && skill.audioother.Contains(Hero))
@@ -1526,17 +1484,17 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
                         HeroManager.Instance.PlayShareSkill(
                             name,
                             Skin,
-                            $"{Hero}_{name}{num + 1}",
-                            $"skill{text}/{Hero}_{name}{num + 1}",
+                            $"{Hero}_{name}{line + 1}",
+                            $"skill{data}/{Hero}_{name}{line + 1}",
                             true
                         )
                     );
                 }
-                else if (Core.IsConvertSkin((int)Skin))
+                else if (Core.IsConvertSkin(Skin))
                 {
                     StartCoroutine(
                         Core.PlaySE(
-                            $"skin{text}/{Core.ConvertSkinIndex((int)Skin)}/{Hero}_{name}{num + 1}_{Core.ConvertSkinIndex((int)Skin)}",
+                            $"skin{data}/{Core.ConvertSkinIndex(Skin)}/{Hero}_{name}{line + 1}_{Core.ConvertSkinIndex(Skin)}",
                             true
                         )
                     );
@@ -1545,7 +1503,7 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
                 {
                     StartCoroutine(
                         Core.PlaySE(
-                            $"skin{text}/{Skin}/{Hero}_{name}{num + 1}_{Skin}",
+                            $"skin{data}/{Skin}/{Hero}_{name}{line + 1}_{Skin}",
                             true
                         )
                     );
@@ -1554,7 +1512,7 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
                 {
                     StartCoroutine(
                         Core.PlaySE(
-                            $"skill{text}/{Hero}_{name}{num + 1}",
+                            $"skill{data}/{Hero}_{name}{line + 1}",
                             true
                         )
                     );
@@ -1566,17 +1524,17 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
                     HeroManager.Instance.PlayShareSkill(
                         name,
                         Skin,
-                        $"{name}{num + 1}",
-                        $"skill{text}/{name}{num + 1}",
+                        $"{name}{line + 1}",
+                        $"skill{data}/{name}{line + 1}",
                         false
                     )
                 );
             }
-            else if (Core.IsConvertSkin((int)Skin))
+            else if (Core.IsConvertSkin(Skin))
             {
                 StartCoroutine(
                     Core.PlaySE(
-                        $"skin{text}/{Core.ConvertSkinIndex((int)Skin)}/{name}{num + 1}_{Core.ConvertSkinIndex((int)Skin)}",
+                        $"skin{data}/{Core.ConvertSkinIndex(Skin)}/{name}{line + 1}_{Core.ConvertSkinIndex(Skin)}",
                         true
                     )
                 );
@@ -1585,7 +1543,7 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
             {
                 StartCoroutine(
                     Core.PlaySE(
-                        $"skin{text}/{Skin}/{name}{num + 1}_{Skin}",
+                        $"skin{data}/{Skin}/{name}{line + 1}_{Skin}",
                         true
                     )
                 );
@@ -1594,7 +1552,7 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
             {
                 StartCoroutine(
                     Core.PlaySE(
-                        $"skill{text}/{name}{num + 1}",
+                        $"skill{data}/{name}{line + 1}",
                         true
                     )
                 );
@@ -1602,24 +1560,24 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
         }
         else
         {
-            int num2 = UnityEngine.Random.Range(0, 2);
+            int line = UnityEngine.Random.Range(0, 2);
             if (Skin > 1000)
             {
                 StartCoroutine(
                     HeroManager.Instance.PlayShareSkill(
                         name,
                         Skin,
-                        $"{name}{num2 + 1}",
-                        $"skill{text}/{name}{num2 + 1}",
+                        $"{name}{line + 1}",
+                        $"skill{data}/{name}{line + 1}",
                         false
                     )
                 );
             }
-            else if (Core.IsConvertSkin((int)Skin))
+            else if (Core.IsConvertSkin(Skin))
             {
                 StartCoroutine(
                     Core.PlaySE(
-                        $"skin{text}/{Core.ConvertSkinIndex((int)Skin)}/{name}{num2 + 1}_{Core.ConvertSkinIndex((int)Skin)}",
+                        $"skin{data}/{Core.ConvertSkinIndex(Skin)}/{name}{line + 1}_{Core.ConvertSkinIndex(Skin)}",
                         true
                     )
                 );
@@ -1628,7 +1586,7 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
             {
                 StartCoroutine(
                     Core.PlaySE(
-                        $"skin{text}/{Skin}/{name}{num2 + 1}_{Skin}",
+                        $"skin{data}/{Skin}/{name}{line + 1}_{Skin}",
                         true
                     )
                 );
@@ -1637,7 +1595,7 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
             {
                 StartCoroutine(
                     Core.PlaySE(
-                        $"skill{text}/{name}{num2 + 1}",
+                        $"skill{data}/{name}{line + 1}",
                         true
                     )
                 );
@@ -1646,44 +1604,44 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
         // Some long translations are swapped for shorter forms here, because only names of 2 to 4
         // characters are shown in the four word slots. Any other length plays the sound but shows
         // no words.
-        string text2 = Core.GetTrans(name);
-        if (text2 == "青龙偃月刀")
+        string skillName = Core.GetTrans(name);
+        if (skillName == "青龙偃月刀")
         {
-            text2 = "青龙刀";
+            skillName = "青龙刀";
         }
-        else if (text2 == "雌雄双股剑")
+        else if (skillName == "雌雄双股剑")
         {
-            text2 = "雌雄剑";
+            skillName = "雌雄剑";
         }
-        else if (text2 == "三尖两刃刀")
+        else if (skillName == "三尖两刃刀")
         {
-            text2 = "三尖刀";
+            skillName = "三尖刀";
         }
-        else if (text2 == "霹雳投石车")
+        else if (skillName == "霹雳投石车")
         {
-            text2 = "霹雳车";
+            skillName = "霹雳车";
         }
-        else if (text2 == "元戎精械弩")
+        else if (skillName == "元戎精械弩")
         {
-            text2 = "精械弩";
+            skillName = "精械弩";
         }
-        else if (text2 == "照月狮子盔")
+        else if (skillName == "照月狮子盔")
         {
-            text2 = "照月狮子";
+            skillName = "照月狮子";
         }
-        else if (text2 == "桐油百韧甲")
+        else if (skillName == "桐油百韧甲")
         {
-            text2 = "百韧甲";
+            skillName = "百韧甲";
         }
-        else if (text2 == "先天八卦阵")
+        else if (skillName == "先天八卦阵")
         {
-            text2 = "先天八卦";
+            skillName = "先天八卦";
         }
-        else if (text2 == "仁王金刚盾")
+        else if (skillName == "仁王金刚盾")
         {
-            text2 = "金刚盾";
+            skillName = "金刚盾";
         }
-        if (text2.Length <= 4 && text2.Length >= 2)
+        if (skillName.Length <= 4 && skillName.Length >= 2)
         {
             // Running word animations are stopped and their words hidden first, so a new skill
             // does not share slots with a half-faded earlier one.
@@ -1696,15 +1654,15 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
                 }
             }
             m_SkillWordBack.color = new Color(m_SkillWordBack.color.r, m_SkillWordBack.color.g, m_SkillWordBack.color.b, 0.5f);
-            for (int i = 0; i < text2.Length; i++)
+            for (int i = 0; i < skillName.Length; i++)
             {
-                WordList[i].text = text2[i].ToString();
+                WordList[i].text = skillName[i].ToString();
                 WordList[i].gameObject.SetActive(true);
                 WordList[i].color = new Color(WordList[i].color.r, WordList[i].color.g, WordList[i].color.b, 1f);
             }
             // Each word starts 80 units out and moves inwards. Two words sit side by side, three
             // form a triangle, and four form a square.
-            if (text2.Length == 2)
+            if (skillName.Length == 2)
             {
                 WordList[0].transform.localPosition = new Vector2(-80f, 0f);
                 WordList[1].transform.localPosition = new Vector2(80f, 0f);
@@ -1712,7 +1670,7 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
                 WordAnim[1] = StartCoroutine(_DoSkill(1, new Vector2(30f, 0f)));
                 return;
             }
-            if (text2.Length == 3)
+            if (skillName.Length == 3)
             {
                 WordList[0].transform.localPosition = new Vector2(-80f, 60f);
                 WordList[1].transform.localPosition = new Vector2(80f, 60f);
@@ -1722,7 +1680,7 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
                 WordAnim[2] = StartCoroutine(_DoSkill(2, new Vector2(0f, -25f)));
                 return;
             }
-            if (text2.Length == 4)
+            if (skillName.Length == 4)
             {
                 WordList[0].transform.localPosition = new Vector2(-80f, 60f);
                 WordList[1].transform.localPosition = new Vector2(80f, 60f);
@@ -1831,15 +1789,15 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
                     }
                     else if (anim)
                     {
-                        List<CardInfo> list2 = new List<CardInfo>();
+                        List<CardInfo> newCards = new List<CardInfo>();
                         // HandCard entries from index CardCount onwards are the ones not yet
                         // shown. They are drawn here, and then CardCount catches up to
                         // HandCard.Count.
                         for (int i = this.CardCount; i < this.HandCard.Count; i++)
                         {
-                            list2.Add(this.HandCard[i]);
+                            newCards.Add(this.HandCard[i]);
                         }
-                        CardManager.Instance.DrawCard(list2.ToArray(), true);
+                        CardManager.Instance.DrawCard(newCards.ToArray(), true);
                         this.CardCount = this.HandCard.Count;
                         target.CardCount = target.HandCard.Count;
                         if (Room.Instance.IsTeamVisual(target.SeatId))
@@ -1860,13 +1818,13 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
                         int i = CardCount;
                         while (i < HandCard.Count)
                         {
-                            int index2 = Core.GetIndex<Card>(CardManager.Instance.list, (Card card) => card.Id == HandCard[i].Id);
-                            if (index2 >= 0)
+                            int index = Core.GetIndex<Card>(CardManager.Instance.list, (Card card) => card.Id == HandCard[i].Id);
+                            if (index >= 0)
                             {
-                                card2 = CardManager.Instance.list[index2];
+                                card2 = CardManager.Instance.list[index];
                                 card2.Status = CardStatus.Process;
                                 card2.transform.SetParent(CardManager.Instance.m_CardList);
-                                CardManager.Instance.ListRemove(index2);
+                                CardManager.Instance.ListRemove(index);
                                 StartCoroutine(CardManager.Instance.CardAnim(card2, this.transform.localPosition));
                                 StartCoroutine(CardManager.Instance.ClearDraw(card2));
                             }
@@ -1878,8 +1836,7 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
                                 StartCoroutine(CardManager.Instance.CardAnim(card2, transform.localPosition));
                                 StartCoroutine(CardManager.Instance.ClearDraw(card2));
                             }
-                            int index = i;
-                            i = index + 1;
+                            i++;
                         }
                     }
                     else
@@ -2131,34 +2088,34 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
             {
                 return;
             }
-            bool flag = false;
-            foreach (Player player2 in SystemGame.Instance.Reference.HeroMeList)
+            bool inOtherList = false;
+            foreach (Player player in SystemGame.Instance.Reference.HeroMeList)
             {
-                if (player2.m_Select.activeSelf)
+                if (player.m_Select.activeSelf)
                 {
-                    player2.m_Select.SetActive(false);
+                    player.m_Select.SetActive(false);
                 }
             }
             if (SystemGame.Instance.Reference.HeroOtherList != null)
             {
-                foreach (Player player3 in SystemGame.Instance.Reference.HeroOtherList)
+                foreach (Player player in SystemGame.Instance.Reference.HeroOtherList)
                 {
-                    if (player3 == this)
+                    if (player == this)
                     {
-                        flag = true;
+                        inOtherList = true;
                     }
-                    if (player3.m_Select.activeSelf)
+                    if (player.m_Select.activeSelf)
                     {
-                        player3.m_Select.SetActive(false);
+                        player.m_Select.SetActive(false);
                     }
                 }
             }
             m_Select.SetActive(true);
             Room.Instance.ChooseHero = Hero;
-            // flag is true when this hero is in the other list. Prepare is enabled for heroes not
-            // in that list, help for heroes in it, and both in share mode.
-            SystemGame.Instance.Reference.ChooseHeroPrepareButton.interactable = (!flag || Room.Instance.ChooseShare);
-            SystemGame.Instance.Reference.ChooseHeroHelpButton.interactable = (flag || Room.Instance.ChooseShare);
+            // inOtherList is true when this hero is in the other list. Prepare is enabled for heroes
+            // not in that list, help for heroes in it, and both in share mode.
+            SystemGame.Instance.Reference.ChooseHeroPrepareButton.interactable = (!inOtherList || Room.Instance.ChooseShare);
+            SystemGame.Instance.Reference.ChooseHeroHelpButton.interactable = (inOtherList || Room.Instance.ChooseShare);
             return;
         }
         if (!Selectable || !Actionable)
@@ -2203,9 +2160,9 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
         }
         if (region.Contains('e'))
         {
-            foreach (CardInfo cardInfo2 in EquipCard)
+            foreach (CardInfo cardInfo in EquipCard)
             {
-                if (cardInfo2 != null && filter(cardInfo2))
+                if (cardInfo != null && filter(cardInfo))
                 {
                     return true;
                 }
@@ -2213,15 +2170,11 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
         }
         if (region.Contains('j'))
         {
-            using (List<CardInfo>.Enumerator enumerator = JudgeCard.GetEnumerator())
+            foreach (CardInfo cardInfo in JudgeCard)
             {
-                while (enumerator.MoveNext())
+                if (filter(cardInfo))
                 {
-                    CardInfo cardInfo3 = enumerator.Current;
-                    if (filter(cardInfo3))
-                    {
-                        return true;
-                    }
+                    return true;
                 }
             }
         }
@@ -2376,35 +2329,35 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
     public void RemoveEquipCard(int id)
     {
         CardInfo cardInfo = null;
-        int num = -1;
+        int slot = -1;
         for (int i = 0; i < EquipCard.Count; i++)
         {
             if (EquipCard[i] != null && EquipCard[i].Id == id)
             {
                 cardInfo = EquipCard[i];
-                num = i;
+                slot = i;
                 Equip[i].SetActive(false);
                 break;
             }
         }
-        if (num < 0)
+        if (slot < 0)
         {
             return;
         }
         // The entry is nulled only for the UpdateInfo call and then put back, so the window sees
         // the slot as empty while EquipCard keeps the card. A caller that really removes the
         // equipment must clear the entry itself, as Gain does.
-        EquipCard[num] = null;
+        EquipCard[slot] = null;
         ExtraInfoWindow.Instance.UpdateInfo(SeatId, "equip");
-        EquipCard[num] = cardInfo;
+        EquipCard[slot] = cardInfo;
     }
 
     public int CountCard(string region)
     {
-        int num = 0;
+        int count = 0;
         if (region.Contains('h'))
         {
-            num += HandCard.Count;
+            count += HandCard.Count;
         }
         if (region.Contains('e'))
         {
@@ -2412,56 +2365,56 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
             {
                 if (cardInfo != null)
                 {
-                    num++;
+                    count++;
                 }
             }
         }
         if (region.Contains('j'))
         {
-            num += JudgeCard.Count;
+            count += JudgeCard.Count;
         }
-        return num;
+        return count;
     }
 
     public int CountCards(string region, BoolAction<CardInfo> filter)
     {
-        int num = 0;
+        int count = 0;
         if (region.Contains('h'))
         {
             foreach (CardInfo cardInfo in HandCard)
             {
                 if (filter == null || filter(cardInfo))
                 {
-                    num++;
+                    count++;
                 }
             }
         }
         if (region.Contains('e'))
         {
-            foreach (CardInfo cardInfo2 in EquipCard)
+            foreach (CardInfo cardInfo in EquipCard)
             {
-                if (cardInfo2 != null && (filter == null || filter(cardInfo2)))
+                if (cardInfo != null && (filter == null || filter(cardInfo)))
                 {
-                    num++;
+                    count++;
                 }
             }
         }
         if (region.Contains('j'))
         {
-            foreach (CardInfo cardInfo3 in JudgeCard)
+            foreach (CardInfo cardInfo in JudgeCard)
             {
-                if (filter == null || filter(cardInfo3))
+                if (filter == null || filter(cardInfo))
                 {
-                    num++;
+                    count++;
                 }
             }
         }
-        return num;
+        return count;
     }
 
     public int CountCardWhenUse(string region, bool useout)
     {
-        int num = 0;
+        int count = 0;
         // Any region containing 'x' counts as 99, whatever is held.
         if (region.Contains('x'))
         {
@@ -2469,7 +2422,7 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
         }
         if (region.Contains('h'))
         {
-            num += HandCard.Count;
+            count += HandCard.Count;
         }
         if (region.Contains('e'))
         {
@@ -2477,47 +2430,39 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
             {
                 if (cardInfo != null)
                 {
-                    num++;
+                    count++;
                 }
             }
         }
         if (region.Contains('j'))
         {
-            num += JudgeCard.Count;
+            count += JudgeCard.Count;
         }
         // Extra piles count only when the hand is included. useout picks whether the out-card or
         // the use-card skill set decides which piles count.
         if (!region.Contains('h'))
         {
-            return num;
+            return count;
         }
         if (!useout)
         {
-            using (Dictionary<string, List<CardInfo>>.Enumerator enumerator2 = ExtraCard.GetEnumerator())
+            foreach (KeyValuePair<string, List<CardInfo>> keyValuePair in ExtraCard)
             {
-                while (enumerator2.MoveNext())
+                if (SkillManager.Instance.UseCardExtraSkill.Contains(keyValuePair.Key))
                 {
-                    KeyValuePair<string, List<CardInfo>> keyValuePair = enumerator2.Current;
-                    if (SkillManager.Instance.UseCardExtraSkill.Contains(keyValuePair.Key))
-                    {
-                        num += keyValuePair.Value.Count;
-                    }
+                    count += keyValuePair.Value.Count;
                 }
-                return num;
             }
+            return count;
         }
-        using (Dictionary<string, List<CardInfo>>.Enumerator enumerator2 = ExtraCard.GetEnumerator())
+        foreach (KeyValuePair<string, List<CardInfo>> keyValuePair in ExtraCard)
         {
-            while (enumerator2.MoveNext())
+            if (SkillManager.Instance.OutCardExtraSkill.Contains(keyValuePair.Key))
             {
-                KeyValuePair<string, List<CardInfo>> keyValuePair2 = enumerator2.Current;
-                if (SkillManager.Instance.OutCardExtraSkill.Contains(keyValuePair2.Key))
-                {
-                    num += keyValuePair2.Value.Count;
-                }
+                count += keyValuePair.Value.Count;
             }
         }
-        return num;
+        return count;
     }
 
     public void SetConvertName(int id, string convert)
@@ -2556,15 +2501,11 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
         }
         if (SeatId == Room.Instance.SeatId)
         {
-            using (List<Card>.Enumerator enumerator = CardManager.Instance.HandCardList.list.GetEnumerator())
+            foreach (Card card in CardManager.Instance.HandCardList.list)
             {
-                while (enumerator.MoveNext())
+                if (card.Id == id)
                 {
-                    Card card = enumerator.Current;
-                    if (card.Id == id)
-                    {
-                        card.ConvertName = convert;
-                    }
+                    card.ConvertName = convert;
                 }
             }
         }
@@ -2584,34 +2525,30 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
                 return cardInfo;
             }
         }
-        foreach (CardInfo cardInfo2 in EquipCard)
+        foreach (CardInfo cardInfo in EquipCard)
         {
-            if (cardInfo2 != null && cardInfo2.Id == id)
+            if (cardInfo != null && cardInfo.Id == id)
             {
                 pos = EquipCard;
-                return cardInfo2;
+                return cardInfo;
             }
         }
-        foreach (CardInfo cardInfo3 in JudgeCard)
+        foreach (CardInfo cardInfo in JudgeCard)
         {
-            if (cardInfo3.Id == id)
+            if (cardInfo.Id == id)
             {
                 pos = JudgeCard;
-                return cardInfo3;
+                return cardInfo;
             }
         }
-        using (Dictionary<string, List<CardInfo>>.Enumerator enumerator4 = ExtraCard.GetEnumerator())
+        foreach (KeyValuePair<string, List<CardInfo>> keyValuePair in ExtraCard)
         {
-            while (enumerator4.MoveNext())
+            foreach (CardInfo cardInfo in keyValuePair.Value)
             {
-                KeyValuePair<string, List<CardInfo>> keyValuePair = enumerator4.Current;
-                foreach (CardInfo cardInfo4 in keyValuePair.Value)
+                if (cardInfo.Id == id)
                 {
-                    if (cardInfo4.Id == id)
-                    {
-                        pos = keyValuePair.Value;
-                        return cardInfo4;
-                    }
+                    pos = keyValuePair.Value;
+                    return cardInfo;
                 }
             }
         }
@@ -2730,23 +2667,19 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
         {
             return;
         }
-        using (List<CardInfo>.Enumerator enumerator = ExtraCard[extra].GetEnumerator())
+        foreach (CardInfo cardInfo in ExtraCard[extra])
         {
-            while (enumerator.MoveNext())
+            if (cardInfo.Id == id)
             {
-                CardInfo cardInfo = enumerator.Current;
-                if (cardInfo.Id == id)
+                // Mode -5 takes the card out of the pile without running ProcessCard.
+                if (mode != -5)
                 {
-                    // Mode -5 takes the card out of the pile without running ProcessCard.
-                    if (mode != -5)
-                    {
-                        ProcessCard(id, true, mode, null);
-                    }
-                    // The loop breaks right after Remove, so the enumerator never advances over
-                    // the changed list.
-                    ExtraCard[extra].Remove(cardInfo);
-                    break;
+                    ProcessCard(id, true, mode, null);
                 }
+                // The loop breaks right after Remove, so the enumerator never advances over
+                // the changed list.
+                ExtraCard[extra].Remove(cardInfo);
+                break;
             }
         }
         // An emptied pile is removed from both the window and ExtraCard, so its key is never kept
@@ -2766,18 +2699,14 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
     /// </summary>
     public bool HasBuff(string buff)
     {
-        using (Dictionary<string, short>.KeyCollection.Enumerator enumerator = Skills.Keys.GetEnumerator())
+        foreach (string skillName in Skills.Keys)
         {
-            while (enumerator.MoveNext())
+            if (!NoEffectSkill.Contains(skillName))
             {
-                string text = enumerator.Current;
-                if (!NoEffectSkill.Contains(text))
+                Skill skill = Core.GetSkill(skillName);
+                if (skill.buffs != null && skill.buffs.ContainsKey(buff))
                 {
-                    Skill skill = Core.GetSkill(text);
-                    if (skill.buffs != null && skill.buffs.ContainsKey(buff))
-                    {
-                        return true;
-                    }
+                    return true;
                 }
             }
         }
@@ -2789,20 +2718,16 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
     /// </summary>
     public bool HasBuff(List<string> buffs)
     {
-        using (Dictionary<string, short>.KeyCollection.Enumerator enumerator = Skills.Keys.GetEnumerator())
+        foreach (string skillName in Skills.Keys)
         {
-            while (enumerator.MoveNext())
+            Skill skill = Core.GetSkill(skillName);
+            if (skill.buffs != null)
             {
-                string text = enumerator.Current;
-                Skill skill = Core.GetSkill(text);
-                if (skill.buffs != null)
+                foreach (string buff in skill.buffs.Keys)
                 {
-                    foreach (string item in skill.buffs.Keys)
+                    if (buffs.Contains(buff))
                     {
-                        if (buffs.Contains(item))
-                        {
-                            return true;
-                        }
+                        return true;
                     }
                 }
             }
@@ -2939,7 +2864,7 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
                 }
                 else if (Room.Instance.skinTime < 0.5f)
                 {
-                    Core.Send(Core.CreateMessage(8, 101, new int[] { Skin }));
+                    Core.Send(Core.CreateMessage(MSG.Type.Request, 101, new int[] { Skin }));
                     Room.Instance.skinTime = 5f;
                 }
                 else
@@ -2962,34 +2887,34 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
             SystemMenu.Instance.Reference.DeadSkin.interactable = true;
             // The price stays 0 when the skin is owned or not listed in the shop, which disables
             // the buy button and shows "???". Prices are keyed "<hero>_<skin>".
-            int num = 0;
+            int price = 0;
             if (Skin > 1000)
             {
                 SkinInfo skinInfo = HeroManager.Instance.ShareSkin[Skin];
                 Core.GetHero(skinInfo.hero);
                 string str = string.Format("{0}_{1}", skinInfo.hero, skinInfo.skin);
-                if (!Core.HasSkin(skinInfo.hero, (int)skinInfo.skin))
+                if (!Core.HasSkin(skinInfo.hero, skinInfo.skin))
                 {
-                    Dictionary<string, int> var = GameManager.GetVar<Dictionary<string, int>>("game/shop", "Skin");
-                    if (var.ContainsKey(str))
+                    Dictionary<string, int> prices = GameManager.GetVar<Dictionary<string, int>>("game/shop", "Skin");
+                    if (prices.ContainsKey(str))
                     {
-                        num = var[str];
+                        price = prices[str];
                     }
                 }
             }
             else
             {
-                if (Skin > 0 && !Core.HasSkin(Hero, (int)Skin))
+                if (Skin > 0 && !Core.HasSkin(Hero, Skin))
                 {
-                    Dictionary<string, int> var2 = GameManager.GetVar<Dictionary<string, int>>("game/shop", "Skin");
-                    if (var2.ContainsKey(string.Format("{0}_{1}", Hero, Skin)))
+                    Dictionary<string, int> prices = GameManager.GetVar<Dictionary<string, int>>("game/shop", "Skin");
+                    if (prices.ContainsKey(string.Format("{0}_{1}", Hero, Skin)))
                     {
-                        num = var2[string.Format("{0}_{1}", Hero, Skin)];
+                        price = prices[string.Format("{0}_{1}", Hero, Skin)];
                     }
                 }
             }
-            SystemMenu.Instance.Reference.BuySkin.interactable = (num > 0);
-            SystemMenu.Instance.Reference.BuySkinText.text = ((num > 0) ? num.ToString() : "???");
+            SystemMenu.Instance.Reference.BuySkin.interactable = (price > 0);
+            SystemMenu.Instance.Reference.BuySkinText.text = ((price > 0) ? price.ToString() : "???");
             return;
         }
         if (InWindow)
@@ -3058,29 +2983,29 @@ public class Player : MonoBehaviour , IPointerDownHandler, IPointerUpHandler, IP
         {
             if (!Core.IsConvertSkin(index))
             {
-                string text = string.Format("{0}_{1}", Hero, index);
-                GameManager.Instance.StartCoroutine(GameManager.Instance.LoadHeroImage(this, string.Format("img/skin{0}/{1}/{2}", (GetHero().Data == 0) ? "" : GetHero().Data.ToString(), Skin, text), Hero, (int)Skin));
-                return text;
+                string file = string.Format("{0}_{1}", Hero, index);
+                GameManager.Instance.StartCoroutine(GameManager.Instance.LoadHeroImage(this, string.Format("img/skin{0}/{1}/{2}", (GetHero().Data == 0) ? "" : GetHero().Data.ToString(), Skin, file), Hero, Skin));
+                return file;
             }
-            string text2 = string.Format("{0}_{1}", Hero, index);
-            GameManager.Instance.StartCoroutine(GameManager.Instance.LoadHeroImage(this, string.Format("img/skin{0}/50/{1}", (GetHero().Data == 0) ? "" : GetHero().Data.ToString(), text2), Hero, (int)Skin));
-            return text2;
+            string convertFile = string.Format("{0}_{1}", Hero, index);
+            GameManager.Instance.StartCoroutine(GameManager.Instance.LoadHeroImage(this, string.Format("img/skin{0}/50/{1}", (GetHero().Data == 0) ? "" : GetHero().Data.ToString(), convertFile), Hero, Skin));
+            return convertFile;
         }
         else
         {
-            string hero = HeroManager.Instance.ShareSkin[Skin].hero;
-            Hero hero2 = Core.GetHero(hero);
+            string owner = HeroManager.Instance.ShareSkin[Skin].hero;
+            Hero ownerHero = Core.GetHero(owner);
             int skin = HeroManager.Instance.ShareSkin[Skin].skin;
-            string text3 = string.Format("{0}_{1}", hero, skin);
+            string shareFile = string.Format("{0}_{1}", owner, skin);
             if (!Core.IsConvertSkin(skin))
             {
-                GameManager.Instance.StartCoroutine(GameManager.Instance.LoadHeroImage(this, string.Format("img/skin{0}/{1}/{2}", (hero2.Data == 0) ? "" : hero2.Data.ToString(), skin, text3), Hero, (int)Skin));
+                GameManager.Instance.StartCoroutine(GameManager.Instance.LoadHeroImage(this, string.Format("img/skin{0}/{1}/{2}", (ownerHero.Data == 0) ? "" : ownerHero.Data.ToString(), skin, shareFile), Hero, Skin));
             }
             else
             {
-                GameManager.Instance.StartCoroutine(GameManager.Instance.LoadHeroImage(this, string.Format("img/skin{0}/50/{1}", (hero2.Data == 0) ? "" : hero2.Data.ToString(), text3), Hero, (int)Skin));
+                GameManager.Instance.StartCoroutine(GameManager.Instance.LoadHeroImage(this, string.Format("img/skin{0}/50/{1}", (ownerHero.Data == 0) ? "" : ownerHero.Data.ToString(), shareFile), Hero, Skin));
             }
-            return text3;
+            return shareFile;
         }
     }
 }
