@@ -46,7 +46,7 @@ public class HeadManager : MenuObject
         {
             if (headList[i].IsClick)
             {
-                Core.Send(Core.CreateMessage(4, 8, i));
+                Core.Send(Core.CreateMessage(RequestTitle.Other, 8, i));
                 Data.headId = i;
                 Reference.PlayerHead.sprite = Asset.GetAsset<Sprite>("img/head/" + HeadList[i]);
             }

@@ -47,12 +47,12 @@ public class MenuPlayer : MonoBehaviour, IPointerClickHandler
                     // "name".
                     if (Name.text.IndexOf('\n') < 0)
                     {
-                        Core.Send(Core.CreateMessage(4, 24, new int[] { SystemMenu.Instance.roomId }, new float[0], new string[] { Name.text }));
+                        Core.Send(Core.CreateMessage(RequestTitle.Other, 24, new int[] { SystemMenu.Instance.roomId }, new float[0], new string[] { Name.text }));
                         success = true;
                     }
                     else
                     {
-                        Core.Send(Core.CreateMessage(4, 24, new int[] { SystemMenu.Instance.roomId }, new float[0], new string[] { Name.text[..Name.text.IndexOf('\n')] }));
+                        Core.Send(Core.CreateMessage(RequestTitle.Other, 24, new int[] { SystemMenu.Instance.roomId }, new float[0], new string[] { Name.text[..Name.text.IndexOf('\n')] }));
                         success = true;
                     }
                     if (success) InviteTime = 0.5f;

@@ -154,7 +154,7 @@ public class SystemMenu : MonoBehaviour
                                 if (b.IsClick)//接受被点击的玩家
                                 {
                                     Reference.ButtonMenu.SendFriendData = 0;
-                                    Core.Send(Core.CreateMessage(4, 21, new int[] { 0 }, new float[0], new string[] { b.args }));
+                                    Core.Send(Core.CreateMessage(RequestTitle.Other, 21, new int[] { 0 }, new float[0], new string[] { b.args }));
                                     b.IsClick = false;
                                 }
                             }
@@ -174,7 +174,7 @@ public class SystemMenu : MonoBehaviour
                                 if (b.IsClick)//拒绝被点击的玩家
                                 {
                                     Reference.ButtonMenu.SendFriendData = 0;
-                                    Core.Send(Core.CreateMessage(4, 21, new int[] { 1 }, new float[0], new string[] { b.args }));
+                                    Core.Send(Core.CreateMessage(RequestTitle.Other, 21, new int[] { 1 }, new float[0], new string[] { b.args }));
                                     b.IsClick = false;
                                 }
                             }
@@ -449,9 +449,9 @@ public class SystemMenu : MonoBehaviour
         // once the UI above is populated.
         yield return Config.wait_0_5s;
         Client.Instance.handleMsg = true;
-        Core.Send(Core.CreateMessage(4, 13));
-        Core.Send(Core.CreateMessage(1, 11));
-        Core.Send(Core.CreateMessage(1, 12));
+        Core.Send(Core.CreateMessage(RequestTitle.Other, 13));
+        Core.Send(Core.CreateMessage(Protos.PartCode.LAR, 11));
+        Core.Send(Core.CreateMessage(Protos.PartCode.LAR, 12));
         Core.ClearAllAsset();
     }
 
