@@ -282,7 +282,7 @@ public class SystemMenu : MonoBehaviour
             }
             Image tied = Reference.HeroGets[0].transform.Find("Tier").GetComponent<Image>();
             tied.sprite = GameManager.TierSprites[tt];
-            tied.GetComponent<RectTransform>().sizeDelta = new Vector2((byte)tt > 3 ? 250 : 125, 125);
+            tied.GetComponent<RectTransform>().sizeDelta = new Vector2(tt > Tier.S ? 250 : 125, 125);
             if (Data.Heros.Contains(rs[0])) //显示角色夺宝额
             {
                 Reference.HeroGets[0].transform.Find("repeat").gameObject.SetActive(true);
@@ -292,7 +292,7 @@ public class SystemMenu : MonoBehaviour
                 // gives 50, A gives 100, and any other tier gives 0.
                 if (!dict.TryGetValue(rs[0], out du))
                 {
-                    if ((byte)tt == 0)
+                    if (tt == Tier.C)
                     {
                         du = 20;
                     }
@@ -331,7 +331,7 @@ public class SystemMenu : MonoBehaviour
                 }
                 Image tied = Reference.HeroGets[i].transform.Find("Tier").GetComponent<Image>();
                 tied.sprite = GameManager.TierSprites[tt];
-                tied.GetComponent<RectTransform>().sizeDelta = new Vector2((byte)tt > 3 ? 250 : 125, 125);
+                tied.GetComponent<RectTransform>().sizeDelta = new Vector2(tt > Tier.S ? 250 : 125, 125);
                 if (Data.Heros.Contains(rs[i - 1]))
                 {
                     Reference.HeroGets[i].transform.Find("repeat").gameObject.SetActive(true);
@@ -339,7 +339,7 @@ public class SystemMenu : MonoBehaviour
                     int du = 0;
                     if (!dict.TryGetValue(rs[i - 1], out du))
                     {
-                        if ((byte)tt == 0)
+                        if (tt == Tier.C)
                         {
                             du = 20;
                         }
@@ -491,15 +491,15 @@ public class SystemMenu : MonoBehaviour
                 }
             }
             Reference.HeroInfoTier.sprite = GameManager.TierSprites[tier];
-            Reference.HeroInfoTier.GetComponent<RectTransform>().sizeDelta = new Vector2((byte)tier > 3 ? 200 : 100, 100);
+            Reference.HeroInfoTier.GetComponent<RectTransform>().sizeDelta = new Vector2(tier > Tier.S ? 200 : 100, 100);
             // Tiers[0], [1] and [2] feed the three per-mode badges, so any non-empty Tiers must
             // hold at least three entries.
             Reference.Tier2v2.sprite = GameManager.TierSprites[heroData.Tiers[0]];
-            Reference.Tier2v2.GetComponent<RectTransform>().sizeDelta = new Vector2((byte)heroData.Tiers[0] > 3 ? 200 : 100, 100);
+            Reference.Tier2v2.GetComponent<RectTransform>().sizeDelta = new Vector2(heroData.Tiers[0] > Tier.S ? 200 : 100, 100);
             Reference.TierDoudizhu.sprite = GameManager.TierSprites[heroData.Tiers[1]];
-            Reference.TierDoudizhu.GetComponent<RectTransform>().sizeDelta = new Vector2((byte)heroData.Tiers[1] > 3 ? 200 : 100, 100);
+            Reference.TierDoudizhu.GetComponent<RectTransform>().sizeDelta = new Vector2(heroData.Tiers[1] > Tier.S ? 200 : 100, 100);
             Reference.TierShenfen.sprite = GameManager.TierSprites[heroData.Tiers[2]];
-            Reference.TierShenfen.GetComponent<RectTransform>().sizeDelta = new Vector2((byte)heroData.Tiers[2] > 3 ? 200 : 100, 100);
+            Reference.TierShenfen.GetComponent<RectTransform>().sizeDelta = new Vector2(heroData.Tiers[2] > Tier.S ? 200 : 100, 100);
         }
         else
         {
@@ -545,9 +545,9 @@ public class SystemMenu : MonoBehaviour
                             tier = t;
                         }
                     }
-                    if ((byte)tier < 3)
+                    if (tier < Tier.S)
                     {
-                        if ((byte)tier == 0)
+                        if (tier == Tier.C)
                         {
                             price = 20;
                         }
@@ -631,7 +631,7 @@ public class SystemMenu : MonoBehaviour
                             }
                         }
                         tied.sprite = GameManager.TierSprites[tt];
-                        tied.GetComponent<RectTransform>().sizeDelta = new Vector2((byte)tt > 3 ? 250 : 125, 125);
+                        tied.GetComponent<RectTransform>().sizeDelta = new Vector2(tt > Tier.S ? 250 : 125, 125);
                     }
                     else
                     {
