@@ -275,7 +275,7 @@ public class SystemMenu : MonoBehaviour
             Tier tt = Tier.C;//循环角色的所有强度 从C开始
             foreach (Tier t in Core.GetHero(rs[0]).Tiers ?? new Tier[0])
             {
-                if ((byte)t > (byte)tt)
+                if (t > tt)
                 {
                     tt = t;
                 }
@@ -324,7 +324,7 @@ public class SystemMenu : MonoBehaviour
                 Tier tt = Tier.C;//循环角色的所有强度 从C开始
                 foreach (Tier t in Core.GetHero(rs[i - 1]).Tiers ?? new Tier[0])
                 {
-                    if ((byte)t > (byte)tt)
+                    if (t > tt)
                     {
                         tt = t;
                     }
@@ -485,7 +485,7 @@ public class SystemMenu : MonoBehaviour
             Tier tier = Tier.C;//强度循环
             for (int i = 0; i < heroData.Tiers.Length; i++)
             {
-                if ((byte)heroData.Tiers[i] > (byte)tier)
+                if (heroData.Tiers[i] > tier)
                 {
                     tier = heroData.Tiers[i];
                 }
@@ -540,7 +540,7 @@ public class SystemMenu : MonoBehaviour
                 {
                     foreach (Tier t in heroData.Tiers)
                     {
-                        if ((byte)t > (byte)tier)
+                        if (t > tier)
                         {
                             tier = t;
                         }
@@ -625,7 +625,7 @@ public class SystemMenu : MonoBehaviour
                         Tier tt = Tier.C;//循环角色的所有强度 从C开始
                         for (int j = 0; j < hero.Tiers.Length; j++)
                         {
-                            if ((byte)hero.Tiers[j] > (byte)tt)
+                            if (hero.Tiers[j] > tt)
                             {
                                 tt = hero.Tiers[j];
                             }
