@@ -45,11 +45,11 @@ public class SystemMenu : MonoBehaviour
     /// <summary>
     /// 收到邀请后弹窗
     /// </summary>
-    /// <param name="num"></param>
+    /// <param name="seats"></param>
     /// <param name="pos"></param>
     /// <param name="id"></param>
     /// <param name="mode"></param>
-    public void GetInvite(int num, int pos, int id, int mode, int time, int minp, int tier, int normal, string name)
+    public void GetInvite(int seats, int pos, int id, int mode, int time, int minp, int tier, int normal, string name)
     {
         // Invites for the room already open are ignored, so the popup does not cover the room.
         if (Reference.RoomWindow.activeSelf && roomId == id)//已经在房间
@@ -237,11 +237,11 @@ public class SystemMenu : MonoBehaviour
         }
         // Content height rounds the friend count up to whole rows. For example, r = 2 and lastR =
         // 3 give 100 + 270 + 270 = 640.
-        float a = 100 + 135 * r + 135 * ((lastR + 1) / 2);
+        float height = 100 + 135 * r + 135 * ((lastR + 1) / 2);
         // The height only grows, never shrinks, when entries disappear.
-        if (Reference.FriendContent.GetComponent<RectTransform>().sizeDelta.y < a)//高度少了
+        if (Reference.FriendContent.GetComponent<RectTransform>().sizeDelta.y < height)//高度少了
         {
-            Reference.FriendContent.GetComponent<RectTransform>().sizeDelta = new Vector2(0, a);//重新设置高度
+            Reference.FriendContent.GetComponent<RectTransform>().sizeDelta = new Vector2(0, height);//重新设置高度
         }
     }
 
@@ -280,9 +280,9 @@ public class SystemMenu : MonoBehaviour
                     tt = t;
                 }
             }
-            Image tied = Reference.HeroGets[0].transform.Find("Tier").GetComponent<Image>();
-            tied.sprite = GameManager.TierSprites[tt];
-            tied.GetComponent<RectTransform>().sizeDelta = new Vector2(tt > Tier.S ? 250 : 125, 125);
+            Image tierImage = Reference.HeroGets[0].transform.Find("Tier").GetComponent<Image>();
+            tierImage.sprite = GameManager.TierSprites[tt];
+            tierImage.GetComponent<RectTransform>().sizeDelta = new Vector2(tt > Tier.S ? 250 : 125, 125);
             if (Data.Heros.Contains(rs[0])) //显示角色夺宝额
             {
                 Reference.HeroGets[0].transform.Find("repeat").gameObject.SetActive(true);
@@ -329,9 +329,9 @@ public class SystemMenu : MonoBehaviour
                         tt = t;
                     }
                 }
-                Image tied = Reference.HeroGets[i].transform.Find("Tier").GetComponent<Image>();
-                tied.sprite = GameManager.TierSprites[tt];
-                tied.GetComponent<RectTransform>().sizeDelta = new Vector2(tt > Tier.S ? 250 : 125, 125);
+                Image tierImage = Reference.HeroGets[i].transform.Find("Tier").GetComponent<Image>();
+                tierImage.sprite = GameManager.TierSprites[tt];
+                tierImage.GetComponent<RectTransform>().sizeDelta = new Vector2(tt > Tier.S ? 250 : 125, 125);
                 if (Data.Heros.Contains(rs[i - 1]))
                 {
                     Reference.HeroGets[i].transform.Find("repeat").gameObject.SetActive(true);
@@ -597,31 +597,31 @@ public class SystemMenu : MonoBehaviour
         if (hero.Next != null)
         {
             Hero h = hero;
-            string r = BanHero;
+            string originName = BanHero;
             int step;
             // Walks the Next chain up to the form marked origin, whose name is the child name in
             // the hero lists and the PlayerPrefs key. The 20-step cap ends the walk if the chain
             // never reaches an origin.
             for (step = 0; !h.origin && step < 20; step++) //从强度排序找到原始角色的名称
             {
-                r = h.Next;
+                originName = h.Next;
                 h = Core.GetHero(h.Next);
             }
             // Captured before the loop, because hero is reassigned inside it.
-            string tn = hero.Next;
+            string nextName = hero.Next;
             for (int i = 0; i < Reference.HeroWindowContentList.childCount; i++)
             {
                 Transform t = Reference.HeroWindowContentList.GetChild(i).Find("List");
-                if (t.Find(r) != null)
+                if (t.Find(originName) != null)
                 {
-                    Player p = t.Find(r).GetComponent<Player>();
+                    Player p = t.Find(originName).GetComponent<Player>();
                     p.SetHero(hero.Next);
                     hero = Core.GetHero(hero.Next);
                     if (hero.Tiers != null && hero.Tiers.Length != 0)
                     {
-                        Image tied = p.transform.Find("Tier").GetComponent<Image>();
+                        Image tierImage = p.transform.Find("Tier").GetComponent<Image>();
                         p.transform.Find("TierBack").gameObject.SetActive(true);//显示底图圆盘
-                        tied.gameObject.SetActive(true);//显示强度
+                        tierImage.gameObject.SetActive(true);//显示强度
                         Tier tt = Tier.C;//循环角色的所有强度 从C开始
                         for (int j = 0; j < hero.Tiers.Length; j++)
                         {
@@ -630,15 +630,15 @@ public class SystemMenu : MonoBehaviour
                                 tt = hero.Tiers[j];
                             }
                         }
-                        tied.sprite = GameManager.TierSprites[tt];
-                        tied.GetComponent<RectTransform>().sizeDelta = new Vector2(tt > Tier.S ? 250 : 125, 125);
+                        tierImage.sprite = GameManager.TierSprites[tt];
+                        tierImage.GetComponent<RectTransform>().sizeDelta = new Vector2(tt > Tier.S ? 250 : 125, 125);
                     }
                     else
                     {
                         p.transform.Find("Tier").gameObject.SetActive(false);//不显示强度
                         p.transform.Find("TierBack").gameObject.SetActive(false);//不显示底图圆盘
                     }
-                    if (!Data.Heros.Contains(tn) && !Data.XianMian.Contains(tn))//不拥有的设置为黑白
+                    if (!Data.Heros.Contains(nextName) && !Data.XianMian.Contains(nextName))//不拥有的设置为黑白
                     {
                         p.m_Image.color = new Color(0.32f, 0.32f, 0.32f, 1f);
                     }
@@ -650,9 +650,9 @@ public class SystemMenu : MonoBehaviour
             }
             // Closed first so SetBanWindow's early return does not skip the refresh.
             Reference.BanWindow.gameObject.SetActive(false);//刷新好后禁用窗口
-            SetBanWindow(tn);//重新设置弹窗为切换后的角色
+            SetBanWindow(nextName);//重新设置弹窗为切换后的角色
             // Remembers the chosen form under the base hero name.
-            PlayerPrefs.SetString(r, tn);//记录改变的强度
+            PlayerPrefs.SetString(originName, nextName);//记录改变的强度
         }
     }
 
@@ -667,7 +667,7 @@ public class SystemMenu : MonoBehaviour
             string[] hs = HeroManager.Instance.MultiStatus[hero];
             // SetBanWindow overwrites BanHero and resets BanHeroStatus. Both are therefore saved
             // before the call and restored after it.
-            int s = BanHeroStatus;
+            int status = BanHeroStatus;
             // SetBanWindow returns early while the window is active, so it must be closed first to
             // redraw.
             Reference.BanWindow.gameObject.SetActive(false);//刷新好后禁用窗口
@@ -679,7 +679,7 @@ public class SystemMenu : MonoBehaviour
             else
             {
                 SetBanWindow(hs[BanHeroStatus]);
-                BanHeroStatus = (short)(s + 1);
+                BanHeroStatus = (short)(status + 1);
                 // The alternate form may have no MultiStatus entry of its own, which would have
                 // hidden the button, so it is shown again.
                 Reference.SwapButton.gameObject.SetActive(true);
@@ -712,7 +712,7 @@ public class SystemMenu : MonoBehaviour
     /// <summary>
     /// 成功进入房间
     /// </summary>
-    public void EnterRoom(int num, int pos, int id, int mode, int time, int minp, int tier, int normal)
+    public void EnterRoom(int seats, int pos, int id, int mode, int time, int minp, int tier, int normal)
     {
         MinPlayer = minp;
         Reference.StandardGameWindow.gameObject.SetActive(false);
@@ -724,9 +724,9 @@ public class SystemMenu : MonoBehaviour
         Reference.RoomPile.text = "青岚扩展牌堆：" + (normal == 1 ? "禁用" : "启用");
         Reference.RoomWindow.SetActive(true);
         int i = 0;
-        // Seats [0, num) are open (HeadId -1). The rest up to RoomPlayers.Count are unusable (-2).
+        // Seats [0, seats) are open (HeadId -1). The rest up to RoomPlayers.Count are unusable (-2).
         // pos must be below RoomPlayers.Count.
-        for (; i < num; i++)//设置未激活的位置
+        for (; i < seats; i++)//设置未激活的位置
         {
             Reference.RoomPlayers[i].HeadId = -1;
             Reference.RoomPlayers[i].Name.text = "空位置";
