@@ -86,33 +86,31 @@ public class HeroManager : MonoBehaviour
         SkinInfo info = ShareSkin[skin];
         Hero hero = Core.GetHero(info.hero);
         string replace = null;
-        string[] arr = skill.Split('_');
-        string replaceStr = arr.Last();
-        bool isReplace = false;
+        string replaceStr = skill.Split('_').Last();
+        bool ownsSkill = false;
         // An exact match stops the scan. For replace, the last suffix match wins, and AddSkill is
         // checked after Skill.
         foreach (string sk in hero.Skill)
         {
-            if (sk == skill) { isReplace = true; break; }
+            if (sk == skill) { ownsSkill = true; break; }
             if (sk.Split("_").Last() == replaceStr) replace = sk;
         }
         if (hero.AddSkill != null)
         {
             foreach (string sk in hero.AddSkill)
             {
-                if (sk == skill) { isReplace = true; break; }
+                if (sk == skill) { ownsSkill = true; break; }
                 if (sk.Split("_").Last() == replaceStr) replace = sk;
             }
         }
-        if (isReplace)
+        if (ownsSkill)
         {
             // index is file from the skill name onward, e.g. file "x_abc1" with skill "abc" gives
             // "abc1".
-            int _index = file.IndexOf(skill);
-            string index = file[_index..];
-            Skill info2 = Core.GetSkill(skill);
+            string index = file[file.IndexOf(skill)..];
+            Skill skillData = Core.GetSkill(skill);
             // Heroes listed in audioother get their name put in front, e.g. "hero_abc1".
-            if (info2 != null && info2.audioother != null && info2.audioother.Contains(info.hero))
+            if (skillData != null && skillData.audioother != null && skillData.audioother.Contains(info.hero))
             {
                 index = info.hero + "_" + index;
             }
@@ -120,11 +118,11 @@ public class HeroManager : MonoBehaviour
             // skin 3 gives "skin/3/abc1_3".
             if (Core.IsConvertSkin(info.skin))
             {
-                StartCoroutine(Core.PlaySE(string.Format("skin{0}/{1}/{2}_{3}", info2.data == 0 ? "" : info2.data, Core.ConvertSkinIndex(info.skin), index, Core.ConvertSkinIndex(info.skin)), true));
+                StartCoroutine(Core.PlaySE(string.Format("skin{0}/{1}/{2}_{3}", skillData.data == 0 ? "" : skillData.data, Core.ConvertSkinIndex(info.skin), index, Core.ConvertSkinIndex(info.skin)), true));
             }
             else
             {
-                StartCoroutine(Core.PlaySE(string.Format("skin{0}/{1}/{2}_{3}", info2.data == 0 ? "" : info2.data, info.skin, index, info.skin), true));
+                StartCoroutine(Core.PlaySE(string.Format("skin{0}/{1}/{2}_{3}", skillData.data == 0 ? "" : skillData.data, info.skin, index, info.skin), true));
             }
         }
         else
@@ -143,26 +141,26 @@ public class HeroManager : MonoBehaviour
                 {
                     yield return StartCoroutine(Core.LoadAudioBundle(path));
                 }
-                AssetBundle _file = Core.cache[path];
+                AssetBundle bundle = Core.cache[path];
                 // Tries the full name with the skin suffix, then the name without its first "_"
                 // segment, e.g. "a_b" with skin 2 tries "a_b_2" and then "b_2". If neither exists,
                 // none is played.
                 string match = string.Format("{0}_{1}", file, index);
-                if (_file.Contains(match))
+                if (bundle.Contains(match))
                 {
                     StartCoroutine(Core.PlaySE(path + "/" + match, true));
                 }
                 else
                 {
-                    int _index = file.IndexOf('_');
-                    if (_index < 0)
+                    int underscore = file.IndexOf('_');
+                    if (underscore < 0)
                     {
                         StartCoroutine(Core.PlaySE(none, true));
                     }
                     else
                     {
-                        match = string.Format("{0}_{1}", file[(_index + 1)..], index);
-                        if (_file.Contains(match))
+                        match = string.Format("{0}_{1}", file[(underscore + 1)..], index);
+                        if (bundle.Contains(match))
                         {
                             StartCoroutine(Core.PlaySE(path + "/" + match, true));
                         }
@@ -176,41 +174,40 @@ public class HeroManager : MonoBehaviour
             else
             {
                 int index = info.skin;
-                Skill info2 = Core.GetSkill(replace);
+                Skill replaceSkill = Core.GetSkill(replace);
                 if (Core.IsConvertSkin(index)) index = Core.ConvertSkinIndex(index);
                 string path;
                 if (Core.IsConvertSkin(info.skin))
                 {
                     // Folder data comes from the replacement skill and not from the hero. A
                     // missing skill also gives the empty suffix.
-                    path = string.Format("skin{0}/{1}", info2 == null || info2.data == 0 ? "" : info2.data, Core.ConvertSkinIndex(info.skin));
+                    path = string.Format("skin{0}/{1}", replaceSkill == null || replaceSkill.data == 0 ? "" : replaceSkill.data, Core.ConvertSkinIndex(info.skin));
                 }
                 else
                 {
-                    path = string.Format("skin{0}/{1}", info2 == null || info2.data == 0 ? "" : info2.data, info.skin);
+                    path = string.Format("skin{0}/{1}", replaceSkill == null || replaceSkill.data == 0 ? "" : replaceSkill.data, info.skin);
                 }
                 yield return StartCoroutine(Core.LoadAudioBundle(path));
                 while (!Core.cache.ContainsKey(path))
                 {
                     yield return StartCoroutine(Core.LoadAudioBundle(path));
                 }
-                AssetBundle _file = Core.cache[path];
+                AssetBundle bundle = Core.cache[path];
                 // The replacement name is put in place of skill inside file before the skin suffix
                 // is added.
                 string match = string.Format("{0}_{1}", file.Replace(skill, replace), index);
-                if (_file.Contains(match))
+                if (bundle.Contains(match))
                     StartCoroutine(Core.PlaySE(path + "/" + match, true));
                 else
                 {
                     // The fallback drops everything before the replacement name but keeps the skin
                     // suffix.
-                    int _index = match.IndexOf(replace);
-                    string file2 = match[_index..];
-                    if (info2 != null && info2.audioother != null && info2.audioother.Contains(info.hero))
+                    string fallback = match[match.IndexOf(replace)..];
+                    if (replaceSkill != null && replaceSkill.audioother != null && replaceSkill.audioother.Contains(info.hero))
                     {
-                        file2 = info.hero + "_" + file2;
+                        fallback = info.hero + "_" + fallback;
                     }
-                    StartCoroutine(Core.PlaySE(path + "/" + file2, true));
+                    StartCoroutine(Core.PlaySE(path + "/" + fallback, true));
                 }
             }
         }
@@ -227,14 +224,14 @@ public class HeroManager : MonoBehaviour
         if (isInitHeroInfo) return;
         GameManager.GetVar<System.Action>("hero/load", "LoadInfo")();
         GameManager.GetVar<System.Action>("hero/load", "LoadHero")();
-        foreach (var pair in PackInfo)
+        foreach (var pack in PackInfo)
         {
             //武将包-种族-列表，列表中的武将给为源武将：
-            foreach (var pair2 in pair.Value)
+            foreach (var column in pack.Value)
             {
-                foreach (var pair3 in pair2.Value)
+                foreach (var group in column.Value)
                 {
-                    foreach (string heroName in pair3.Value)
+                    foreach (string heroName in group.Value)
                     {
                         HeroList[heroName].origin = true;
                     }
