@@ -212,10 +212,10 @@ public class ButtonMenu : ButtonCore
             player.transform.localPosition = new Vector2(-630 + 200 * (i % 8), -186 - (heroGroupRange[2] - heroGroupRange[1]) * (i / 8));
             i++;
         }
-        // Height comes from the number of completed rows of eight: 9 results give h2 = -275 and a
+        // Height comes from the number of completed rows of eight: 9 results give h = -275 and a
         // height of 555.
-        float h2 = -30 - (heroGroupRange[2] - heroGroupRange[1]) * (i / 8);
-        Reference.SearchHeroContentList.GetComponent<RectTransform>().sizeDelta = new Vector2(0, -h2 + 280);
+        float h = -30 - (heroGroupRange[2] - heroGroupRange[1]) * (i / 8);
+        Reference.SearchHeroContentList.GetComponent<RectTransform>().sizeDelta = new Vector2(0, -h + 280);
         Reference.SeachHeroSW.normalizedPosition = new Vector2(0, 1);
     }
 
@@ -270,16 +270,16 @@ public class ButtonMenu : ButtonCore
 
     public void OnPiPeiMode(bool v)
     {
-        int i = 0;
+        int onCount = 0;
         for (int j = 0; j < 3; j++)
         {
             if (Reference.PiPeiParam[j].isOn)
             {
-                i++;
+                onCount++;
             }
         }
         // With one mode left on, that toggle is locked so the selection never becomes empty.
-        if (i == 1)
+        if (onCount == 1)
         {
             for (int j = 0; j < 3; j++)
             {
@@ -305,17 +305,17 @@ public class ButtonMenu : ButtonCore
 
     public void OnPiPeiPile(bool v)
     {
-        int i = 0;
+        int onCount = 0;
         for (int j = 10; j < 12; j++)
         {
             if (Reference.PiPeiParam[j].isOn)
             {
-                i++;
+                onCount++;
             }
         }
         // With one pile option left on, that toggle is locked so the selection never becomes
         // empty.
-        if (i == 1)
+        if (onCount == 1)
         {
             for (int j = 10; j < 12; j++)
             {
@@ -341,17 +341,17 @@ public class ButtonMenu : ButtonCore
 
     public void OnPiPeiTier(bool v)
     {
-        int i = 0;
+        int onCount = 0;
         for (int j = 3; j < 10; j++)
         {
             if (Reference.PiPeiParam[j].isOn)
             {
-                i++;
+                onCount++;
             }
         }
         // With three or fewer tiers on, the ones that are on are locked. Tiers can be added but
         // not removed until more than three are on.
-        if (i <= 3)
+        if (onCount <= 3)
         {
             for (int j = 3; j < 10; j++)
             {
@@ -457,8 +457,8 @@ public class ButtonMenu : ButtonCore
         player.transform.localScale = new Vector3(0.7f, 0.7f, 1);
         player.transform.Find("HpBack").gameObject.SetActive(true);
 
-        Hero per = Core.GetHero(hero);
-        if (per.Tiers != null && per.Tiers.Length != 0)
+        Hero heroData = Core.GetHero(hero);
+        if (heroData.Tiers != null && heroData.Tiers.Length != 0)
         {
             Image tier = player.transform.Find("Tier").GetComponent<Image>();
             player.transform.Find("TierBack").gameObject.SetActive(true);
@@ -466,11 +466,11 @@ public class ButtonMenu : ButtonCore
             // The badge shows the highest tier across all modes. Because the search starts from C,
             // a hero whose tiers are all C still gets the C badge.
             Tier t = Tier.C;
-            for (int j = 0; j < per.Tiers.Length; j++)
+            for (int j = 0; j < heroData.Tiers.Length; j++)
             {
-                if (per.Tiers[j] > t)
+                if (heroData.Tiers[j] > t)
                 {
-                    t = per.Tiers[j];
+                    t = heroData.Tiers[j];
                 }
             }
             tier.sprite = GameManager.TierSprites[t];
@@ -484,7 +484,7 @@ public class ButtonMenu : ButtonCore
         }
         // With addTier, heroes that have other forms get a "+n" marker. The marker is created once
         // and reused on later calls.
-        if (addTier && per.Next != null)
+        if (addTier && heroData.Next != null)
         {
             Transform add = player.transform.Find("add") == null ? Instantiate(Reference.AddTierPrefab, player.transform) : player.transform.Find("add");
             add.localPosition = new Vector2(60, 140);
@@ -493,10 +493,10 @@ public class ButtonMenu : ButtonCore
             int t = 0;
             // Counts the forms before the chain returns to this hero: hero → a → b → hero gives
             // +2. The Next chain must loop back to the hero, or this loop does not end.
-            while (per.Next != hero)
+            while (heroData.Next != hero)
             {
                 t++;
-                per = Core.GetHero(per.Next);
+                heroData = Core.GetHero(heroData.Next);
             }
             add.Find("Num").GetComponent<TextMeshProUGUI>().text = $"+{t}";
 
@@ -505,18 +505,18 @@ public class ButtonMenu : ButtonCore
             if (PlayerPrefs.HasKey(hero))
             {
                 player.SetHero(PlayerPrefs.GetString(hero));
-                per = Core.GetHero(PlayerPrefs.GetString(hero));
-                if (per.Tiers != null && per.Tiers.Length != 0)
+                heroData = Core.GetHero(PlayerPrefs.GetString(hero));
+                if (heroData.Tiers != null && heroData.Tiers.Length != 0)
                 {
                     Image tier = player.transform.Find("Tier").GetComponent<Image>();
                     player.transform.Find("TierBack").gameObject.SetActive(true);
                     tier.gameObject.SetActive(true);
                     Tier tt = Tier.C;
-                    for (int j = 0; j < per.Tiers.Length; j++)
+                    for (int j = 0; j < heroData.Tiers.Length; j++)
                     {
-                        if (per.Tiers[j] > tt)
+                        if (heroData.Tiers[j] > tt)
                         {
-                            tt = per.Tiers[j];
+                            tt = heroData.Tiers[j];
                         }
                     }
                     tier.sprite = GameManager.TierSprites[tt];
@@ -566,35 +566,35 @@ public class ButtonMenu : ButtonCore
             data = string.Empty;
         }
         // 特殊技能音声枚举
-        List<string> specialSkillPlayListern = null;
+        List<string> specialSkillPlayList = null;
         if (HeroManager.Instance.SpecialSkillPlay.ContainsKey(SystemMenu.Instance.BanHero) && HeroManager.Instance.SpecialSkillPlay[SystemMenu.Instance.BanHero].ContainsKey(name))
         {
-            specialSkillPlayListern = HeroManager.Instance.SpecialSkillPlay[SystemMenu.Instance.BanHero][name];
+            specialSkillPlayList = HeroManager.Instance.SpecialSkillPlay[SystemMenu.Instance.BanHero][name];
         }
         // Skin ids above 1000 go through PlayShareSkill, then convert skins, then ids above 100,
         // then the base voice. The above-1000 check must stay first, since those ids also pass the
         // above-100 test.
-        if (specialSkillPlayListern != null)
+        if (specialSkillPlayList != null)
         {
             // 目标皮肤是否为联动皮肤
             if (ClickPlayer.Skin > 1000)
             {
-                string line = specialSkillPlayListern[UnityEngine.Random.Range(0, specialSkillPlayListern.Count)] ?? "";
+                string line = specialSkillPlayList[UnityEngine.Random.Range(0, specialSkillPlayList.Count)] ?? "";
                 StartCoroutine(HeroManager.Instance.PlayShareSkill(name, ClickPlayer.Skin, line, $"skill{data}/{line}", false));
             }
             // 目标皮肤是否为外转皮肤
             else if (Core.IsConvertSkin(ClickPlayer.Skin))
             {
-                StartCoroutine(Core.PlaySE($"skin{data}/{Core.ConvertSkinIndex(ClickPlayer.Skin)}/{specialSkillPlayListern[UnityEngine.Random.Range(0, specialSkillPlayListern.Count)] ?? ""}_{Core.ConvertSkinIndex(ClickPlayer.Skin)}", true));
+                StartCoroutine(Core.PlaySE($"skin{data}/{Core.ConvertSkinIndex(ClickPlayer.Skin)}/{specialSkillPlayList[UnityEngine.Random.Range(0, specialSkillPlayList.Count)] ?? ""}_{Core.ConvertSkinIndex(ClickPlayer.Skin)}", true));
             }
             // 目标皮肤是否为原创皮肤或者自动皮肤
             else if (ClickPlayer.Skin > 100)
             {
-                StartCoroutine(Core.PlaySE($"skin{data}/{ClickPlayer.Skin}/{specialSkillPlayListern[UnityEngine.Random.Range(0, specialSkillPlayListern.Count)] ?? ""}_{ClickPlayer.Skin}", true));
+                StartCoroutine(Core.PlaySE($"skin{data}/{ClickPlayer.Skin}/{specialSkillPlayList[UnityEngine.Random.Range(0, specialSkillPlayList.Count)] ?? ""}_{ClickPlayer.Skin}", true));
             }
             else
             {
-                StartCoroutine(Core.PlaySE($"skill{data}/{specialSkillPlayListern[UnityEngine.Random.Range(0, specialSkillPlayListern.Count)] ?? ""}", true));
+                StartCoroutine(Core.PlaySE($"skill{data}/{specialSkillPlayList[UnityEngine.Random.Range(0, specialSkillPlayList.Count)] ?? ""}", true));
             }
         }
         else
