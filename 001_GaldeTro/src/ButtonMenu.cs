@@ -1810,9 +1810,9 @@ public class ButtonMenu : ButtonCore
     /// The argument is a column name within the current package. It returns early when that column
     /// is already shown, so callers that need a rebuild clear 'column' first.
     /// </summary>
-    private void SelectColumn(string pack)
+    private void SelectColumn(string columnName)
     {
-        if (column == pack)
+        if (column == columnName)
         {
             return;
         }
@@ -1835,17 +1835,17 @@ public class ButtonMenu : ButtonCore
             }
         }
         i = 0;
-        foreach (string column in HeroManager.Instance.Sort(HeroManager.Instance.PackInfo[package][pack].Keys.ToList()))
+        foreach (string group in HeroManager.Instance.Sort(HeroManager.Instance.PackInfo[package][columnName].Keys.ToList()))
         {
             Transform child = Instantiate(Reference.HeroContent, Reference.HeroWindowContentList);
             child.gameObject.SetActive(true);
-            child.name = column;
+            child.name = group;
             child.transform.SetAsLastSibling();
             child.transform.localPosition = new Vector2(Reference.HeroContent.localPosition.x, h);
-            child.transform.Find("Label").Find("Name").GetComponent<TextMeshProUGUI>().text = HeroManager.Instance.PackTrans[column];
+            child.transform.Find("Label").Find("Name").GetComponent<TextMeshProUGUI>().text = HeroManager.Instance.PackTrans[group];
             Transform list = child.transform.Find("List");
             int j = 0;
-            List<string> names = HeroManager.Instance.PackInfo[package][pack][column];
+            List<string> names = HeroManager.Instance.PackInfo[package][columnName][group];
             int k = 0;
             for (int u = 0; u < names.Count; u++)
             {
@@ -1878,38 +1878,38 @@ public class ButtonMenu : ButtonCore
                 }
             }
             var get = child.transform.Find("Price").GetComponent<GameButton>();
-            if (HeroManager.Instance.PackCollect.ContainsKey(column))
+            if (HeroManager.Instance.PackCollect.ContainsKey(group))
             {
                 get.gameObject.SetActive(true);
-                get.args = column;
+                get.args = group;
                 // Collection rewards are keyed by the owned count they need, sorted ascending. The
                 // shown threshold is the first one that is either not yet reached or whose reward
                 // hero is not yet owned.
-                var j2 = HeroManager.Instance.PackCollect[column].Keys.ToList();
-                j2.Sort();
+                var thresholds = HeroManager.Instance.PackCollect[group].Keys.ToList();
+                thresholds.Sort();
                 int u = 0;
-                for (; u < j2.Count; u++)
+                for (; u < thresholds.Count; u++)
                 {
-                    if (j < j2[u] || !Data.Heros.Contains(HeroManager.Instance.PackCollect[column][j2[u]]))
+                    if (j < thresholds[u] || !Data.Heros.Contains(HeroManager.Instance.PackCollect[group][thresholds[u]]))
                     {
                         break;
                     }
                 }
-                if (u < j2.Count)
+                if (u < thresholds.Count)
                 {
-                    get.transform.Find("Text").GetComponent<TextMeshProUGUI>().text = $"收集进度 {j}/{j2[u]}";
-                    get.argi = j2[u];
+                    get.transform.Find("Text").GetComponent<TextMeshProUGUI>().text = $"收集进度 {j}/{thresholds[u]}";
+                    get.argi = thresholds[u];
                     // Claimable when the count is reached but the reward is not owned yet.
                     // Example: with thresholds 5 and 10, 7 owned and the reward for 5 owned, it
                     // shows 7/10 and is not claimable.
-                    get.argb = j >= j2[u];
+                    get.argb = j >= thresholds[u];
                 }
                 else
                 {
                     // Every threshold is reached and every reward owned. The button still opens
                     // the window for the last reward, with claiming disabled.
                     get.transform.Find("Text").GetComponent<TextMeshProUGUI>().text = $"收集任务已完成";
-                    get.argi = j2.Last();
+                    get.argi = thresholds.Last();
                     get.argb = false;
                 }
                 get.onClick.AddListener(() =>
@@ -1951,7 +1951,7 @@ public class ButtonMenu : ButtonCore
         for (; i < Reference.HeroWindowColumnList.childCount; i++)
         {
             Transform trans = Reference.HeroWindowColumnList.GetChild(i);
-            if (trans.name == pack)
+            if (trans.name == columnName)
             {
                 trans.GetComponent<Image>().sprite = Asset.GetAsset<Sprite>("img/ui/tab1");
                 trans.GetComponent<RectTransform>().sizeDelta = new Vector2(307, 100);
@@ -1966,16 +1966,16 @@ public class ButtonMenu : ButtonCore
         }
         // Stored last, so the early-return check at the top only matches a column that has been
         // fully built.
-        column = pack;
+        column = columnName;
     }
 
-    private void OpenCollectWindow(string pack, int index, bool get)
+    private void OpenCollectWindow(string group, int index, bool get)
     {
         Reference.CollectWindow.SetActive(true);
-        Reference.CollectTip.text = $"收集【{HeroManager.Instance.PackTrans[pack]}】的{index}个角色可获得";
+        Reference.CollectTip.text = $"收集【{HeroManager.Instance.PackTrans[group]}】的{index}个角色可获得";
         Reference.CollectPlayer.m_Image.sprite = Asset.GetAsset<Sprite>("img/player/default");
         // Thresholds are looked up as byte keys, so they must fit in 0–255.
-        Reference.CollectPlayer.SetHero(HeroManager.Instance.PackCollect[pack][(byte)index]);
+        Reference.CollectPlayer.SetHero(HeroManager.Instance.PackCollect[group][(byte)index]);
         Reference.CollectButton.interactable = get;
     }
 
