@@ -142,43 +142,43 @@ public class SystemGame : MonoBehaviour
     {
         () =>
         {
-            Send(CreateMessage(MessageCategory.PLAY, (int) PlayerMessage.YES_OPTION, new []{GameManager.op, 0}));
+            Send(CreateMessage(MessageCategory.PLAY, PlayerMessage.YES_OPTION, new []{GameManager.op, 0}));
             Instance.ControlIndex = 0;
             Instance.ClearOptions();
         },
         () =>
         {
-            Send(CreateMessage(MessageCategory.PLAY, (int) PlayerMessage.YES_OPTION, new []{GameManager.op, 1}));
+            Send(CreateMessage(MessageCategory.PLAY, PlayerMessage.YES_OPTION, new []{GameManager.op, 1}));
             Instance.ControlIndex = 1;
             Instance.ClearOptions();
         },
         () =>
         {
-            Send(CreateMessage(MessageCategory.PLAY, (int) PlayerMessage.YES_OPTION, new []{GameManager.op, 2}));
+            Send(CreateMessage(MessageCategory.PLAY, PlayerMessage.YES_OPTION, new []{GameManager.op, 2}));
             Instance.ControlIndex = 2;
             Instance.ClearOptions();
         },
         () =>
         {
-            Send(CreateMessage(MessageCategory.PLAY, (int) PlayerMessage.YES_OPTION, new []{GameManager.op, 3}));
+            Send(CreateMessage(MessageCategory.PLAY, PlayerMessage.YES_OPTION, new []{GameManager.op, 3}));
             Instance.ControlIndex = 3;
             Instance.ClearOptions();
         },
         () =>
         {
-            Send(CreateMessage(MessageCategory.PLAY, (int) PlayerMessage.YES_OPTION, new []{GameManager.op, 4}));
+            Send(CreateMessage(MessageCategory.PLAY, PlayerMessage.YES_OPTION, new []{GameManager.op, 4}));
             Instance.ControlIndex = 4;
             Instance.ClearOptions();
         },
         () =>
         {
-            Send(CreateMessage(MessageCategory.PLAY, (int) PlayerMessage.YES_OPTION, new []{GameManager.op, 5}));
+            Send(CreateMessage(MessageCategory.PLAY, PlayerMessage.YES_OPTION, new []{GameManager.op, 5}));
             Instance.ControlIndex = 5;
             Instance.ClearOptions();
         },
         () =>
         {
-            Send(CreateMessage(MessageCategory.PLAY, (int) PlayerMessage.YES_OPTION, new []{GameManager.op, 6}));
+            Send(CreateMessage(MessageCategory.PLAY, PlayerMessage.YES_OPTION, new []{GameManager.op, 6}));
             Instance.ControlIndex = 6;
             Instance.ClearOptions();
         }
@@ -275,7 +275,7 @@ public class SystemGame : MonoBehaviour
         if (GameManager.reconnect)
         {
             Instance.Reference.ReconnectText.SetActive(true);
-            Send(CreateMessage(MessageCategory.ROOM, (int) RoomMessage.RECONNECT));
+            Send(CreateMessage(MessageCategory.ROOM, RoomMessage.RECONNECT));
             // The flag is cleared so that a later load does not reconnect again.
             GameManager.reconnect = false;
         }
@@ -1387,7 +1387,7 @@ public class SystemGame : MonoBehaviour
             Options[1].onClick.AddListener(() =>
             {
                 // The cancel reply is op followed by -1, with no card ids or targets.
-                Send(CreateMessage(MessageCategory.PLAY, (int) PlayerMessage.YES_CHOOSE, new[] {GameManager.op, -1}));
+                Send(CreateMessage(MessageCategory.PLAY, PlayerMessage.YES_CHOOSE, new[] {GameManager.op, -1}));
                 ClearOptions();
                 AfterChoose();
             });
@@ -1438,7 +1438,7 @@ public class SystemGame : MonoBehaviour
             Skill.evt.Yes = true;
             Skill.evt.cards.AddRange(CardManager.GetSelectCard());
             Skill.evt.targets.AddRange(GetSelectTarget());
-            Send(CreateMessage(MessageCategory.PLAY, (int) PlayerMessage.YES_CHOOSE, list.ToArray()));
+            Send(CreateMessage(MessageCategory.PLAY, PlayerMessage.YES_CHOOSE, list.ToArray()));
             ClearOptions();
             AfterChoose();
         });
@@ -1482,7 +1482,7 @@ public class SystemGame : MonoBehaviour
             // The string list carries the card name, the nature as an int, the skill and the
             // effect index.
             Send(CreateMessage(MessageCategory.PLAY,
-                (int) (CardManager.isUseOut ? PlayerMessage.YES_USEOUT : PlayerMessage.YES_USE), list.ToArray(),
+                CardManager.isUseOut ? PlayerMessage.YES_USEOUT : PlayerMessage.YES_USE, list.ToArray(),
                 Config.floatEmpty,
                 new[]
                 {
@@ -1498,7 +1498,7 @@ public class SystemGame : MonoBehaviour
         Options[1].onClick.AddListener(() =>
         {
             // The end button sends YES_USE with op only and a single empty string.
-            Send(CreateMessage(MessageCategory.PLAY, (int) PlayerMessage.YES_USE, new[] {GameManager.op}, Config.floatEmpty,
+            Send(CreateMessage(MessageCategory.PLAY, PlayerMessage.YES_USE, new[] {GameManager.op}, Config.floatEmpty,
                 new[] {""}));
             ClearOptions();
             AfterChooseToUse();
