@@ -493,11 +493,11 @@ public class SystemGame : MonoBehaviour
             {
                 var sum = 0;
                 List<string> pack = null;
-                foreach (var item1 in HeroManager.Instance.PackInfo.Values)
+                foreach (var columns in HeroManager.Instance.PackInfo.Values)
                 {
-                    foreach (var item2 in item1.Values)
+                    foreach (var groups in columns.Values)
                     {
-                        foreach (var valid in item2.Values)
+                        foreach (var valid in groups.Values)
                         {
                             // If several packs contain the hero, the last one scanned wins.
                             if (valid.Contains(heroKey))
@@ -1001,25 +1001,25 @@ public class SystemGame : MonoBehaviour
         CardManager.PostUseCard();
     }
 
-    public IEnumerator WaitChoose(int num, int num2, int target = 0, int target2 = 0, ChooseExtraParam param = null)
+    public IEnumerator WaitChoose(int cardMin, int cardMax, int targetMin = 0, int targetMax = 0, ChooseExtraParam param = null)
     {
         if (Wait != null)
             StopCoroutine(Wait);
-        Wait = StartCoroutine(_WaitChoose(num, num2, target, target2, param));
+        Wait = StartCoroutine(_WaitChoose(cardMin, cardMax, targetMin, targetMax, param));
 
         yield return null;
     }
 
-    private IEnumerator _WaitChoose(int num, int num2, int target, int target2, ChooseExtraParam param)
+    private IEnumerator _WaitChoose(int cardMin, int cardMax, int targetMin, int targetMax, ChooseExtraParam param)
     {
         // The maximum target count is raised to at least the minimum.
-        if (target2 < target)
-            target2 = target;
-        cardRange = new Vector2Int(num, num2);
-        targetRange = new Vector2Int(target, target2);
+        if (targetMax < targetMin)
+            targetMax = targetMin;
+        cardRange = new Vector2Int(cardMin, cardMax);
+        targetRange = new Vector2Int(targetMin, targetMax);
 
-        // A num2 of 0 allows no cards: every hand card is masked and temp cards are removed.
-        if (num2 == 0)
+        // A cardMax of 0 allows no cards: every hand card is masked and temp cards are removed.
+        if (cardMax == 0)
         {
             foreach (var item in CardManager.Instance.list)
             {
@@ -1047,10 +1047,10 @@ public class SystemGame : MonoBehaviour
                 {
                     reset = false;
                     param ??= new ChooseExtraParam();
-                    param.num = num;
-                    param.num2 = num2;
-                    param.targetNum = target;
-                    param.targetNum2 = target2;
+                    param.num = cardMin;
+                    param.num2 = cardMax;
+                    param.targetNum = targetMin;
+                    param.targetNum2 = targetMax;
                     param.cards = cardCache;
                     // confirm starts true on each pass so that ChooseFilter can veto it.
                     param.confirm = true;
@@ -1569,27 +1569,27 @@ public class SystemGame : MonoBehaviour
         }
     }
 
-    private void AdjustOptionsArray(int num)
+    private void AdjustOptionsArray(int count)
     {
         // The pool grows but never shrinks. Listeners are removed so that handlers never stack,
-        // and the first num buttons stay disabled until a caller enables them.
+        // and the first count buttons stay disabled until a caller enables them.
         for (int i = 0; i < Options.Count; i++)
         {
             Options[i].onClick.RemoveAllListeners();
             Options[i].gameObject.SetActive(true);
         }
-        for (int i = Options.Count; i < num; i++)
+        for (int i = Options.Count; i < count; i++)
         {
             Button option = Instantiate(OptionPrefab, m_OptionsList);
             option.name = i.ToString();
             Options.Add(option);
             OptionsText.Add(option.transform.Find("Text").GetComponent<TextMeshProUGUI>());
         }
-        for (int i = num; i < Options.Count; i++)
+        for (int i = count; i < Options.Count; i++)
         {
             Options[i].gameObject.SetActive(false);
         }
-        for (int i = 0; i < num; i++)
+        for (int i = 0; i < count; i++)
         {
             Options[i].interactable = false;
         }
@@ -1605,15 +1605,15 @@ public class SystemGame : MonoBehaviour
         return targetCache.Count;
     }
 
-    public IEnumerator WaitSelectTarget(Button confirmButton, System.Action action, int num = 1)
+    public IEnumerator WaitSelectTarget(Button confirmButton, System.Action action, int targetCount = 1)
     {
         targetCache.Clear();
         isFinish = false;
 
         while (!isFinish)
         {
-            // Confirm is enabled only with exactly num targets.
-            if (targetCache.Count == num)
+            // Confirm is enabled only with exactly targetCount targets.
+            if (targetCache.Count == targetCount)
                 confirmButton.interactable = true;
             else
                 confirmButton.interactable = false;
