@@ -5,6 +5,7 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using GaldeTro;
+using GaldeTro.Protocol;
 
 public class Window : MonoBehaviour
 {
@@ -266,7 +267,7 @@ public class Window : MonoBehaviour
                                         List<int> re = new List<int>();
                                         re.Add(GameManager.op);
                                         re.Add(click.argi);
-                                        Core.Send(Core.CreateMessage(8, 11, re.ToArray()));
+                                        Core.Send(Core.CreateMessage(MessageCategory.PLAY, PlayerMessage.YES_OPTION, re.ToArray()));
                                     }
                                 }
                                 click.IsClick = false;
@@ -354,7 +355,7 @@ public class Window : MonoBehaviour
     public void SortCardCancel()
     {
         // A sort cancel sends op alone, without group indexes.
-        Core.Send(Core.CreateMessage(8, 11, new int[] { GameManager.op }));
+        Core.Send(Core.CreateMessage(MessageCategory.PLAY, PlayerMessage.YES_OPTION, new int[] { GameManager.op }));
         if (Now != null)
         {
             StartCoroutine(WindowExit(Now));
@@ -368,10 +369,10 @@ public class Window : MonoBehaviour
         {
             if (list.IsSelect)
             {
-                op.Add((int)list.Index);
+                op.Add(list.Index);
             }
         }
-        Core.Send(Core.CreateMessage(8, 11, op.ToArray()));
+        Core.Send(Core.CreateMessage(MessageCategory.PLAY, PlayerMessage.YES_OPTION, op.ToArray()));
         if (Now != null)
         {
             StartCoroutine(WindowExit(Now));
@@ -386,7 +387,7 @@ public class Window : MonoBehaviour
         {
             rec.Add(button.argi);
         }
-        Core.Send(Core.CreateMessage(8, 11, rec.ToArray()));
+        Core.Send(Core.CreateMessage(MessageCategory.PLAY, PlayerMessage.YES_OPTION, rec.ToArray()));
         if (Now != null)
         {
             StartCoroutine(WindowExit(Now));
@@ -456,7 +457,7 @@ public class Window : MonoBehaviour
                             List<int> re = new List<int>();
                             re.Add(GameManager.op);
                             re.Add(click.argi);
-                            Core.Send(Core.CreateMessage(8, 11, re.ToArray()));
+                            Core.Send(Core.CreateMessage(MessageCategory.PLAY, PlayerMessage.YES_OPTION, re.ToArray()));
                         }
                     }
                     click.IsClick = false;
@@ -642,7 +643,7 @@ public class Window : MonoBehaviour
     }
     public void SendChooseSkillMsg()
     {
-        Core.Send(Core.CreateMessage(8, 8, new int[] { GameManager.op }, new float[0], ChooseSkill.ToArray()));
+        Core.Send(Core.CreateMessage(MessageCategory.PLAY, 8, new int[] { GameManager.op }, new float[0], ChooseSkill.ToArray()));
         if (Now != null)
         {
             StartCoroutine(WindowExit(Now));
@@ -666,14 +667,14 @@ public class Window : MonoBehaviour
             if (hua == null)
             {
                 // ChooseSkill[0] is read, so at least one entry is expected here.
-                Core.Send(Core.CreateMessage(8, 8, new int[] { GameManager.op }, new float[0], new string[] { ChooseSkill[0] }));
+                Core.Send(Core.CreateMessage(MessageCategory.PLAY, 8, new int[] { GameManager.op }, new float[0], new string[] { ChooseSkill[0] }));
             }
             else
             {
-                Core.Send(Core.CreateMessage(8, 8, new int[] { GameManager.op }, new float[0], new string[] { ChooseSkill[0], hua }));
+                Core.Send(Core.CreateMessage(MessageCategory.PLAY, 8, new int[] { GameManager.op }, new float[0], new string[] { ChooseSkill[0], hua }));
             }
         }
-        else { Core.Send(Core.CreateMessage(8, 8, new int[] { GameManager.op }, new float[0], ChooseSkill.ToArray())); }
+        else { Core.Send(Core.CreateMessage(MessageCategory.PLAY, 8, new int[] { GameManager.op }, new float[0], ChooseSkill.ToArray())); }
         if (Now != null)
         {
             StartCoroutine(WindowExit(Now));
@@ -681,7 +682,7 @@ public class Window : MonoBehaviour
     }
     public void SendFenPeiConfirm()
     {
-        Core.Send(Core.CreateMessage(8, 10, new int[] { GameManager.op }));
+        Core.Send(Core.CreateMessage(MessageCategory.PLAY, 10, new int[] { GameManager.op }));
         if (Now != null)
         {
             StartCoroutine(WindowExit(Now));
@@ -770,7 +771,7 @@ public class Window : MonoBehaviour
             var head = Instantiate(SystemGame.Instance.PlayerPrefab, Reference.HeroWindowHeroList);
             // Five heads per row, 290 apart, with rows 350 apart. For example, hero 6 is at (-290,
             // -387).
-            head.transform.localPosition = new Vector2(-580 + 290 * (i % 5), -37 - ((int)(i / 5) * 350));
+            head.transform.localPosition = new Vector2(-580 + 290 * (i % 5), -37 - ((i / 5) * 350));
             head.name = heros[i];
             head.InWindow = seat == Room.Instance.Self.SeatId;
             head.m_CardCountObj.SetActive(false);
@@ -1076,7 +1077,7 @@ public class Window : MonoBehaviour
         // The message is op, then the selected card ids in cache order, then -1 as the end marker.
         rec.AddRange(GetSelectCardId());
         rec.Add(-1);
-        Core.Send(Core.CreateMessage(8, 3, rec.ToArray()));
+        Core.Send(Core.CreateMessage(MessageCategory.PLAY, PlayerMessage.YES_CHOOSE, rec.ToArray()));
         if (Now != null)
         {
             StartCoroutine(WindowExit(Now));
@@ -1089,7 +1090,7 @@ public class Window : MonoBehaviour
         // Cancel is disabled first so repeated clicks during the exit slide send nothing more.
         Now.Find("Cancel").GetComponent<Button>().interactable = false;
         // A cancel sends op and the -1 marker with no card ids.
-        Core.Send(Core.CreateMessage(8, 3, new int[] { GameManager.op, -1 }, Config.floatEmpty, Config.stringEmpty));
+        Core.Send(Core.CreateMessage(MessageCategory.PLAY, PlayerMessage.YES_CHOOSE, new int[] { GameManager.op, -1 }, Config.floatEmpty, Config.stringEmpty));
         if (Now != null)
         {
             StartCoroutine(WindowExit(Now));
