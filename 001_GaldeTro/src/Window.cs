@@ -299,14 +299,14 @@ public class Window : MonoBehaviour
         ConfirmButton = MultiWindow.Find("Confirm").GetComponent<Button>();
         ConfirmButton.interactable = false;
     }
-    public void CreateSortCardWindow(int seat,bool visual,bool cancel, int num1, int num2, string lable, string tip,string[] names)
+    public void CreateSortCardWindow(int seat,bool visual,bool cancel, int min, int max, string lable, string tip,string[] names)
     {
         ReferenceGame Reference = SystemGame.Instance.Reference;
         ConfirmButton = Reference.SortCardWindow.Find("Confirm").GetComponent<Button>();
         target = Core.GetPlayer(seat);
 
         int i = 0;
-        ControlRange = new Vector2Int(num1, num2);
+        ControlRange = new Vector2Int(min, max);
         for (; i < names.Length; i++)
         {
             Reference.SortWindowList[i].gameObject.SetActive(true);
@@ -393,14 +393,14 @@ public class Window : MonoBehaviour
             StartCoroutine(WindowExit(Now));
         }
     }
-    public void CreateControlWindow(List<string> cons, string lable, string tip, int num1, int num2)
+    public void CreateControlWindow(List<string> cons, string lable, string tip, int min, int max)
     {
         SelectControlCache.Clear();
         for (int i = 0; i < ControlWindowList.childCount; i++)
         {
             Destroy(ControlWindowList.GetChild(i).gameObject);
         }
-        ControlRange = new Vector2Int(num1, num2);
+        ControlRange = new Vector2Int(min, max);
         for (int i = 0; i < cons.Count; i++)
         {
             Transform t = Instantiate(ControlPrefab, ControlWindowList);
@@ -444,8 +444,8 @@ public class Window : MonoBehaviour
                                 SelectControlCache.Remove(click);
                             }
 
-                            // Confirm needs at least num1 selections.
-                            if (SelectControlCache.Count >= num1)
+                            // Confirm needs at least min selections.
+                            if (SelectControlCache.Count >= min)
                             {
 
                                 ConfirmButton.interactable = true;
@@ -468,7 +468,7 @@ public class Window : MonoBehaviour
         ControlWindow.Find("Lable").GetComponent<TextMeshProUGUI>().text = lable;
         ControlWindow.Find("Tip").GetComponent<TextMeshProUGUI>().text = Core.TransTip(tip);
         // With exactly one pick allowed, Confirm is hidden, so a click is sent at once.
-        if (num1 == 1 && num2 == 1)
+        if (min == 1 && max == 1)
         {
             ControlWindow.Find("Confirm").gameObject.SetActive(false);
         }
@@ -478,7 +478,7 @@ public class Window : MonoBehaviour
         }
         ConfirmButton = ControlWindow.Find("Confirm").GetComponent<Button>();
         // Enabled from the start only when no selection is required.
-        ConfirmButton.interactable = num1 == 0;
+        ConfirmButton.interactable = min == 0;
     }
     public void CreateFenPeiWindow(int seat, bool visual, string lable, string tip, string main, string[] names)
     {
@@ -750,11 +750,11 @@ public class Window : MonoBehaviour
             sk.interactable = click;
         }
     }
-    public void CreateChooseHeroWindow(int seat,int num, int num2,int skillmode,List<string> heros, string lable, string tip)
+    public void CreateChooseHeroWindow(int seat,int min, int max,int skillmode,List<string> heros, string lable, string tip)
     {
         ReferenceGame Reference = SystemGame.Instance.Reference;
         ChooseSkill.Clear();
-        ControlRange = new Vector2Int(num, num2);
+        ControlRange = new Vector2Int(min, max);
         FenPeiNum = skillmode;
 
         for (int i = 0; i < Reference.HeroWindowHeroList.childCount; i++)
@@ -787,10 +787,10 @@ public class Window : MonoBehaviour
         ChooseHeroWindow.Find("Tip").GetComponent<TextMeshProUGUI>().text =Core.TransTip(tip);
         ChooseHeroWindow.Find("Confirm").gameObject.SetActive(seat == Room.Instance.SeatId);
         ConfirmButton = ChooseHeroWindow.Find("Confirm").GetComponent<Button>();
-        ConfirmButton.interactable = num == 0;
+        ConfirmButton.interactable = min == 0;
         ChooseHeroWindow.Find("Cancel").gameObject.SetActive(false);
     }
-    public void CreateChooseSkillWindow(int seat, int num, int num2, string str, string lable, string tip)
+    public void CreateChooseSkillWindow(int seat, int min, int max, string str, string lable, string tip)
     {
         ChooseSkill.Clear();
         // The expected format is "hero:skill,skill|hero:skill". An entry without ':' makes seq[1]
@@ -829,9 +829,9 @@ public class Window : MonoBehaviour
                     {
                         mask.SetActive(true);
                         ChooseSkill.Add(sk.name);
-                        // Picks beyond num2 drop the oldest first. It is unmasked by name, so
+                        // Picks beyond max drop the oldest first. It is unmasked by name, so
                         // every skill button with that name is cleared.
-                        while (ChooseSkill.Count > num2)
+                        while (ChooseSkill.Count > max)
                         {
                             string name = ChooseSkill[0];
                             ChooseSkill.Remove(name);
@@ -843,7 +843,7 @@ public class Window : MonoBehaviour
                                 }
                             }
                         }
-                        if (ChooseSkill.Count >= num)
+                        if (ChooseSkill.Count >= min)
                         {
                             ConfirmButton.interactable = true;
                         }
@@ -854,7 +854,7 @@ public class Window : MonoBehaviour
                         ChooseSkill.Remove(sk.name);
                     }
 
-                    if (ChooseSkill.Count >= num)
+                    if (ChooseSkill.Count >= min)
                     {
                         ConfirmButton.interactable = true;
                     }
@@ -876,16 +876,16 @@ public class Window : MonoBehaviour
         ChooseSkillWindow.Find("Tip").GetComponent<TextMeshProUGUI>().text = Core.TransTip(tip);
         ChooseSkillWindow.Find("Confirm").gameObject.SetActive(seat==Room.Instance.SeatId);
         ConfirmButton = ChooseSkillWindow.Find("Confirm").GetComponent<Button>();
-        ConfirmButton.interactable = num == 0;
+        ConfirmButton.interactable = min == 0;
         ChooseSkillWindow.Find("Cancel").gameObject.SetActive(false);
     }
-    public void CreateChooseDoubleCardsWindow(int seat, bool visual, List<CardInfo> cards1, List<CardInfo> cards2, int num, int num2, string label, string tip, string upname, string downname, bool choose,int advisual)
+    public void CreateChooseDoubleCardsWindow(int seat, bool visual, List<CardInfo> cards1, List<CardInfo> cards2, int min, int max, string label, string tip, string upname, string downname, bool choose,int advisual)
     {
         ClearCache();
         target = Core.GetPlayer(seat);
         HandleDoubleChoose = choose;
         IsFenPei = false;
-        SystemGame.Instance.cardRange = new Vector2Int(num, num2);
+        SystemGame.Instance.cardRange = new Vector2Int(min, max);
         if (!visual && !Room.Instance.IsTeamVisual(seat))
         {
             CreateCardList(DoubleCardUp, cards1, seat == Room.Instance.SeatId, false);
@@ -922,8 +922,8 @@ public class Window : MonoBehaviour
         }
         CardDownName.text = downname;
         CardUpName.text = upname;
-        // The lower list's size is the count checked against num.
-        ConfirmButton.interactable = DoubleDown.Count >= num;
+        // The lower list's size is the count checked against min.
+        ConfirmButton.interactable = DoubleDown.Count >= min;
         // HandleFilter is applied only for the owning seat and only while ChooseLimit is positive.
         if(CardManager.Instance.ChooseLimit > 0 && seat == Room.Instance.SeatId)
         {
@@ -959,20 +959,20 @@ public class Window : MonoBehaviour
             }
         }
     }
-    public void CreateChooseMiddleCardWindow(Player player, bool cancel, int num, int num2, string lable, string tip, bool visual = false)
+    public void CreateChooseMiddleCardWindow(Player player, bool cancel, int min, int max, string lable, string tip, bool visual = false)
     {
         ClearCache();
         target = player;
-        SystemGame.Instance.cardRange = new Vector2Int(num, num2);
+        SystemGame.Instance.cardRange = new Vector2Int(min, max);
         if (!visual && !Room.Instance.IsTeamVisual(player.SeatId))
         {
-            // Cards are selectable only when num2 > 0. Confirm is enabled up front only when num2
+            // Cards are selectable only when max > 0. Confirm is enabled up front only when max
             // is 0.
-            CreateCardList(MiddleCardWindowHand, player.HandCard, num2 > 0, false);
+            CreateCardList(MiddleCardWindowHand, player.HandCard, max > 0, false);
         }
         else
         {
-            CreateCardList(MiddleCardWindowHand, player.HandCard, num2 > 0, true);
+            CreateCardList(MiddleCardWindowHand, player.HandCard, max > 0, true);
         }
         // The choose filter is applied only in a visual window with a positive ChooseLimit.
         if (visual && CardManager.Instance.ChooseLimit > 0)
@@ -995,13 +995,13 @@ public class Window : MonoBehaviour
         ChooseMiddleCardWindow.Find("Cancel").gameObject.SetActive(cancel);
         ChooseMiddleCardWindow.Find("Confirm").gameObject.SetActive(true);
         ConfirmButton = ChooseMiddleCardWindow.Find("Confirm").GetComponent<Button>();
-        ConfirmButton.interactable = num2 == 0;
+        ConfirmButton.interactable = max == 0;
     }
-    public void CreateChooseFullCardWindow(Player player, bool cancel, int num, int num2, string lable, string tip, string region, bool visual = false)
+    public void CreateChooseFullCardWindow(Player player, bool cancel, int min, int max, string lable, string tip, string region, bool visual = false)
     {
         ClearCache();
         target = player;
-        SystemGame.Instance.cardRange = new Vector2Int(num, num2);
+        SystemGame.Instance.cardRange = new Vector2Int(min, max);
         // region letters: 'h' is hand, 'e' is equipment and 'j' is judge. Missing areas are
         // hidden.
         if (region.Contains('h'))
@@ -1053,22 +1053,22 @@ public class Window : MonoBehaviour
         ChooseFullCardWindow.Find("Cancel").gameObject.SetActive(cancel);
 
         // Confirm is shown only when more than one card may be picked.
-        ChooseFullCardWindow.Find("Confirm").gameObject.SetActive(num2 > 1);
+        ChooseFullCardWindow.Find("Confirm").gameObject.SetActive(max > 1);
         ConfirmButton = ChooseFullCardWindow.Find("Confirm").GetComponent<Button>();
         ConfirmButton.interactable = false;
     }
-    public void CreateChooseLittleCardWindow(List<CardInfo> cards, bool cancel, string lable, string tip, int num, int num2)
+    public void CreateChooseLittleCardWindow(List<CardInfo> cards, bool cancel, string lable, string tip, int min, int max)
     {
         ClearCache();
-        SystemGame.Instance.cardRange = new Vector2Int(num, num2);
+        SystemGame.Instance.cardRange = new Vector2Int(min, max);
         CreateCardList(ChooseLittleCardWindow.Find("List"), new Vector2(-384, -30), 6, cards, true);
         ChooseLittleCardWindow.Find("Lable").GetComponent<TextMeshProUGUI>().text = lable;
         ChooseLittleCardWindow.Find("Tip").GetComponent<TextMeshProUGUI>().text = Core.TransTip(tip);
         ChooseLittleCardWindow.Find("Cancel").GetComponent<Button>().interactable = cancel;
         ChooseLittleCardWindow.Find("Cancel").gameObject.SetActive(cancel);
-        ChooseLittleCardWindow.Find("Confirm").gameObject.SetActive(num2 > 1);
+        ChooseLittleCardWindow.Find("Confirm").gameObject.SetActive(max > 1);
         ConfirmButton = ChooseLittleCardWindow.Find("Confirm").GetComponent<Button>();
-        ConfirmButton.interactable = num == 0;
+        ConfirmButton.interactable = min == 0;
     }
     public void SendSelectMsg()
     {
@@ -1355,7 +1355,7 @@ public class Window : MonoBehaviour
     }
     void CreateCardList(CardList list, List<CardInfo> cards, bool select, bool visual)
     {
-        List<Card> testcard = null;
+        List<Card> faceUpCards = null;
         for (int i = 0; i < cards.Count; i++)
         {
             Card card = Cache.Instance.Create(cards[i], list.m_CardList);
@@ -1370,8 +1370,8 @@ public class Window : MonoBehaviour
                 // lacks the "hidevh" buff.
                 if (card.Info.IsVisual(Room.Instance.Self) && target != null && !target.HasBuff("hidevh"))
                 {
-                    if(testcard == null) { testcard = new List<Card>(); }
-                    testcard.Add(card);
+                    if(faceUpCards == null) { faceUpCards = new List<Card>(); }
+                    faceUpCards.Add(card);
                 }
                 else
                 {
@@ -1383,24 +1383,24 @@ public class Window : MonoBehaviour
         }
         if (!visual)
         {
-            if(testcard != null)
+            if(faceUpCards != null)
             {
-                for(int i = 0; i < testcard.Count; i++)
+                for(int i = 0; i < faceUpCards.Count; i++)
                 {
                     // Each face-up card found at index c is swapped into slot i. For example, with
                     // face-up cards at indices 3 and 5, they end in slots 0 and 1, and the cards
                     // previously there move to 3 and 5.
-                    var c = list.list.IndexOf(testcard[i]);
+                    var c = list.list.IndexOf(faceUpCards[i]);
                     if (c >= 0)
                     {
                         list.list[c] = list.list[i];
-                        list.list[i] = testcard[i];
+                        list.list[i] = faceUpCards[i];
                     }
                 }
                 // The face-up cards sit in slots 0..k-1, and k is passed to Core.RandomSort. With
                 // no face-up card, the whole list is shuffled, so the face-down order does not
                 // follow the order of cards.
-                Core.RandomSort(list.list, testcard.Count);
+                Core.RandomSort(list.list, faceUpCards.Count);
             }
             else
             {
