@@ -64,7 +64,6 @@ public class SkillManager : MonoBehaviour
 
         foreach(var j in SkillButtons)
         {
-            var skill = Room.Instance.Self;
             // Forbidden skills are always disabled here, whatever the period.
             if(ForbidSkill.Contains(j.Key))
             {
@@ -81,14 +80,14 @@ public class SkillManager : MonoBehaviour
                 // the skill has no content.
                 if(status.card != null && Room.Instance.Self.CountCardWhenUse(status.region,period == Period.OutCard) >= status.num)
                 {
-                    bool k = false;
+                    bool usable = false;
                     if(status.filter == null || status.filter(Skill.evt))
                     {
-                        k = true;
+                        usable = true;
                     }
-                    if(k)
+                    if(usable)
                     {
-                        k = false;
+                        usable = false;
                         foreach(var l in status.card)
                         {
                             if(status.extra == null || status.extra.NoUseCount == null)
@@ -103,10 +102,10 @@ public class SkillManager : MonoBehaviour
                                     }
                                 )) continue;
                             }
-                            k = true;
+                            usable = true;
                         }
                     }
-                    j.Value.interactable = k;
+                    j.Value.interactable = usable;
                 }
                 else if(status.content != null)
                 {
@@ -196,8 +195,7 @@ public class SkillManager : MonoBehaviour
             }
         );
         b.transform.localPosition = new Vector2(InitSkillPos.x - SkillRange.x * x,InitSkillPos.y + SkillRange.y * y);
-        var n = b.transform.Find("Text").GetComponent<TextMeshProUGUI>();
-        n.text = Core.GetTrans(name);
+        b.transform.Find("Text").GetComponent<TextMeshProUGUI>().text = Core.GetTrans(name);
         SkillButtons.Add(name,b);
     }
 
@@ -262,8 +260,7 @@ public class SkillManager : MonoBehaviour
         } 
         else if(skill.content != null)
         {
-            var evt = Skill.evt;
-            skill.content(evt);
+            skill.content(Skill.evt);
         }
     }
 
@@ -272,7 +269,7 @@ public class SkillManager : MonoBehaviour
         // num is both the lower and upper bound of the selection. A negative num widens the range
         // to 99 and preselects every card that passes the filter. Because any count is at least
         // zero, the loop below then finishes on its first pass.
-        SystemGame.Instance.cardRange = new Vector2Int((int)skill.num,(int)skill.num);
+        SystemGame.Instance.cardRange = new Vector2Int(skill.num,skill.num);
 
         if(skill.num < 0)
         {
@@ -293,17 +290,17 @@ public class SkillManager : MonoBehaviour
                     Card.Actionable = true;
                     SystemGame.Instance.SetAllCardSelectable(false);
                     SystemGame.Instance.cardRange = new Vector2Int(1,1);
-                    var myValue = skill.card;
+                    var convertCards = skill.card;
                     if(skill.extra != null)
                     {
                         if(skill.extra.AfterChoose != null)
-                        myValue = skill.extra.AfterChoose();
+                        convertCards = skill.extra.AfterChoose();
                     }
-                    SystemGame.Instance.AddTempCards(myValue,false,null);
+                    SystemGame.Instance.AddTempCards(convertCards,false,null);
                     // Walks the card list from its end, one card per converted card. Each card is
                     // masked and made unselectable when Room.CanUse rejects it for the real cards
                     // chosen so far.
-                    for(int i = CardManager.Instance.list.Count - 1,j = 0;i >= 0 && j < myValue.Length;i--,j++)
+                    for(int i = CardManager.Instance.list.Count - 1,j = 0;i >= 0 && j < convertCards.Length;i--,j++)
                     {
                         var v = CardManager.Instance.list[i];
                         if(!Room.Instance.CanUse(new CanUseParam()
@@ -325,7 +322,7 @@ public class SkillManager : MonoBehaviour
                     }
                     // With exactly one converted card, the last temp card is selected
                     // automatically when it is usable.
-                    if(myValue.Length == 1 && SystemGame.Instance.tempCard[SystemGame.Instance.tempCard.Count - 1].Selectable)
+                    if(convertCards.Length == 1 && SystemGame.Instance.tempCard[SystemGame.Instance.tempCard.Count - 1].Selectable)
                     {
                         SystemGame.Instance.tempCard[SystemGame.Instance.tempCard.Count - 1].OnSelect();
                         CardManager.Instance.SetCardList();
