@@ -43,7 +43,7 @@ public class ExtraCardWindow : ExtraWdBase
         {
             if (List[i] != null)
             {
-                Vector2 vector = CardList.GetPos(i);
+                Vector2 pos = CardList.GetPos(i);
                 int index = -1;
                 for (int j = 0; j < CardList.list.Count; j++)
                 {
@@ -54,7 +54,7 @@ public class ExtraCardWindow : ExtraWdBase
                 }
                 if (index >= 0)
                 {
-                    CardList.list[index].transform.localPosition = vector;
+                    CardList.list[index].transform.localPosition = pos;
                 }
             }
         }
@@ -67,8 +67,7 @@ public class ExtraCardWindow : ExtraWdBase
     {
         for (int i = 0; i < CardList.list.Count; i++)
         {
-            Vector2 vector = CardList.GetPos(i);
-            CardList.list[i].transform.localPosition = vector;
+            CardList.list[i].transform.localPosition = CardList.GetPos(i);
         }
     }
 }

@@ -141,8 +141,7 @@ public class ExtraInfoWindow : MonoBehaviour
         // Waits a frame so TextMeshPro reports the new renderedHeight. The extra 100 is bottom
         // padding.
         yield return null;
-        float a = RecordText.renderedHeight;
-        RecordContent.sizeDelta = new Vector2(0, a + 100);
+        RecordContent.sizeDelta = new Vector2(0, RecordText.renderedHeight + 100);
         SetRecordPosInit();
     }
 
@@ -211,7 +210,7 @@ public class ExtraInfoWindow : MonoBehaviour
     /// </summary>
     public bool UpdateStatusInfo(int seat, string name, string text)
     {
-        bool flag = false;
+        bool found = false;
         foreach (ExtraWdBase window in Cache[seat])
         {
             if (window.Name == name)
@@ -219,15 +218,15 @@ public class ExtraInfoWindow : MonoBehaviour
                 ExtraStatusWindow w = (ExtraStatusWindow)window;
                 w.Text = text;
                 w.UpdateWindow();
-                flag = true;
+                found = true;
                 break;
             }
         }
-        if (flag)
+        if (found)
         {
             ResetWindowPos(InfoIndex);
         }
-        return flag;
+        return found;
     }
 
     public void UpdateInfo(int seat,string name)
