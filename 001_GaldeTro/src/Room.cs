@@ -101,7 +101,7 @@ public class Room : MonoBehaviour
     //筛选玩家是否可选
     public int SetPlayerSelectable(AFilter filter, bool mask = true)
     {
-        int num = 0;
+        int count = 0;
         foreach (Player p in PlayerList.Values)
         {
             // The filter runs for every player even when mask is false. Then all masks are
@@ -118,10 +118,10 @@ public class Room : MonoBehaviour
             p.Selectable = b;
             if (b)
             {
-                ++num;
+                ++count;
             }
         }
-        return num;
+        return count;
     }
 
     public void SwapSeat(int s1, int s2)//交换座次
@@ -373,15 +373,15 @@ public class Param
     {
         get
         {
-            int num = 0;
+            int count = 0;
             foreach (var player in Room.Instance.Players)
             {
                 if (!player.IsDead)
                 {
-                    ++num;
+                    ++count;
                 }
             }
-            return num;
+            return count;
         }
     }
     public Player player
@@ -610,13 +610,13 @@ public class Param
         SystemGame.Instance.tipCache = SystemGame.Instance.m_Tip.text;
         SystemGame.Instance.SetTip(tip);
     }
-    public IEnumerator ChooseTarget(int num, int num2, BoolAction<Player> filter, bool cancel = true, bool option = true)
+    public IEnumerator ChooseTarget(int min, int max, BoolAction<Player> filter, bool cancel = true, bool option = true)
     {
         StopWait();
-        SkillManager.Instance.Wait = SkillManager.Instance.StartCoroutine(_ChooseTarget(num, num2, filter, cancel, option));
+        SkillManager.Instance.Wait = SkillManager.Instance.StartCoroutine(_ChooseTarget(min, max, filter, cancel, option));
         yield return SkillManager.Instance.Wait;
     }
-    private IEnumerator _ChooseTarget(int num, int num2, BoolAction<Player> filter, bool cancel, bool option)
+    private IEnumerator _ChooseTarget(int min, int max, BoolAction<Player> filter, bool cancel, bool option)
     {
         StopWait();
         Yes = false;
@@ -624,7 +624,7 @@ public class Param
         CardManager.Instance.InitChooseParam();
         SystemGame.Instance.CreateChooseOptions("h", cancel, option);
         CardManager.Instance.ChoosePlayerFilter = filter;
-        yield return SystemGame.Instance.StartCoroutine(SystemGame.Instance.WaitChoose(0, 0, num, num2));
+        yield return SystemGame.Instance.StartCoroutine(SystemGame.Instance.WaitChoose(0, 0, min, max));
         // Keeps the coroutine alive until the player finishes choosing or wait is cleared.
         while (wait && Card.IsChoose)
         {
@@ -640,7 +640,7 @@ public class Param
             return !player.HasBuff("nodis");
         }
     }
-    public IEnumerator Discard(int num, int num2, string region, ACardFilter filter = null, bool cancel = false, bool option = true, bool clear = true)
+    public IEnumerator Discard(int min, int max, string region, ACardFilter filter = null, bool cancel = false, bool option = true, bool clear = true)
     {
         StopWait();
         // The caller's filter is captured before filter is reassigned. The new lambda calls
@@ -687,24 +687,24 @@ public class Param
             }
             ;
         }
-        SkillManager.Instance.Wait = SkillManager.Instance.StartCoroutine(_ChooseCard(num, num2, region, filter, cancel, option, clear));
+        SkillManager.Instance.Wait = SkillManager.Instance.StartCoroutine(_ChooseCard(min, max, region, filter, cancel, option, clear));
         yield return SkillManager.Instance.Wait;
     }
-    public IEnumerator ChooseCard(int num, int num2, string region, ACardFilter filter = null, bool cancel = false, bool option = true, bool clear = true)
+    public IEnumerator ChooseCard(int min, int max, string region, ACardFilter filter = null, bool cancel = false, bool option = true, bool clear = true)
     {
         StopWait();
-        SkillManager.Instance.Wait = SkillManager.Instance.StartCoroutine(_ChooseCard(num, num2, region, filter, cancel, option, clear));
+        SkillManager.Instance.Wait = SkillManager.Instance.StartCoroutine(_ChooseCard(min, max, region, filter, cancel, option, clear));
         yield return SkillManager.Instance.Wait;
     }
-    private IEnumerator _ChooseCard(int num, int num2, string region, ACardFilter filter, bool cancel, bool option, bool clear)
+    private IEnumerator _ChooseCard(int min, int max, string region, ACardFilter filter, bool cancel, bool option, bool clear)
     {
         StopWait();
         Yes = false;
         GameManager.send = false;
         CardManager.Instance.InitChooseParam();
         if (filter != null) CardManager.Instance.ChooseCardFilter = filter;
-        SystemGame.Instance.CreateChooseOptions(region, cancel, option, clear, num2);
-        yield return SystemGame.Instance.StartCoroutine(SystemGame.Instance.WaitChoose(num, num2, 0, 0));
+        SystemGame.Instance.CreateChooseOptions(region, cancel, option, clear, max);
+        yield return SystemGame.Instance.StartCoroutine(SystemGame.Instance.WaitChoose(min, max, 0, 0));
         while (wait && Card.IsChoose)
         {
             yield return null;
