@@ -9,6 +9,7 @@ using System;
 using Google.Protobuf.Collections;
 using GaldeTro;
 using GaldeTro.UI;
+using GaldeTro.Protocol;
 
 public class Room : MonoBehaviour
 {
@@ -475,7 +476,7 @@ public class Param
         list.AddRange(targets);
         // Subtype 2 when isUseOut, otherwise 1. The strings carry the card name, nature as an int,
         // skill and effect index, in that order.
-        Core.Send(Core.CreateMessage(8, CardManager.Instance.isUseOut ? 2 : 1, list.ToArray(), Config.floatEmpty, new string[]
+        Core.Send(Core.CreateMessage(MessageCategory.PLAY, CardManager.Instance.isUseOut ? PlayerMessage.YES_USEOUT : PlayerMessage.YES_USE, list.ToArray(), Config.floatEmpty, new string[]
         {
             CardManager.Instance.CardName,
             ((int)CardManager.Instance.Nature).ToString(),
