@@ -1,5 +1,6 @@
 using GaldeTro;
 using GaldeTro.UI;
+using GaldeTro.Protocol;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -400,7 +401,7 @@ public class ButtonGame : ButtonCore
     public void TouXiang()
     {
 
-        Core.Send(Core.CreateMessage(8, (int)MessageType.TIMEIO_BREAK_DOWN));
+        Core.Send(Core.CreateMessage(MessageCategory.PLAY, MessageType.TIMEIO_BREAK_DOWN));
         Reference.TouXiangConfirmWindow.gameObject.SetActive(false);
     }
 
@@ -465,12 +466,12 @@ public class ButtonGame : ButtonCore
 
     public void CreateRoom()
     {
-        Core.Send(Core.CreateMessage((int)RoomProtocol.CREATE_ROOM,
-            (int)RoomMessageType.CREATE_ROOM, new int[] { (int)Mode, (int)GameRule.FirstHelp, (byte)tier, 0 }));
+        Core.Send(Core.CreateMessage(RoomProtocol.CREATE_ROOM,
+            RoomMessageType.CREATE_ROOM, new int[] { (int)Mode, GameRule.FirstHelp, (byte)tier, 0 }));
     }
     public void EnterRoom()
     {
-        Core.Send(Core.CreateMessage((int)RoomProtocol.CREATE_ROOM, (int)RoomMessageType.ENTER_ROOM, new int[] { roomId }));
+        Core.Send(Core.CreateMessage(RoomProtocol.CREATE_ROOM, RoomMessageType.ENTER_ROOM, new int[] { roomId }));
     }
 
     public void OpenExtraWindow()
@@ -550,7 +551,7 @@ public class ButtonGame : ButtonCore
                 SystemGame.Instance.Alert("不可输入空内容");
                 return;
             }
-            Core.Send(Core.CreateMessage((int)RoomProtocol.ROOM_MSG, (int)RoomParam.CHAT, new int[] { Reference.ChatDrop.value }, new float[0], new string[] { Reference.ChatInput.text }));
+            Core.Send(Core.CreateMessage(RoomProtocol.ROOM_MSG, RoomParam.CHAT, new int[] { Reference.ChatDrop.value }, new float[0], new string[] { Reference.ChatInput.text }));
             Reference.ChatInput.text = "";
         }));
     }
@@ -590,7 +591,7 @@ public class ButtonGame : ButtonCore
         // A dead player leaves at once without the confirm window.
         if (Room.Instance.Self.IsDead)
         {
-            Core.Send(Core.CreateMessage((int)RoomProtocol.ROOM_MSG, (int)RoomParam.LEAVE));
+            Core.Send(Core.CreateMessage(RoomProtocol.ROOM_MSG, RoomParam.LEAVE));
             Core.LoadScene("Menu");
         }
         else
@@ -604,7 +605,7 @@ public class ButtonGame : ButtonCore
     }
     public void LeaveConfirm()
     {
-        Core.Send(Core.CreateMessage((int)RoomProtocol.ROOM_MSG, (int)RoomParam.LEAVE));
+        Core.Send(Core.CreateMessage(RoomProtocol.ROOM_MSG, RoomParam.LEAVE));
         Core.LoadScene("Menu");
 
     }
@@ -681,7 +682,7 @@ public class ButtonGame : ButtonCore
         {
             // The second int marks the action: 0 prepares, 1 helps, 2 confirms. GameManager.op is
             // sent with each.
-            Core.Send(Core.CreateMessage((int)RoomProtocol.ROOM_MSG, (int)RoomParam.HERO, new int[] { GameManager.op, 0 }, new float[0], new string[] { Room.Instance.ChooseHero }));
+            Core.Send(Core.CreateMessage(RoomProtocol.ROOM_MSG, RoomParam.HERO, new int[] { GameManager.op, 0 }, new float[0], new string[] { Room.Instance.ChooseHero }));
         }));
     }
 
@@ -690,7 +691,7 @@ public class ButtonGame : ButtonCore
         ReferenceGame reference = SystemGame.Instance.Reference;
         StartCoroutine(WaitTimeButton(reference.ChooseHeroPrepareButton, 0.3f, "main/none", () =>
         {
-            Core.Send(Core.CreateMessage((int)RoomProtocol.ROOM_MSG, (int)RoomParam.HERO,
+            Core.Send(Core.CreateMessage(RoomProtocol.ROOM_MSG, RoomParam.HERO,
                  new int[] { GameManager.op, 1 }, new float[0], new string[] { Room.Instance.ChooseHero }));
         }));
     }
@@ -727,7 +728,7 @@ public class ButtonGame : ButtonCore
                 SystemGame.Instance.Alert("选择角色与预选角色不一致");
                 return;
             }
-            Core.Send(Core.CreateMessage((int)RoomProtocol.ROOM_MSG, (int)RoomParam.HERO,
+            Core.Send(Core.CreateMessage(RoomProtocol.ROOM_MSG, RoomParam.HERO,
                       new int[] { GameManager.op, 2 }, new float[0], new string[] { reference.ChooseHeroMe.Hero }));
         }
     }
