@@ -419,25 +419,25 @@ public class ButtonGame : ButtonCore
         // both fail, the time message overwrites the teammate message.
         StartCoroutine(OpenWindowButton(Reference.GameSettingButton, Reference.GameSettingWindow, "main/button2", () =>
         {
-            bool flag = true;
+            bool canSurrender = true;
             foreach (var id in Room.Instance.Teammates)
             {
                 if (!Room.Instance.PlayerList[id].IsDead)
                 {
                     Reference.TouXiangTip.text = "全部队友阵亡后才可投降";
-                    flag = false;
+                    canSurrender = false;
                 }
             }
             if (SystemGame.Instance.GameTime < 120)
             {
                 Reference.TouXiangTip.text = "游戏时长大于2分钟才可投降";
-                flag = false;
+                canSurrender = false;
             }
-            if (flag)
+            if (canSurrender)
             {
                 Reference.TouXiangTip.text = "";
             }
-            Reference.TouXiangButton.interactable = flag;
+            Reference.TouXiangButton.interactable = canSurrender;
         }, false));
     }
     public void CloseSettingWindow()
