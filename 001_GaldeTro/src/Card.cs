@@ -82,22 +82,22 @@ public class Card : MonoBehaviour, IPointerUpHandler, IPointerDownHandler, IDrag
 
                 // A natured sha is looked up by its own name, so its text comes from keys such as
                 // "huosha" and "huosha_info".
-                string name1 = ConvertName;
+                string cardName = ConvertName;
                 if (ConvertName == "sha" && Nature == Nature.Thunder)
                 {
-                    name1 = "leisha";
+                    cardName = "leisha";
 
                 }
                 else if (ConvertName == "sha" && Nature == Nature.Fire)
                 {
-                    name1 = "huosha";
+                    cardName = "huosha";
                 }
                 else if (ConvertName == "sha" && Nature == Nature.Stab)
                 {
-                    name1 = "cisha";
+                    cardName = "cisha";
                 }
-                string text = "<b>" + Core.GetTrans(name1) + "</b>\n";
-                text += Core.GetTrans(name1 + "_info");
+                string text = "<b>" + Core.GetTrans(cardName) + "</b>\n";
+                text += Core.GetTrans(cardName + "_info");
                 // The heading is added whenever marks exist, even if none of them has a
                 // translation.
                 if (Info.Marks.Count > 0)
@@ -332,8 +332,7 @@ public class Card : MonoBehaviour, IPointerUpHandler, IPointerDownHandler, IDrag
                 CardManager.CardName = ConvertName;
                 CardManager.Nature = Nature;
                 SystemGame.Instance.cardCache.Add(this);
-                List<CardInfo> temp = Room.Instance.Self.HandCard;
-                CardManager.InHand = temp.GetIndex(card => card == Info) >= 0;
+                CardManager.InHand = Room.Instance.Self.HandCard.GetIndex(card => card == Info) >= 0;
             }
 
 
@@ -764,7 +763,6 @@ public class Card : MonoBehaviour, IPointerUpHandler, IPointerDownHandler, IDrag
             else if (!Window.Instance.IsFenPei)
             {
                 
-                ReferenceGame reference = SystemGame.Instance.Reference;
                 ins=CardList.list.GetIndex(c=>c.Id==Id);
                 if(CardList.GetClickIndex(transform.localPosition) == ins)
                     OnClick();
