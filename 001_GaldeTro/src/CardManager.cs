@@ -355,10 +355,10 @@ public class CardManager : MonoBehaviour
     /// </summary>
     public IEnumerator ClearCard(int id)
     {
-        bool flag = true;
-        while (flag)
+        bool found = true;
+        while (found)
         {
-            flag = false;
+            found = false;
             for (int i = 0; i < listClear.Count; i++)
             {
                 if (listClear[i].Id == id && !listClear[i].IsRemove)
@@ -376,7 +376,7 @@ public class CardManager : MonoBehaviour
                         listClear.Remove(card);
                         SetClearList();
                     }
-                    flag = true;
+                    found = true;
                     break;
                 }
             }
@@ -504,8 +504,7 @@ public class CardManager : MonoBehaviour
         {
             // Positions follow list order. Select status is passed so selected cards can get their
             // own position from GetPos.
-            Vector2 vector = HandCardList.GetPos(i, list[i].Status == CardStatus.Select);
-            HandCardList.StartCardAnim(list[i], vector);
+            HandCardList.StartCardAnim(list[i], HandCardList.GetPos(i, list[i].Status == CardStatus.Select));
         }
     }
 
@@ -513,8 +512,7 @@ public class CardManager : MonoBehaviour
     {
         for (int i = 0; i < listClear.Count; i++)
         {
-            Vector2 vector = ClearCardList.GetPos(i, listClear[i].Status == CardStatus.Select);
-            ClearCardList.StartCardAnim(listClear[i], vector);
+            ClearCardList.StartCardAnim(listClear[i], ClearCardList.GetPos(i, listClear[i].Status == CardStatus.Select));
         }
     }
 
@@ -533,8 +531,8 @@ public class CardManager : MonoBehaviour
         else
         {
             float width = 1920 / 2;
-            float _range = width / (listClear.Count - 1);
-            return new Vector2(-width / 2 + index * _range, startClearPos.y);
+            float step = width / (listClear.Count - 1);
+            return new Vector2(-width / 2 + index * step, startClearPos.y);
         }
     }
 
