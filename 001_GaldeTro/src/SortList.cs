@@ -42,14 +42,14 @@ public class SortList : MonoBehaviour, IPointerClickHandler
     {
         // Slots with CanSelect off ignore clicks.
         if (!CanSelect) return;
-        var list = Window.Instance;
+        var window = Window.Instance;
         int count = 0;
-        foreach (SortList _list in SystemGame.Instance.Reference.SortLists)
+        foreach (SortList list in SystemGame.Instance.Reference.SortLists)
         {
-            if (_list.isSelect) count++;
+            if (list.isSelect) count++;
         }
         // A slot can always be deselected. A new selection is blocked once the count reaches
         // ControlRange.y, e.g. with a range of (1, 2) a third pick is refused.
-        if (!(count >= list.ControlRange.y && !IsSelect)) IsSelect = !IsSelect;
+        if (!(count >= window.ControlRange.y && !IsSelect)) IsSelect = !IsSelect;
     }
 }
