@@ -195,7 +195,7 @@ namespace GaldeTro.Net
                 yield return null;
             }
             yield return Config.wait_1s;
-            Core.Send(Core.CreateMessage(1, 9, PlayerPrefs.GetString("account"), password));
+            Core.Send(Core.CreateMessage(Protos.PartCode.LAR, Protos.ActionCode.LOGIN_RESQUEST, PlayerPrefs.GetString("account"), password));
             float time = 0f;
             GameManager.dataComplete = false;
             GameManager.send = false;
@@ -467,8 +467,7 @@ namespace GaldeTro.Net
             {
                 try
                 {
-                    Message msg = Message.Parser.ParseFrom(stream);
-                    return msg;
+                    return Message.Parser.ParseFrom(stream);
                 }
                 catch(Exception ex)
                 {
@@ -483,8 +482,7 @@ namespace GaldeTro.Net
             try
             {
 
-                byte[] buffer = Serialize(m);
-                socket.Send(buffer);
+                socket.Send(Serialize(m));
             }
             catch
             {
@@ -527,8 +525,7 @@ namespace GaldeTro.Net
                         yield return null;
                     }
                 }
-                FileInfo fileInfo = new FileInfo(path);
-                downloadFileWriteTime = fileInfo.LastWriteTime.Ticks;
+                downloadFileWriteTime = new FileInfo(path).LastWriteTime.Ticks;
                 isDownloadSuccess = true;
             }
             else
