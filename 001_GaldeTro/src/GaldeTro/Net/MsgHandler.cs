@@ -34,7 +34,7 @@ namespace GaldeTro.Net
             }
             if (m.Type == 0) return;
             Config.message = m;
-            cache[(int)m.Type](m);
+            cache[m.Type](m);
         }
 
     }
