@@ -33,7 +33,7 @@ namespace GaldeTro
         /// </summary>
         public static bool IsBan(string hero,int mode,Tier tier)
         {
-            return (Data.Ban.TryGetValue(hero, out List<byte> a)&&a.Contains((byte)(mode*10+(byte)tier)));
+            return (Data.Ban.TryGetValue(hero, out List<byte> bans)&&bans.Contains((byte)(mode*10+(byte)tier)));
         }
 
         /// <summary>
@@ -207,23 +207,23 @@ namespace GaldeTro
         /// <summary>
         /// Uses LoadManager's DefaultFont when the asset is missing or when loading it throws.
         /// </summary>
-        public static void LoadFont(TextMeshProUGUI obj,string font)
+        public static void LoadFont(TextMeshProUGUI text,string font)
         {
             try
             {
                 TMP_FontAsset fa = Asset.GetAsset<TMP_FontAsset>("sys/font/" + font);
                 if (fa != null)
                 {
-                    obj.font = fa;
+                    text.font = fa;
                 }
                 else
                 {
-                    obj.font = LoadManager.Instance.DefaultFont;
+                    text.font = LoadManager.Instance.DefaultFont;
                 }
             }
             catch
             {
-                obj.font = LoadManager.Instance.DefaultFont;
+                text.font = LoadManager.Instance.DefaultFont;
             }
         }
 
@@ -341,8 +341,7 @@ namespace GaldeTro
                 {
                     yield return null;
                 }
-                AssetBundle ab = request.assetBundle;
-                cache.Add(path, ab);
+                cache.Add(path, request.assetBundle);
             }
             isLoad = false;
         }
@@ -399,15 +398,15 @@ namespace GaldeTro
                         if (index >= 0&&trynum<3)
                         {
                             int indexEnd = path.IndexOf('/');
-                            string index2 = path.Substring(index + 4, indexEnd - index - 4);
+                            string pack = path.Substring(index + 4, indexEnd - index - 4);
                             var name = Path.GetFileName(path);
                             var last = name.LastIndexOf('_');
                             name = name.Substring(0,last);
-                            Debug.Log("skill"+index2+"/"+name);
+                            Debug.Log("skill"+pack+"/"+name);
                             // trynum caps chained fallbacks at three. It resets to 0 after any
                             // pass that reaches the end.
                             trynum++;
-                            yield return AudioPlayer.Instance.StartCoroutine(PlaySE("skill"+index2+"/"+name,true));
+                            yield return AudioPlayer.Instance.StartCoroutine(PlaySE("skill"+pack+"/"+name,true));
                         }
                         yield break;
                     }
@@ -457,13 +456,13 @@ namespace GaldeTro
                         if (index >= 0 && trynum<3)
                         {
                             int indexEnd = path.IndexOf('/');
-                            string index2 = path.Substring(index + 4, indexEnd - index - 4);
+                            string pack = path.Substring(index + 4, indexEnd - index - 4);
                             var name = Path.GetFileName(path);
                             var last = name.LastIndexOf('_');
                             name = name.Substring(0,last);
-                            Debug.Log("skill"+index2+"/"+name);
+                            Debug.Log("skill"+pack+"/"+name);
                             trynum++;
-                            yield return AudioPlayer.Instance.StartCoroutine(PlaySE("skill"+index2+"/"+name,true));
+                            yield return AudioPlayer.Instance.StartCoroutine(PlaySE("skill"+pack+"/"+name,true));
                         }
                         yield break;
                     }
