@@ -17,14 +17,14 @@ namespace LoadScene
         public bool [] CoreBundle;
         public long [] BundleWriteTime;
 
-        public GameUpdateJson(uint vb,string v,string [] b,uint [] bv,bool [] coreBundle,long [] bw)
+        public GameUpdateJson(uint versionNumber,string version,string [] bundles,uint [] bundleVersion,bool [] coreBundle,long [] bundleWriteTime)
         {
-            VersionNumber = vb;
-            Version = v;
-            Bundles = b;
-            BundleVersion = bv;
+            VersionNumber = versionNumber;
+            Version = version;
+            Bundles = bundles;
+            BundleVersion = bundleVersion;
             CoreBundle = coreBundle;
-            BundleWriteTime = bw;
+            BundleWriteTime = bundleWriteTime;
         }
     }
 }
