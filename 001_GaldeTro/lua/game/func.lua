@@ -13,13 +13,13 @@ end
 
 -- Each change of a selection in SystemGame.WaitChoose: may change param's ranges, confirm, auto.
 function ChooseFilter(param)
-    local rule, number = Rule()
+    local rule, suit = Rule()
     if rule == 1 then
         param.targetNum = param.cards.Count
         param.targetNum2 = param.cards.Count
     elseif rule == 2 then
         for k = 0, param.cards.Count - 1 do
-            if param.cards[k].Suit ~= number then
+            if param.cards[k].Suit ~= suit then
                 param.confirm = false
             end
         end
@@ -35,8 +35,8 @@ end
 
 -- A card of a card window stays selectable.
 function WindowChooseFilter(card)
-    local rule, number = Rule()
-    return rule ~= 2 or card.Suit == number
+    local rule, suit = Rule()
+    return rule ~= 2 or card.Suit == suit
 end
 
 -- A card known at any seat, by its id (card buffs show these).
