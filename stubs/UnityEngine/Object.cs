@@ -234,7 +234,7 @@ namespace UnityEngine
         public Vector3 position
         {
             get => m_Parent == null ? m_LocalPosition : m_Parent.position + m_LocalPosition;
-            set => m_LocalPosition = m_Parent == null ? value : Vector3.Sub(value, m_Parent.position);
+            set => m_LocalPosition = m_Parent == null ? value : value - m_Parent.position;
         }
 
         public void Rotate(float xAngle, float yAngle, float zAngle)
