@@ -170,8 +170,7 @@ namespace UnityEngine
             string baseName = parts[0].name;
             for (int i = 1; i < SubAssetPlaceholders; i++)
             {
-                var extra = (T)Create(typeof(T), baseName + "_" + i, null);
-                parts.Add(extra);
+                parts.Add((T)Create(typeof(T), baseName + "_" + i, null));
             }
             return parts.ToArray();
         }

@@ -67,7 +67,7 @@ namespace XLua.LuaDLL
 
         public static LuaTypes lua_type(IntPtr L, int index)
         {
-            return (LuaTypes)(int)S(L).Type(index);
+            return (LuaTypes)S(L).Type(index);
         }
 
         public static bool lua_isnil(IntPtr L, int index)
