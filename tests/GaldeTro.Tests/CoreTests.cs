@@ -66,8 +66,8 @@ namespace GaldeTro.Tests
         [Fact]
         public void CreateMessageRefillsOneSharedMessage()
         {
-            Message login = Core.CreateMessage(1, 9, "account1", "secret1");
-            Message next = Core.CreateMessage(4, 2, 1234);
+            Message login = Core.CreateMessage(Protos.PartCode.LAR, Protos.ActionCode.LOGIN_RESQUEST, "account1", "secret1");
+            Message next = Core.CreateMessage(RequestTitle.Other, yet.EnterRoom, 1234);
 
             Assert.Same(login, next);
             Assert.Equal(4, login.Type);
