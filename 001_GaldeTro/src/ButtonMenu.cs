@@ -89,7 +89,7 @@ public class ButtonMenu : ButtonCore
         // reopening refreshes at once.
         if (SendFriendData <= 0 && Reference.FriendWindow.activeSelf)
         {
-            Core.Send(Core.CreateMessage(RequestTitle.Other, yet.GetFriends));
+            Core.Send(Core.CreateMessage(RequestTitle.Other, MenuRequest.GetFriends));
             SendFriendData = 5;
             Data.Friends.Clear();
         }
@@ -107,8 +107,8 @@ public class ButtonMenu : ButtonCore
     public void InviteYes()
     {
         // Leaves the current room before entering the invited one.
-        Core.Send(Core.CreateMessage(RequestTitle.Other, yet.LeaveRoom));
-        Core.Send(Core.CreateMessage(RequestTitle.Other, yet.EnterRoom, SystemMenu.Instance.inviteRoom));
+        Core.Send(Core.CreateMessage(RequestTitle.Other, MenuRequest.LeaveRoom));
+        Core.Send(Core.CreateMessage(RequestTitle.Other, MenuRequest.EnterRoom, SystemMenu.Instance.inviteRoom));
         StartCoroutine(OpenWindowButton(Reference.ShopButton, Reference.InviteWindow.transform, "main/button2", () =>
         {
 
@@ -149,7 +149,7 @@ public class ButtonMenu : ButtonCore
                 SystemMenu.Instance.Alert("搜索的名称长度过长");
                 return;
             }
-            Core.Send(Core.CreateMessage(RequestTitle.Other, yet.FindFriend, Reference.AddFriendInput.text));
+            Core.Send(Core.CreateMessage(RequestTitle.Other, MenuRequest.FindFriend, Reference.AddFriendInput.text));
         }));
     }
 
@@ -395,7 +395,7 @@ public class ButtonMenu : ButtonCore
             PiPeiTime = 0;
             // Flags are sent in toggle index order 0 to 12 as 1 or 0, so PiPeiParam needs at least
             // 13 entries.
-            Core.Send(Core.CreateMessage(RequestTitle.Other, yet.PiPei,
+            Core.Send(Core.CreateMessage(RequestTitle.Other, MenuRequest.PiPei,
                 Reference.PiPeiParam[0].isOn ? 1 : 0,
                 Reference.PiPeiParam[1].isOn ? 1 : 0,
                 Reference.PiPeiParam[2].isOn ? 1 : 0,
@@ -422,7 +422,7 @@ public class ButtonMenu : ButtonCore
             {
                 mode++;
             }
-            Core.Send(Core.CreateMessage(RequestTitle.Other, yet.FastEnter, mode));
+            Core.Send(Core.CreateMessage(RequestTitle.Other, MenuRequest.FastEnter, mode));
         }));
     }
 
@@ -1170,7 +1170,7 @@ public class ButtonMenu : ButtonCore
     {
         StartCoroutine(WaitTimeButton(Reference.ShopDuoBaoOneButton, 0.6f, "main/button2", () =>
         {
-            Core.Send(Core.CreateMessage(RequestTitle.Other, yet.DuoBao, 1));
+            Core.Send(Core.CreateMessage(RequestTitle.Other, MenuRequest.DuoBao, 1));
         }));
     }
 
@@ -1178,7 +1178,7 @@ public class ButtonMenu : ButtonCore
     {
         StartCoroutine(WaitTimeButton(Reference.ShopDuoBaoFiveButton, 0.6f, "main/button2", () =>
         {
-            Core.Send(Core.CreateMessage(RequestTitle.Other, yet.DuoBao, 5));
+            Core.Send(Core.CreateMessage(RequestTitle.Other, MenuRequest.DuoBao, 5));
         }));
     }
 
@@ -1186,7 +1186,7 @@ public class ButtonMenu : ButtonCore
     {
         StartCoroutine(WaitTimeButton(Reference.ShopDuoBaoOneButton, 0.6f, "main/button2", () =>
         {
-            Core.Send(Core.CreateMessage(RequestTitle.Other, yet.SkinDuoBao, 1));
+            Core.Send(Core.CreateMessage(RequestTitle.Other, MenuRequest.SkinDuoBao, 1));
         }));
     }
 
@@ -1194,7 +1194,7 @@ public class ButtonMenu : ButtonCore
     {
         StartCoroutine(WaitTimeButton(Reference.ShopDuoBaoFiveButton, 0.6f, "main/button2", () =>
         {
-            Core.Send(Core.CreateMessage(RequestTitle.Other, yet.SkinDuoBao, 5));
+            Core.Send(Core.CreateMessage(RequestTitle.Other, MenuRequest.SkinDuoBao, 5));
         }));
     }
 
@@ -1356,16 +1356,16 @@ public class ButtonMenu : ButtonCore
             if (ClickPlayer.Skin > 1000)
             {
                 SkinInfo s = HeroManager.Instance.ShareSkin[ClickPlayer.Skin];
-                Core.Send(Core.CreateMessage(RequestTitle.Other, yet.Buy, $"{s.hero}_{s.skin}"));
+                Core.Send(Core.CreateMessage(RequestTitle.Other, MenuRequest.Buy, $"{s.hero}_{s.skin}"));
             }
             else
             {
-                Core.Send(Core.CreateMessage(RequestTitle.Other, yet.Buy, $"{SystemMenu.Instance.BanHero}_{ClickPlayer.Skin}"));
+                Core.Send(Core.CreateMessage(RequestTitle.Other, MenuRequest.Buy, $"{SystemMenu.Instance.BanHero}_{ClickPlayer.Skin}"));
             }
         }
         else
         {
-            Core.Send(Core.CreateMessage(RequestTitle.Other, yet.Buy, SystemMenu.Instance.BanHero));
+            Core.Send(Core.CreateMessage(RequestTitle.Other, MenuRequest.Buy, SystemMenu.Instance.BanHero));
         }
     }
 
@@ -1406,7 +1406,7 @@ public class ButtonMenu : ButtonCore
     public void ShopConfirmYes()
     {
         Reference.ShopConfirm.SetActive(false);
-        Core.Send(Core.CreateMessage(RequestTitle.Other, yet.Buy, buyhero));
+        Core.Send(Core.CreateMessage(RequestTitle.Other, MenuRequest.Buy, buyhero));
     }
 
     public void ShopConfirmNo()
@@ -1981,7 +1981,7 @@ public class ButtonMenu : ButtonCore
 
     public void CollectGet()
     {
-        Core.Send(Core.CreateMessage(RequestTitle.Other, yet.Buy, Reference.CollectPlayer.Hero));
+        Core.Send(Core.CreateMessage(RequestTitle.Other, MenuRequest.Buy, Reference.CollectPlayer.Hero));
         // Disabled after sending, so the same window cannot request the reward twice.
         Reference.CollectButton.interactable = false;
     }
@@ -2030,7 +2030,7 @@ public class ButtonMenu : ButtonCore
         StartCoroutine(OpenWindowButton(Reference.CloseStandardGame, Reference.PiPeiWindow, "main/button1", () =>
         {
             // Closing the window also sends PiPeiClose.
-            Core.Send(Core.CreateMessage(RequestTitle.Other, yet.PiPeiClose));
+            Core.Send(Core.CreateMessage(RequestTitle.Other, MenuRequest.PiPeiClose));
         }));
     }
 
@@ -2060,7 +2060,7 @@ public class ButtonMenu : ButtonCore
         StartCoroutine(WaitTimeButton(Reference.LeaveRoomButton, 0.3f, "main/button1", () =>
         {
             Reference.RoomWindow.SetActive(false);
-            Core.Send(Core.CreateMessage(RequestTitle.Other, yet.LeaveRoom));
+            Core.Send(Core.CreateMessage(RequestTitle.Other, MenuRequest.LeaveRoom));
         }));
     }
 
@@ -2071,11 +2071,11 @@ public class ButtonMenu : ButtonCore
             // The button text decides the value: "取消准备" sends 1, any other text sends 0.
             if (Reference.RoomStartButtonText.text == "取消准备")
             {
-                Core.Send(Core.CreateMessage(RequestTitle.Other, yet.Prepare, 1));
+                Core.Send(Core.CreateMessage(RequestTitle.Other, MenuRequest.Prepare, 1));
             }
             else
             {
-                Core.Send(Core.CreateMessage(RequestTitle.Other, yet.Prepare, 0));
+                Core.Send(Core.CreateMessage(RequestTitle.Other, MenuRequest.Prepare, 0));
             }
         }));
     }
@@ -2101,7 +2101,7 @@ public class ButtonMenu : ButtonCore
         {
             StartCoroutine(WaitTimeButton(Reference.CreateEnterRoom, 0.3f, "main/button2", () =>
             {
-                Core.Send(Core.CreateMessage(RequestTitle.Other, yet.EnterRoom, Convert.ToInt32(Reference.RoomInput.text)));
+                Core.Send(Core.CreateMessage(RequestTitle.Other, MenuRequest.EnterRoom, Convert.ToInt32(Reference.RoomInput.text)));
             }));
         }
         else
@@ -2114,7 +2114,7 @@ public class ButtonMenu : ButtonCore
                     mode++;
                 }
                 // EnableBCPile is sent inverted: on sends 0, off sends 1.
-                Core.Send(Core.CreateMessage(RequestTitle.Other, yet.CreateRoom, mode, Reference.StandardTime.value, Reference.TierSelect.value, Reference.EnableBCPile.isOn ? 0 : 1));
+                Core.Send(Core.CreateMessage(RequestTitle.Other, MenuRequest.CreateRoom, mode, Reference.StandardTime.value, Reference.TierSelect.value, Reference.EnableBCPile.isOn ? 0 : 1));
             }));
         }
     }

@@ -67,7 +67,7 @@ namespace GaldeTro.Tests
         public void CreateMessageRefillsOneSharedMessage()
         {
             Message login = Core.CreateMessage(Protos.PartCode.LAR, Protos.ActionCode.LOGIN_RESQUEST, "account1", "secret1");
-            Message next = Core.CreateMessage(RequestTitle.Other, yet.EnterRoom, 1234);
+            Message next = Core.CreateMessage(RequestTitle.Other, MenuRequest.EnterRoom, 1234);
 
             Assert.Same(login, next);
             Assert.Equal(4, login.Type);

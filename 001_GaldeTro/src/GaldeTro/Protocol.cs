@@ -27,7 +27,7 @@ public static class RequestTitle
     public const int Other = 4;
 }
 
-public static class yet
+public static class MenuRequest
 {
     public const int CreateRoom = 1;
     public const int EnterRoom = 2;
@@ -51,8 +51,8 @@ public static class RoomProtocol
 
 public static class RoomMessageType
 {
-    public const int CREATE_ROOM = yet.CreateRoom;
-    public const int ENTER_ROOM = yet.EnterRoom;
+    public const int CREATE_ROOM = MenuRequest.CreateRoom;
+    public const int ENTER_ROOM = MenuRequest.EnterRoom;
 }
 
 public static class RoomParam
